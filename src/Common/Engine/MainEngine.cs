@@ -26,6 +26,7 @@ namespace Engine
         private ulong m_lastTicket;
         private Thread m_thread;
         private bool m_stopped;
+        private Aldavo.Common.DataTypes.IDevice m_activeDevice;
         #endregion
 
         /// <summary>
@@ -36,6 +37,7 @@ namespace Engine
             m_settings = settings;
             Handle(ECommandNumber.CMD_INIT_DEFAULT_SETTINGS, OnInitDefaultSettings);
             Handle(ECommandNumber.ExecWriteSettings, delegate(CommandItem item) { m_settings.Save(); });
+            // The services: each registers the commands whose data it holds.
         }
 
         #region IEngine
@@ -62,6 +64,15 @@ namespace Engine
         public ISettings Settings
         {
             get { return m_settings; }
+        }
+
+        /// <summary>
+        /// The phone the user works with; set by the phone service, null while there is none.
+        /// </summary>
+        public Aldavo.Common.DataTypes.IDevice ActiveDevice
+        {
+            get { return m_activeDevice; }
+            set { m_activeDevice = value; }
         }
 
         /// <summary>
