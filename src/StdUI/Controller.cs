@@ -443,12 +443,12 @@ namespace Aldavo.StdUI
                     {
                         DialogResult dlgResult;
                         if (Aldavo.Common.DataTypes.PurchaseSync.ESpecialContent.Valid == phRec.SpecialContent)
-                            dlgResult = BaseDialog.ShowConfirmationDialog(Singletons.MainFormObj, "Nokia Download!", "", Singletons.LangObj.GetString("MessageBox.UpdateClient"));
+                            dlgResult = BaseDialog.ShowConfirmationDialog(Singletons.MainFormObj, "Nokia Download!", "", Singletons.LangObj.GetString("MessageBox.UpdateClient"), "", "");
                         else if (Singletons.SettingsObj.DirectCopy)
                             dlgResult = DialogResult.OK;
                         else
                             dlgResult = BaseDialog.ShowConfirmationDialog(Singletons.MainFormObj, "Nokia Download!", "", string.Format(
-                                Singletons.LangObj.GetString("MessageBox.CopyToDevice"), System.IO.Path.GetFileName(fileContent.Filename)));
+                                Singletons.LangObj.GetString("MessageBox.CopyToDevice"), System.IO.Path.GetFileName(fileContent.Filename)), "", "");
 
                         // copy the file to PC direct
                         if (DialogResult.OK == dlgResult)
@@ -548,7 +548,7 @@ namespace Aldavo.StdUI
                 Singletons.MainFormObj,
                 "Nokia Download!",
                 "",
-                string.Format(Singletons.LangObj.GetString("MessageBox.DownloadAgain"), fileNameToShow)
+                string.Format(Singletons.LangObj.GetString("MessageBox.DownloadAgain"), fileNameToShow), "", ""
             );
 
             if (DialogResult.OK == dlgResult)

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using Aldavo.StdUI.SkinLoading;
 using Aldavo.StdUI.Utils;
-using Aldavo.StdUI.Forms;
 
 namespace Aldavo.StdUI
 {

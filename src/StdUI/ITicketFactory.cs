@@ -2,7 +2,7 @@ namespace Aldavo.StdUI
 {
     using System;
 
-    using Common;
+    using global::Common;
 
     /// <summary>
     /// Enum with know ticket targets

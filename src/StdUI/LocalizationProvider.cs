@@ -6,7 +6,7 @@ namespace Aldavo.StdUI
     using System.Reflection;
     using System.Runtime.CompilerServices;
     using System.IO;
-    using Common;
+    using global::Common;
 
     /// <summary>
     /// An entity that provides language-specific localized resource strings

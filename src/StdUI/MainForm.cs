@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using Aldavo.Ui.SkinLoading;
 using System.IO;
 using Aldavo.StdUI.UI;
-using Aldavo.StdUI.UI.Utils;
 using Common;
 using Aldavo.Common;
 using Aldavo.StdUI.UI.GenericControls;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Aldavo.Common;
 using Aldavo.Common.Queueing;
-using Aldavo.Common.EventArgsTypes;
 using Aldavo.StdUI.UI.GenericControls;
 using Aldavo.Common.DataTypes;
 using Aldavo.Common.DataTypes.PurchaseSync;

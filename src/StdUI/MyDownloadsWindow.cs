@@ -6,7 +6,6 @@ using Aldavo.StdUI;
 
 
 using Aldavo.StdUI.SkinLoading;
-using Aldavo.StdUI.UI.MobileContent;
 using Aldavo.StdUI.UI.GenericControls;
 
 namespace Aldavo.StdUI

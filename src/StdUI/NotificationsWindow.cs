@@ -11,7 +11,6 @@ using Aldavo.Common.Queueing;
 using Aldavo.Common.DataTypes;
 using Aldavo.Common.DataTypes.PurchaseSync;
 using devtools;
-using Common.Language;
 
 namespace Aldavo.StdUI
 {

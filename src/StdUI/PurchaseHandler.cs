@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Aldavo.Common.NetworkStorage;
 using Aldavo.Common;
 using Aldavo.Common.Queueing;
-using Aldavo.Common.Resolution;
 using System.Windows.Forms;
 using Aldavo.Common.DataTypes.Preminet20;
 using Aldavo.StdUI.UI.GenericControls;

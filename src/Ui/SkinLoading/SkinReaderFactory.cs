@@ -1,6 +1,6 @@
 namespace Aldavo.Ui.SkinLoading
 {
-    using Common;
+    using global::Common;
     using System;
     using System.IO;
 

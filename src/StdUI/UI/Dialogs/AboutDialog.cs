@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using Aldavo.StdUI.Utils;
-using Aldavo.StdUI.Forms;
 
 namespace Aldavo.StdUI.UI.Dialogs
 {

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Aldavo.StdUI.Globalization;
-using Aldavo.StdUI.GraphicalObjects.Buttons;
 using Aldavo.StdUI.SkinLoading;
 
 namespace Aldavo.StdUI.UI.Dialogs

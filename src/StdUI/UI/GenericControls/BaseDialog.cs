@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using Aldavo.StdUI.SkinLoading;
 using Aldavo.StdUI.Utils;
-using Aldavo.StdUI.Forms;
 
 namespace Aldavo.StdUI.UI.GenericControls
 {
