@@ -27,6 +27,7 @@ namespace Engine
         private Thread m_thread;
         private bool m_stopped;
         private Aldavo.Common.DataTypes.IDevice m_activeDevice;
+        private readonly PhoneService m_phones;
         #endregion
 
         /// <summary>
@@ -38,6 +39,7 @@ namespace Engine
             Handle(ECommandNumber.CMD_INIT_DEFAULT_SETTINGS, OnInitDefaultSettings);
             Handle(ECommandNumber.ExecWriteSettings, delegate(CommandItem item) { m_settings.Save(); });
             // The services: each registers the commands whose data it holds.
+            m_phones = new PhoneService(this);
         }
 
         #region IEngine
@@ -106,10 +108,11 @@ namespace Engine
         }
 
         /// <summary>
-        /// Stops the queue thread after the item it is working on.
+        /// Stops the queue thread after the item it is working on, and the phone poll.
         /// </summary>
         public void Stop()
         {
+            m_phones.Stop();
             lock (m_queue)
             {
                 m_stopped = true;
