@@ -38,6 +38,8 @@ namespace Engine
             Handle(ECommandNumber.CMD_INIT_DEFAULT_SETTINGS, OnInitDefaultSettings);
             Handle(ECommandNumber.ExecWriteSettings, delegate(CommandItem item) { m_settings.Save(); });
             // The services: each registers the commands whose data it holds.
+            new ServerService(this);
+            new DownloadService(this);
         }
 
         #region IEngine
