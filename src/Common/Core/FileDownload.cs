@@ -283,10 +283,11 @@ namespace Common
             {
                 slaves = m_slaves.ToArray();
             }
-            End(m_contentType, status, path ?? m_fileName);
+            string file = path ?? m_fileName;
+            End(m_contentType, status, file);
             foreach (FileDownload slave in slaves)
             {
-                slave.End(m_contentType, status, path ?? m_fileName);
+                slave.End(m_contentType, status, file);
             }
         }
 
@@ -363,22 +364,7 @@ namespace Common
         private void ReportProgress(int percent)
         {
             m_percent = percent;
-            ProgressChangedHandler[] listeners;
-            lock (m_lock)
-            {
-                listeners = m_progressListeners.ToArray();
-            }
-            foreach (ProgressChangedHandler listener in listeners)
-            {
-                try
-                {
-                    listener(this, percent, null);
-                }
-                catch (Exception ex)
-                {
-                    devtools.TRACE.LINE("Progress listener failed: " + ex);
-                }
-            }
+            Tell(m_progressListeners, delegate(ProgressChangedHandler listener) { listener(this, percent, null); });
         }
 
         /// <summary>
@@ -386,24 +372,35 @@ namespace Common
         /// </summary>
         private void End(string contentType, uint status, string file)
         {
-            ProgressCompletedHandler[] listeners;
             lock (m_lock)
             {
                 m_contentType = contentType;
                 m_status = (EDownloadStatus)status;
                 m_file = file;
                 m_completed = true;
-                listeners = m_completedListeners.ToArray();
             }
-            foreach (ProgressCompletedHandler listener in listeners)
+            Tell(m_completedListeners, delegate(ProgressCompletedHandler listener) { listener(this, status, file); });
+        }
+
+        /// <summary>
+        /// Calls each listener of the list; one that throws is traced and the others still run.
+        /// </summary>
+        private void Tell<T>(List<T> listeners, Action<T> call)
+        {
+            T[] copy;
+            lock (m_lock)
+            {
+                copy = listeners.ToArray();
+            }
+            foreach (T listener in copy)
             {
                 try
                 {
-                    listener(this, status, file);
+                    call(listener);
                 }
                 catch (Exception ex)
                 {
-                    devtools.TRACE.LINE("Completion listener failed: " + ex);
+                    devtools.TRACE.LINE("Download listener failed: " + ex);
                 }
             }
         }
