@@ -40,6 +40,8 @@ namespace Engine
             Handle(ECommandNumber.ExecWriteSettings, delegate(CommandItem item) { m_settings.Save(); });
             // The services: each registers the commands whose data it holds.
             m_phones = new PhoneService(this);
+            new ServerService(this);
+            new DownloadService(this);
         }
 
         #region IEngine
