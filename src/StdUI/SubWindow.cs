@@ -167,12 +167,10 @@ namespace Aldavo.StdUI
         /// </summary>
         public void removeAll()
         {
-            Control[] controls = new Control[mainPanel.Controls.Count];
-            mainPanel.Controls.CopyTo(controls, 0);
-            mainPanel.Controls.Clear();
-            foreach (Control control in controls)
+            // Disposing a control takes it out of its parent's collection.
+            while (mainPanel.Controls.Count > 0)
             {
-                control.Dispose();
+                mainPanel.Controls[0].Dispose();
             }
         }
 

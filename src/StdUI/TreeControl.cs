@@ -50,12 +50,9 @@ namespace Aldavo.StdUI
         {
             m_root = root;
             SuspendLayout();
-            Control[] rows = new Control[Controls.Count];
-            Controls.CopyTo(rows, 0);
-            Controls.Clear();
-            foreach (Control row in rows)
+            while (Controls.Count > 0)
             {
-                row.Dispose();
+                Controls[0].Dispose();
             }
             m_boxes.Clear();
             if (root != null)
