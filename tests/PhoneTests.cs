@@ -18,7 +18,7 @@ namespace Tests
     /// The phone commands through the engine, on a copy of the stand-in's sample phones
     /// (AX-500 with a memory card and BX-200 plugged in, CX-900 with a hard disk not plugged in).
     /// </summary>
-    public class PhoneTests : IDisposable
+    public partial class PhoneTests : IDisposable
     {
         private const string AX = "356000000000501", BX = "356000000000202", CX = "356000000000903";
         private readonly string m_home = TestFolders.NewHome();

@@ -69,6 +69,14 @@ namespace Engine
         }
 
         /// <summary>
+        /// The phone service; the CMD_DOWNLOAD handler hands phone copies to its Transfer.
+        /// </summary>
+        public PhoneService Phones
+        {
+            get { return m_phones; }
+        }
+
+        /// <summary>
         /// The phone the user works with; set by the phone service, null while there is none.
         /// </summary>
         public Aldavo.Common.DataTypes.IDevice ActiveDevice

@@ -16,8 +16,9 @@ namespace Engine
     /// The phone commands: the phones known (remembered across runs) and plugged in, the active phone, its
     /// paths and memory, removing and renaming a phone. Polls the connectivity library and reports the
     /// phones plugged in or out. A command whose phone stops answering ends with COMMUNICATION_ERROR.
+    /// The commands on the active phone's content are in PhoneContent.cs.
     /// </summary>
-    public class PhoneService
+    public partial class PhoneService
     {
         #region Members
         private const int PollInterval = 2000;
@@ -51,6 +52,7 @@ namespace Engine
             Handle(ECommandNumber.GetMemoryStatuses, OnGetMemoryStatuses);
             Handle(ECommandNumber.RemoveDevice, OnRemoveDevice);
             Handle(ECommandNumber.DeviceNameChanged, OnDeviceNameChanged);
+            HandleContent();
             m_timer = new Timer(Poll, null, PollInterval, PollInterval);
         }
 

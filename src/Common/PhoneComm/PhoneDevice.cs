@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Web;
 using System.Xml.Linq;
 using Aldavo.Common.DataTypes;
 using PhoneConnectivity;
@@ -35,6 +38,16 @@ namespace Aldavo.PhoneComm.Device
             { "Games", "Games\\" },
             { "Others", "Others\\" }
         };
+
+        /// <summary>
+        /// Uid of the phone client, the application that cannot be removed.
+        /// </summary>
+        private const string ClientUid = "0x20007803";
+
+        /// <summary>
+        /// The packages the phone installs once they are copied to it.
+        /// </summary>
+        private static readonly string[] s_packages = { ".jar", ".sis", ".sisx" };
 
         private readonly string m_serialNumber;
         private readonly string m_model;
@@ -221,6 +234,96 @@ namespace Aldavo.PhoneComm.Device
                 new XAttribute("model", m_model),
                 new XAttribute("name", m_friendlyName),
                 new XAttribute("medium", m_medium));
+        }
+        #endregion
+
+        #region Content
+        /// <summary>
+        /// The link to the phone plugged in.
+        /// </summary>
+        /// <exception cref="PhoneLinkException">The phone is not plugged in.</exception>
+        private Phone Link
+        {
+            get
+            {
+                if (m_phone == null)
+                {
+                    throw new PhoneLinkException("Phone " + m_serialNumber + " is not connected");
+                }
+                return m_phone;
+            }
+        }
+
+        /// <summary>
+        /// The files of a folder, each with the folder as asked ("\\C:\Images\") as its Location.
+        /// </summary>
+        internal List<IDeviceFileInfo> ListFolder(string location)
+        {
+            List<IDeviceFileInfo> files = new List<IDeviceFileInfo>();
+            foreach (string name in Link.ListFiles(location))
+            {
+                files.Add(new DeviceFileInfo { Name = name, Location = location, MIMEType = MimeMapping.GetMimeMapping(name) });
+            }
+            return files;
+        }
+
+        internal List<ApplicationInfo> GetApplications()
+        {
+            return Link.GetApplications().ConvertAll(a => new ApplicationInfo { Name = a.Key, Uid = a.Value });
+        }
+
+        /// <summary>
+        /// Opens a file of the phone ("\\C:\Images\a.png" or "C:\Images\a.png") for reading.
+        /// </summary>
+        internal Stream OpenFile(string path)
+        {
+            return Link.OpenFile(path);
+        }
+
+        /// <summary>
+        /// Creates a file on the phone.
+        /// </summary>
+        internal Stream CreateFile(string path)
+        {
+            return Link.CreateFile(path);
+        }
+
+        /// <summary>
+        /// Deletes a file of the phone; false when there is none.
+        /// </summary>
+        internal bool DeleteFile(string path)
+        {
+            return Link.DeleteFile(path);
+        }
+
+        /// <summary>
+        /// Installs a file just copied to the phone: the client update as the phone client, a .jar, .sis or
+        /// .sisx as an application; other files stay plain files.
+        /// </summary>
+        internal void Install(string path, bool client)
+        {
+            if (client || Array.IndexOf(s_packages, Path.GetExtension(path).ToLowerInvariant()) >= 0)
+            {
+                Link.Install(path, client ? ClientUid : null);
+            }
+        }
+
+        internal void Uninstall(string uid)
+        {
+            Link.Uninstall(uid);
+        }
+
+        /// <summary>
+        /// Sets the file (phone path) or application as "wallpaper", "ringtone" or "theme".
+        /// </summary>
+        internal void SetAs(string kind, string path)
+        {
+            Link.SetAs(kind, path);
+        }
+
+        internal void SendSms(string number, string text)
+        {
+            Link.SendSms(number, text);
         }
         #endregion
     }
