@@ -58,7 +58,6 @@ namespace Tests
         {
             IDevice ax = Device(AX);
             Send(ECommandNumber.SetActiveDevice, ax);
-            m_engine.Handle(ECommandNumber.CMD_DOWNLOAD, delegate(CommandItem item) { m_engine.Phones.Transfer(item); });
             Assert.False(m_engine.Phones.Transfer(new CommandItem(ECommandNumber.CMD_DOWNLOAD) { Object = "http://127.0.0.1/a.png" }));
             string pc = Directory.CreateDirectory(Path.Combine(m_home, "pc")).FullName;
             File.WriteAllBytes(Path.Combine(pc, "song.mid"), new byte[100000]);
