@@ -124,14 +124,14 @@ namespace Aldavo.StdUI
 
             m_CatalogHandler.SetPurchaseHandler(m_PurchaseHandler);
 
-            m_startEvent.Set();
-
             m_engine.EngineDispatcher.UIEvent.AddListener(new CommandDelegate(m_mainForm.OnUIEvent));
 
             m_engine.EngineDispatcher.EngineEvent.AddListener(new CommandDelegate(OnEngineEvent));
 
             // for engine settings handling
             m_settings.AddListener(new SettingsChanged(OnSettingsChanged));
+
+            m_startEvent.Set();
             m_mainForm.ShowBusyHomeAndCatalogs(Singletons.LangObj.GetString(
                 "HomePanel.Offline.Initializing"), true);
 
