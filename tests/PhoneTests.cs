@@ -28,15 +28,7 @@ namespace Tests
 
         public PhoneTests()
         {
-            m_phones = Path.Combine(m_home, "Phones");
-            string samples = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Phones");
-            foreach (string file in Directory.GetFiles(samples, "*", SearchOption.AllDirectories))
-            {
-                string copy = m_phones + file.Substring(samples.Length);
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            Environment.SetEnvironmentVariable(Connectivity.FolderVariable, m_phones);
+            m_phones = TestFolders.CopyPhones(m_home);
             StartEngine();
         }
 

@@ -29,7 +29,7 @@ namespace Tests
 
         public ServerTests()
         {
-            m_server = new ContentServer.Server(FreePort(), m_data);
+            m_server = new ContentServer.Server(TestFolders.FreePort(), m_data);
             m_server.Start();
             m_engine = NewEngine(m_server.Address);
         }
@@ -53,15 +53,6 @@ namespace Tests
             public EDeviceValidity DeviceValidity { get; set; }
             public int[] MediaTypes { get { return new int[0]; } }
             public MemoryStatus ExternalMemoryStatus { get { return null; } }
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private MainEngine NewEngine(string serverAddress)
@@ -227,7 +218,7 @@ namespace Tests
         [Fact]
         public void UnreachableServerGivesTheErrorsTheUIShows()
         {
-            string address = "http://127.0.0.1:" + FreePort();
+            string address = "http://127.0.0.1:" + TestFolders.FreePort();
             MainEngine engine = NewEngine(address);
             CommandItem reply = Run(engine, ECommandNumber.NetServerConnect, engine.ActiveDevice, null);
             Assert.NotEqual(AldavoError.Success, reply.ErrorCode);

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
     /// <summary>
-    /// Gives each test its own application data folder.
+    /// Gives each test its own application data folder, phones and port.
     /// </summary>
     public static class TestFolders
     {
@@ -16,6 +18,32 @@ namespace Tests
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             return home;
+        }
+
+        /// <summary>
+        /// Copies the sample phones under the home and points the phone stand-in at the copy.
+        /// </summary>
+        public static string CopyPhones(string home)
+        {
+            string phones = Path.Combine(home, "Phones");
+            string samples = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Phones");
+            foreach (string file in Directory.GetFiles(samples, "*", SearchOption.AllDirectories))
+            {
+                string copy = phones + file.Substring(samples.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            Environment.SetEnvironmentVariable(PhoneConnectivity.Connectivity.FolderVariable, phones);
+            return phones;
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
     }
 }

@@ -1,5 +1,8 @@
 using System.Threading;
+using System.Runtime.CompilerServices;
 using Common;
+
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace Aldavo.StdUI
 {
@@ -16,9 +19,18 @@ namespace Aldavo.StdUI
 
         static void Main()
         {
-            Settings settings = new Settings(Folders.GetExecutingFolder());
-            global::Engine.MainEngine engine = new global::Engine.MainEngine(settings);
             Controller controller = new Controller();
+            global::Engine.MainEngine engine = Start(new Settings(Folders.GetExecutingFolder()), controller);
+            controller.Join();
+            engine.Stop();
+        }
+
+        /// <summary>
+        /// Joins the engine on these settings to the controller and starts both; returns the running engine.
+        /// </summary>
+        internal static global::Engine.MainEngine Start(ISettings settings, Controller controller)
+        {
+            global::Engine.MainEngine engine = new global::Engine.MainEngine(settings);
             controller.InitializeModule(engine, QueueLimit, settings);
             controller.Start();
 
@@ -37,9 +49,7 @@ namespace Aldavo.StdUI
                 }
                 Thread.Sleep(50);
             }
-
-            controller.Join();
-            engine.Stop();
+            return engine;
         }
     }
 }
