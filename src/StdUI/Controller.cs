@@ -450,14 +450,14 @@ namespace Aldavo.StdUI
                             dlgResult = BaseDialog.ShowConfirmationDialog(Singletons.MainFormObj, "Nokia Download!", "", string.Format(
                                 Singletons.LangObj.GetString("MessageBox.CopyToDevice"), System.IO.Path.GetFileName(fileContent.Filename)), "", "");
 
-                        // copy the file to PC direct
+                        // copy the file to the phone
                         if (DialogResult.OK == dlgResult)
                         {
                             FileTransferManager ftm = new FileTransferManager();
                             FileTransferInfo ftUnit = new FileTransferInfo();
                             if (Aldavo.Common.DataTypes.PurchaseSync.ESpecialContent.Valid == phRec.SpecialContent)
                                 ftUnit.DirectMobileClientUpdate = true;
-                            ftUnit.Direction = Aldavo.Common.DataTypes.EFileTransferDirection.DOWNLOAD_TO_PC;
+                            ftUnit.Direction = Aldavo.Common.DataTypes.EFileTransferDirection.FromPC;
                             ftUnit.SourceFile = fileContent.Filename;
                             ftUnit.UserData = dl.UserData;
                             ftUnit.ContentType = phRec.ContentType;

@@ -566,7 +566,10 @@ namespace Aldavo.StdUI
 						}
 						case ECommandNumber.DeviceDisconnected:
 						{
-							ClearAndShowTree();
+							if (m_PhoneHandler.ActiveDevice != null && m_PhoneHandler.ActiveDevice.Equals(item.Object))
+							{
+								ClearAndShowTree();
+							}
 							break;
 						}
 						// Only reacts if the connected device is the active one. Then it rebuilds

@@ -208,6 +208,7 @@ namespace Aldavo.StdUI
             this.PhoneTreeControl.Dock = System.Windows.Forms.DockStyle.Fill;
             this.PhoneTreeControl.Name = "PhoneTreeControl";
             this.PhoneTreeControl.SelectionChanged += new System.EventHandler(this.OnTreeSelectionChanged);
+            this.PhoneTreeControl.RowDropped += (row) => Raise(EventClickInstall, row);
             // 
             // m_notConnectedLabel
             // 

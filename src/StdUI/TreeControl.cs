@@ -8,13 +8,16 @@ namespace Aldavo.StdUI
     /// <summary>
     /// Shows a TreeNode tree as indented rows: nodes that can expand get a "+"/"-" toggle, nodes
     /// that can be selected a check box bound to TreeNode.Selected. A selectable row can be
-    /// dragged onto a PC list as "Aldavo.PhoneComm.Device.DeviceFileInfo" data (its Tag2).
+    /// dragged onto a PC list as "Aldavo.PhoneComm.Device.DeviceFileInfo" data (its Tag2); a PC
+    /// list row dropped on the tree raises RowDropped.
     /// </summary>
     public class TreeControl : Panel
     {
         #region members
         /// <summary>Raised when a check box changes.</summary>
         public event EventHandler SelectionChanged;
+        /// <summary>Raised with the ListControlItem of a PC list row dropped on the tree.</summary>
+        public event Action<object> RowDropped;
 
         private TreeNode m_root;
         private List<CheckBox> m_boxes;
@@ -28,6 +31,7 @@ namespace Aldavo.StdUI
         {
             m_boxes = new List<CheckBox>();
             AutoScroll = true;
+            AcceptDrop(this);
         }
 
         #region public interface
@@ -49,6 +53,8 @@ namespace Aldavo.StdUI
         public void InitializeTree(TreeNode root)
         {
             m_root = root;
+            Point scroll = AutoScrollPosition;
+            AutoScrollPosition = Point.Empty;
             SuspendLayout();
             while (Controls.Count > 0)
             {
@@ -57,9 +63,11 @@ namespace Aldavo.StdUI
             m_boxes.Clear();
             if (root != null)
             {
-                AddRows(root, 0);
+                int top = 0;
+                AddRows(root, 0, ref top);
             }
             ResumeLayout(true);
+            AutoScrollPosition = new Point(-scroll.X, -scroll.Y);
             OnSelectionChanged(this, EventArgs.Empty);
         }
 
@@ -71,13 +79,17 @@ namespace Aldavo.StdUI
         #endregion
 
         #region private
-        private void AddRows(TreeNode parent, int depth)
+        /// <summary>
+        /// Rows are placed one below the other from top (not docked, so the panel scrolls).
+        /// </summary>
+        private void AddRows(TreeNode parent, int depth, ref int top)
         {
             foreach (TreeNode node in parent.getChilds())
             {
                 Panel row = new Panel();
-                row.Dock = DockStyle.Top;
-                row.Height = 20;
+                row.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+                row.SetBounds(0, top, ClientSize.Width, 20);
+                top += row.Height;
                 row.Padding = new Padding(4 + depth * 16, 0, 0, 0);
                 if (node.CanSelect)
                 {
@@ -100,16 +112,16 @@ namespace Aldavo.StdUI
                     label.Click += new EventHandler(this.OnToggle);
                     AddRowContent(row, label, node, node.CanExpand ? (node.Expanded ? "- " : "+ ") : "");
                 }
+                AcceptDrop(row);
                 Controls.Add(row);
-                row.BringToFront();
                 if (node.Expanded)
                 {
-                    AddRows(node, depth + 1);
+                    AddRows(node, depth + 1, ref top);
                 }
             }
         }
 
-        private static void AddRowContent(Panel row, Control content, TreeNode node, string prefix)
+        private void AddRowContent(Panel row, Control content, TreeNode node, string prefix)
         {
             content.AutoSize = true;
             content.Cursor = Cursors.Hand;
@@ -117,6 +129,27 @@ namespace Aldavo.StdUI
             content.Tag = node;
             content.Text = prefix + node.getName();
             row.Controls.Add(content);
+            AcceptDrop(content);
+        }
+
+        /// <summary>
+        /// A drop lands on the control under the pointer, so the tree and each of its rows take it.
+        /// </summary>
+        private void AcceptDrop(Control control)
+        {
+            control.AllowDrop = true;
+            control.DragEnter += delegate(object sender, DragEventArgs e)
+            {
+                e.Effect = e.Data.GetDataPresent(typeof(MyDownloadsHandler.ListControlItem)) ? DragDropEffects.Copy : DragDropEffects.None;
+            };
+            control.DragDrop += delegate(object sender, DragEventArgs e)
+            {
+                object row = e.Data.GetData(typeof(MyDownloadsHandler.ListControlItem));
+                if (row != null && RowDropped != null)
+                {
+                    RowDropped(row);
+                }
+            };
         }
 
         private void OnSelectionChanged(object sender, EventArgs e)

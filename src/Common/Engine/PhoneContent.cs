@@ -46,6 +46,7 @@ namespace Engine
             Handle(ECommandNumber.EngineThread_sendSMS, OnSendSms);
             Handle(ECommandNumber.OnGetDependency, OnGetPurchases);
             Handle(ECommandNumber.OnMultipleFilesItemTransfer, OnGetPurchases);
+            Handle(ECommandNumber.DownloadClientUpdate, OnDownloadClientUpdate);
         }
 
         /// <summary>
@@ -189,6 +190,37 @@ namespace Engine
                 }
             }
             item.Object2 = purchases;
+        }
+
+        /// <summary>
+        /// Downloads the phone client that the Configuration10.Action in Object offers (its UpdateDetails.Uri; the
+        /// progress row named by the string in Object2), then copies it to the active phone's Others folder as the
+        /// client update, which installs it and reports MobileClientInstalled. Processed false.
+        /// </summary>
+        private void OnDownloadClientUpdate(CommandItem item)
+        {
+            PhoneDevice device = Plugged(item);
+            if (device == null)
+            {
+                return;
+            }
+            Dictionary<string, string> paths = device.GetPathMap();
+            BaseFileTransferInfo client = new BaseFileTransferInfo { TargetLocation = "\\\\" + paths["PhoneMemoryRoot"] + paths["Others"], DirectMobileClientUpdate = true };
+            FileDownload download = new FileDownload(((Aldavo.Common.DataTypes.Configuration10.Action)item.Object).UpdateDetails.Uri, "",
+                m_engine, m_engine.Settings, Folders.GetTempFolder(m_engine.Settings));
+            download.Name = (string)item.Object2;
+            download.AddProgressCompletedListener(delegate(object sender, uint status, string file)
+            {
+                if (status == (uint)EDownloadStatus.Downloaded)
+                {
+                    client.SourceFile = file;
+                    CopyBatch(device, new List<BaseFileTransferInfo> { client });
+                }
+            });
+            CommandItem fetch = new CommandItem(ECommandNumber.CMD_DOWNLOAD);
+            fetch.Object = download;
+            m_engine.EnqueueCommand(fetch);
+            item.Processed = false;
         }
         #endregion
 

@@ -174,8 +174,9 @@ namespace Engine
         }
 
         /// <summary>
-        /// Makes the phone in Object the active one. A known phone that is not plugged in becomes active
-        /// offline; a phone no longer known cannot be opened (FileSystemOpenError).
+        /// Makes the phone in Object the active one, valid when plugged in with the phone client installed. A
+        /// known phone that is not plugged in becomes active offline; a phone no longer known cannot be opened
+        /// (FileSystemOpenError).
         /// </summary>
         private void OnSetActiveDevice(CommandItem item)
         {
@@ -186,6 +187,10 @@ namespace Engine
                 return;
             }
             device.ReadMemory();
+            if (device.IsConnected)
+            {
+                device.CheckClient();
+            }
             PhoneDevice previous = m_engine.ActiveDevice as PhoneDevice;
             if (previous != null)
             {

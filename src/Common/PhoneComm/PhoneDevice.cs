@@ -273,6 +273,14 @@ namespace Aldavo.PhoneComm.Device
         }
 
         /// <summary>
+        /// Valid while the phone client is installed; without it only the PC client works with the phone.
+        /// </summary>
+        internal void CheckClient()
+        {
+            m_validity = Link.GetApplications().Exists(a => a.Value == ClientUid) ? EDeviceValidity.Valid : EDeviceValidity.OnlyPcClientIsSupported;
+        }
+
+        /// <summary>
         /// Opens a file of the phone ("\\C:\Images\a.png" or "C:\Images\a.png") for reading.
         /// </summary>
         internal Stream OpenFile(string path)
