@@ -166,7 +166,8 @@ namespace Aldavo.StdUI
         {
             get
             {
-                // try to calc for the first time
+                // recalculated on each read: a version may have been downloaded since (B92)
+                m_currentVersion = -1;
                 if (-1 == m_currentVersion)
                 {
 
