@@ -74,7 +74,7 @@ namespace Aldavo.StdUI
 					// per icon and valid on disk; the download is saved under this same name.
 					string uniqueFileName = HttpUtility.UrlEncode(((LocalEntity)dataEntity).Icon.Uri + "_" + ((LocalEntity)dataEntity).Icon.Id);
 
-					string path = Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + "\\";
+					string path = Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + Path.DirectorySeparatorChar;
 
 					// A cached file from an earlier download is loaded directly; if loading fails
 					// the placeholder and its id are kept.
@@ -173,7 +173,7 @@ namespace Aldavo.StdUI
 						string fileExtension = Path.GetExtension(uri);
 						string uniqueFilePath = HttpUtility.UrlEncode(uri + "_" + uniqueFileName);
 
-						string path = Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + "\\";
+						string path = Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + Path.DirectorySeparatorChar;
 
 						if (File.Exists(path + uniqueFilePath + fileExtension))
 						{
@@ -255,7 +255,7 @@ namespace Aldavo.StdUI
 				if (bHandled)
 				{
 					stream = new MemoryStream(bytes);
-					bitmap = new Bitmap(stream);
+					bitmap = (Bitmap)Image.FromStream(stream);
 				}
 			}
 			catch (ArgumentException)

@@ -38,6 +38,7 @@ namespace Engine
             m_settings = settings;
             Handle(ECommandNumber.CMD_INIT_DEFAULT_SETTINGS, OnInitDefaultSettings);
             Handle(ECommandNumber.ExecWriteSettings, delegate(CommandItem item) { m_settings.Save(); });
+            Handle(ECommandNumber.CMD_MAIN_SHUTDOWN, OnMainShutdown);
             // The services: each registers the commands whose data it holds.
             m_phones = new PhoneService(this);
             new ServerService(this);
@@ -201,6 +202,17 @@ namespace Engine
         {
             m_settings.FirstTimeDisclaimer = false;
             m_settings.Save();
+        }
+
+        /// <summary>
+        /// Dispatches SCApplicationClosing before the shutdown's own reply, so the parts save their data
+        /// while the program still runs.
+        /// </summary>
+        private void OnMainShutdown(CommandItem item)
+        {
+            CommandItem closing = new CommandItem(ECommandNumber.SCApplicationClosing);
+            closing.Processed = true;
+            Dispatch(closing);
         }
         #endregion
     }

@@ -174,8 +174,8 @@ namespace Engine
         }
 
         /// <summary>
-        /// Makes the phone in Object the active one. A known phone that is not plugged in becomes active
-        /// offline; a phone no longer known cannot be opened (FileSystemOpenError).
+        /// Makes the phone in Object the active one and reports SCStartDevicesPopulate with it. A known phone
+        /// that is not plugged in becomes active offline; a phone no longer known cannot be opened (FileSystemOpenError).
         /// </summary>
         private void OnSetActiveDevice(CommandItem item)
         {
@@ -194,6 +194,9 @@ namespace Engine
             device.IsFileSystemOpen = true;
             m_engine.ActiveDevice = device;
             item.Object = device;
+            CommandItem populate = new CommandItem(ECommandNumber.SCStartDevicesPopulate);
+            populate.Object = device;
+            m_engine.Report(populate);
         }
 
         private void OnGetActiveDevice(CommandItem item)
