@@ -43,11 +43,11 @@ namespace Aldavo.StdUI
             {
                 case ECommandNumber.MainPanel_ActiveDevice :
                     IDevice d = item.Object as IDevice;
-                    // Shows the warning and applies the button state whenever the active device
-                    // changes. m_PurchaseComplete keeps the action button in its finished state
-                    // once the purchase is done.
-                    if (d != null && (Singletons.ControllerObj.ActiveDevice.SerialNumber == d.SerialNumber || 
-                                      Singletons.ControllerObj.ActiveDevice.IsConnected))
+                    // Shows the warning and dims the action button when the purchase needs the
+                    // phone and the active device is another one or not connected.
+                    // m_PurchaseComplete keeps the action button in its finished state.
+                    if (d != null && m_bConnectionRequired && (m_PhoneSerial != d.SerialNumber || 
+                                      !d.IsConnected))
                     {
                         m_PurchaseForm.SetActionButtonState(!m_PurchaseComplete, true);
                         EnableWarning();
@@ -246,6 +246,7 @@ namespace Aldavo.StdUI
                 m_PurchaseForm.SetHandle(itemNode);
                 m_PurchaseForm.SetBackHandle(itemNode);
                 m_PurchaseForm.ActionButtonText = Singletons.LangObj.GetString("CatalogsPanel.Button.Next");
+                m_PurchaseForm.CancelButtonText = Singletons.LangObj.GetString("Global.Button.Cancel");
                 m_PurchaseComplete = false;
                 // Recorded so that device events can be matched to this purchase.
                 m_PhoneSerial = Singletons.ControllerObj.ActiveDevice.SerialNumber;
@@ -415,6 +416,8 @@ namespace Aldavo.StdUI
         /// </summary>
         void OnPurchaseCommandExecutedEvent(CommandItem sender, object data)
         {
+            // An SMS sent is no purchase: the TriggerPurchase that follows it reports the result.
+            if (sender.CommandNumber == ECommandNumber.EngineThread_sendSMS) return;
             // Engine callbacks arrive off the UI thread. Invoke re-runs this handler synchronously
             // on the UI thread, after which the subscription is removed so the command calls it no
             // more.
@@ -451,6 +454,10 @@ namespace Aldavo.StdUI
                     networkError = Singletons.LangObj.GetString("ErrorMsg.Network");
                     string errorMessage = string.Format(networkError, errorString);
                     BaseDialog.ShowMessageDialog(Singletons.MainFormObj, "Nokia Download!", errorMessage);
+                    // The user stays on Confirm and may try again, go back or cancel.
+                    m_PurchaseForm.SetBackButtonState(true, false);
+                    m_PurchaseForm.SetActionButtonState(true, false);
+                    m_PurchaseForm.SetCancelButtonState(true, false);
                 }
                 else
                 {                  
@@ -518,10 +525,10 @@ namespace Aldavo.StdUI
             }
             else
             {
-                // The second command has no completion handler attached here; the first command's
-                // OnPurchaseCommandExecutedEvent subscription is what reports the result.
+                // The second command reports the purchase's result.
                 CommandItem itemData = new CommandItem();
                 itemData.CommandNumber = ECommandNumber.EngineThread_TriggerPurchase;
+                itemData.CommandExecutedEvent += OnPurchaseCommandExecutedEvent;
                 itemData.Object = m_paymentInterface;
                 m_paymentInterface.PaymentMethod = m_purchaseOptionKey;
                 Singletons.EngineObj.EnqueueCommand(itemData);

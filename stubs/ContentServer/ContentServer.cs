@@ -15,8 +15,15 @@
 //   /files/<path>
 //       data/files/<path>, typed by its extension; 403 for the file of any purchase option that is not free:
 //       a paid item's file is never served.
-// "{server}" in the data stands for http://127.0.0.1:<port>. data/payment/methods.xml holds the payment methods
-// for the purchase handling (not served yet).
+//   /payment?item=<entity id>&option=<purchase option id>
+//       a PaymentMethodsResponse: the PaymentMethods of data/payment/methods.xml offered for that option (those
+//       whose Options list it, or all when a method has no Options) in Methods, by method key; the error "404"
+//       for an item or option that is not a paid option of the catalogues.
+//   /purchase?item=<entity id>&option=<purchase option id>&method=<method key>   (POST, the answers as a form)
+//       the billing stand-in: a PaymentMethods whose Error table says "402", not paid, for every purchase; "404"
+//       as above or for a method not offered. Only a test's own call of PayNext on this object makes the next
+//       purchase answer paid (an empty PaymentMethods); the item's file is still never served.
+// "{server}" in the data stands for http://127.0.0.1:<port>.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +49,8 @@ namespace ContentServer
         private readonly string m_address;
         private readonly string m_session = DateTime.UtcNow.Ticks.ToString("x");
         private readonly HashSet<string> m_paidFiles;
+        private readonly HashSet<string> m_paidOptions;
+        private int m_paid;
         #endregion
 
         public static void Main(string[] args)
@@ -66,6 +75,10 @@ namespace ContentServer
                 .Where(option => (string)option.Attribute("Free") != "true")
                 .Select(option => (string)option.Element("DownloadDetails").Attribute("UriAddress"))
                 .Select(uri => uri.Replace("{server}/files/", "")));
+            m_paidOptions = new HashSet<string>(Directory.GetFiles(Path.Combine(m_data, "catalogs"), "*.xml")
+                .SelectMany(file => XElement.Load(file).Descendants("PurchaseOption"))
+                .Where(option => (string)option.Attribute("Free") != "true")
+                .Select(option => (string)option.Parent.Parent.Attribute("Id") + "/" + (string)option.Attribute("Id")));
         }
 
         /// <summary>The server's address, http://127.0.0.1:port.</summary>
@@ -88,6 +101,17 @@ namespace ContentServer
         public void Stop()
         {
             m_listener.Close();
+        }
+
+        /// <summary>
+        /// Makes the next purchase answer paid. For tests only: the program can reach nothing that calls it.
+        /// </summary>
+        public void PayNext()
+        {
+            lock (m_paidOptions)
+            {
+                m_paid++;
+            }
         }
 
         private void Serve()
@@ -125,6 +149,11 @@ namespace ContentServer
                 else if (path.StartsWith("catalog/"))
                 {
                     XElement reply = Browse(path.Substring(8), context.Request.QueryString["node"], context.Request.QueryString["session"]);
+                    Send(response, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(reply.ToString()));
+                }
+                else if (path == "payment" || path == "purchase" && context.Request.HttpMethod == "POST")
+                {
+                    XElement reply = Pay(path, context.Request.QueryString["item"], context.Request.QueryString["option"], context.Request.QueryString["method"]);
                     Send(response, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(reply.ToString()));
                 }
                 else if (path.StartsWith("files/") && m_paidFiles.Contains(path.Substring(6)))
@@ -195,6 +224,38 @@ namespace ContentServer
             return new XElement(node.Name, node.Attributes(), node.Element("Value"),
                 depth == 0 ? null : node.Element("Entity"),
                 depth == 0 ? null : node.Elements("Node").Select(child => Cut(child, depth - 1)));
+        }
+
+        /// <summary>
+        /// The payment methods of a price option, or the billing's answer to its purchase: see the top of this file.
+        /// </summary>
+        private XElement Pay(string request, string item, string option, string method)
+        {
+            XElement reply = new XElement(request == "payment" ? "PaymentMethodsResponse" : "PaymentMethods");
+            if (!m_paidOptions.Contains(item + "/" + option))
+            {
+                return Error(reply, "404", "The item has no such price.");
+            }
+            List<XElement> methods = Load(Path.Combine("payment", "methods.xml")).Elements("PaymentMethods")
+                .Where(m => m.Attribute("Options") == null || ((string)m.Attribute("Options")).Split(' ').Contains(option)).ToList();
+            if (request == "payment")
+            {
+                reply.Add(new XElement("Methods", methods));
+                return reply;
+            }
+            if (!methods.Exists(m => (string)m.Attribute("key") == method))
+            {
+                return Error(reply, "404", "The item cannot be paid this way.");
+            }
+            lock (m_paidOptions)
+            {
+                if (m_paid > 0)
+                {
+                    m_paid--;
+                    return reply;
+                }
+            }
+            return Error(reply, "402", "The payment was declined; the item is not paid for.");
         }
 
         private static XElement Error(XElement reply, string code, string text)

@@ -31,6 +31,17 @@ namespace Aldavo.Common.DataTypes.Preminet20
         public Dictionary<string, QueryResponse> QueryResponseDict { get; set; } = new Dictionary<string, QueryResponse>();
         public string PaymentMethod { get; set; }
         public Dictionary<string, Configuration10.Error> Error { get; set; } = new Dictionary<string, Configuration10.Error>();
+        /// <summary>The item and price option these methods pay for, by item id; the purchase names them.</summary>
+        internal Dictionary<string, PurchaseEntity> Entities { get; set; }
+    }
+
+    /// <summary>
+    /// The server's answer to a payment-methods request: the ways an item's price option can be paid, by
+    /// payment method key.
+    /// </summary>
+    public class PaymentMethodsResponse : BasePreminetResponse20
+    {
+        public Dictionary<string, IPaymentMethods> Methods { get; set; } = new Dictionary<string, IPaymentMethods>();
     }
 
     /// <summary>
