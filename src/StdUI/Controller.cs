@@ -772,6 +772,8 @@ namespace Aldavo.StdUI
                 SkinLoader.LoadSkin(modelBasedTheme, null);
                 // This will cause the skin to reset only for the listener using ModelBasedSkinChanger
                 Singletons.MainFormObj.SkinningListeners.Invoke();
+                // The reskin put back the skin's phone picture: show the model's again
+                Singletons.MainFormObj.SetDeviceImageVisible(ActiveDevice, true, ActiveDevice.IsConnected);
             }
         }
 

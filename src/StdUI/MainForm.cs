@@ -744,10 +744,6 @@ namespace Aldavo.StdUI
                 {
                     e.Cancel = true;
                     Singletons.ControllerObj.EndApplication();
-
-                    // The instance count is decremented only on a confirmed exit, not when the
-                    // user declines.
-                    Win32API.DecInstanceCount();
                 }
                 else
                 {

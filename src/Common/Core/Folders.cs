@@ -61,9 +61,12 @@ namespace Common
             return Make(Path.Combine(GetApplicationDataFolder(), "Temp"));
         }
 
+        /// <summary>
+        /// The skins folder beside the program, where the skin loader looks for a model's theme zip.
+        /// </summary>
         public static string GetThemesFolder(ISettings settings)
         {
-            return Make(Path.Combine(GetApplicationDataFolder(), "Themes"));
+            return Make(Path.Combine(settings.ApplicationFolder, "skins"));
         }
 
         public static string GetImportedFolder(ISettings settings, IDevice device)

@@ -147,14 +147,20 @@ namespace Common
             set { Set("FirstTimeDisclaimer", value.ToString()); }
         }
 
+        /// <summary>
+        /// The portal page; "{server}" in it stands for ServerAddress.
+        /// </summary>
         public string MyNokia
         {
-            get { return Get("MyNokia", ""); }
+            get { return Get("MyNokia", "").Replace("{server}", ServerAddress); }
         }
 
+        /// <summary>
+        /// The portal's mini view; "{server}" in it stands for ServerAddress.
+        /// </summary>
         public string MyNokiaMiniview
         {
-            get { return Get("MyNokiaMiniview", ""); }
+            get { return Get("MyNokiaMiniview", "").Replace("{server}", ServerAddress); }
         }
 
         public bool DirectCopy

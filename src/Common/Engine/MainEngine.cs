@@ -38,6 +38,8 @@ namespace Engine
             m_settings = settings;
             Handle(ECommandNumber.CMD_INIT_DEFAULT_SETTINGS, OnInitDefaultSettings);
             Handle(ECommandNumber.ExecWriteSettings, delegate(CommandItem item) { m_settings.Save(); });
+            Handle(ECommandNumber.CMD_MAIN_SHUTDOWN, OnShutdown);
+            Handle(ECommandNumber.ForceKill, delegate(CommandItem item) { EnqueueCommand(new CommandItem(ECommandNumber.CMD_MAIN_SHUTDOWN)); });
             // The services: each registers the commands whose data it holds.
             m_phones = new PhoneService(this);
             new ServerService(this);
@@ -201,6 +203,18 @@ namespace Engine
         {
             m_settings.FirstTimeDisclaimer = false;
             m_settings.Save();
+        }
+
+        /// <summary>
+        /// The program closes: SCApplicationClosing goes to the listeners before the reply, on which the UI
+        /// closes its window. ForceKill (after an update installer has been started) closes it the same way.
+        /// </summary>
+        private void OnShutdown(CommandItem item)
+        {
+            CommandItem closing = new CommandItem(ECommandNumber.SCApplicationClosing);
+            closing.Reported = true;
+            closing.Processed = true;
+            Dispatch(closing);
         }
         #endregion
     }

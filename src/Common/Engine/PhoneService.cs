@@ -175,7 +175,8 @@ namespace Engine
 
         /// <summary>
         /// Makes the phone in Object the active one. A known phone that is not plugged in becomes active
-        /// offline; a phone no longer known cannot be opened (FileSystemOpenError).
+        /// offline; a phone no longer known cannot be opened (FileSystemOpenError). A phone plugged in without
+        /// the phone client can be used from the PC only (OnlyPcClientIsSupported): no catalogues for it.
         /// </summary>
         private void OnSetActiveDevice(CommandItem item)
         {
@@ -186,6 +187,10 @@ namespace Engine
                 return;
             }
             device.ReadMemory();
+            if (device.IsConnected)
+            {
+                device.DeviceValidity = device.HasClient ? EDeviceValidity.Valid : EDeviceValidity.OnlyPcClientIsSupported;
+            }
             PhoneDevice previous = m_engine.ActiveDevice as PhoneDevice;
             if (previous != null)
             {

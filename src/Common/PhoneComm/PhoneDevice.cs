@@ -267,6 +267,14 @@ namespace Aldavo.PhoneComm.Device
             return files;
         }
 
+        /// <summary>
+        /// True when the phone client, which the catalogues need on the phone, is installed.
+        /// </summary>
+        internal bool HasClient
+        {
+            get { return Link.GetApplications().Exists(a => a.Value == ClientUid); }
+        }
+
         internal List<ApplicationInfo> GetApplications()
         {
             return Link.GetApplications().ConvertAll(a => new ApplicationInfo { Name = a.Key, Uid = a.Value });

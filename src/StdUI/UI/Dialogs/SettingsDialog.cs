@@ -202,6 +202,8 @@ namespace Aldavo.StdUI.UI.Dialogs
             this.CancelButton = this.myCancelButton;
             this.ClientSize = new System.Drawing.Size(292, 105);
             this.Controls.Add(this.myCopyDownloadsToPhoneCheckBox);
+            this.Controls.Add(this.myProxyAddressLabel);
+            this.Controls.Add(this.myProxyAddressTextBox);
             this.Controls.Add(this.myCancelButton);
             this.Controls.Add(this.myOKButton);
             this.MaximizeBox = false;
