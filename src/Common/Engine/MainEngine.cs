@@ -38,7 +38,8 @@ namespace Engine
             m_settings = settings;
             Handle(ECommandNumber.CMD_INIT_DEFAULT_SETTINGS, OnInitDefaultSettings);
             Handle(ECommandNumber.ExecWriteSettings, delegate(CommandItem item) { m_settings.Save(); });
-            Handle(ECommandNumber.CMD_MAIN_SHUTDOWN, OnMainShutdown);
+            Handle(ECommandNumber.CMD_MAIN_SHUTDOWN, OnShutdown);
+            Handle(ECommandNumber.ForceKill, delegate(CommandItem item) { EnqueueCommand(new CommandItem(ECommandNumber.CMD_MAIN_SHUTDOWN)); });
             // The services: each registers the commands whose data it holds.
             m_phones = new PhoneService(this);
             new ServerService(this);
@@ -206,12 +207,13 @@ namespace Engine
         }
 
         /// <summary>
-        /// Dispatches SCApplicationClosing before the shutdown's own reply, so the parts save their data
-        /// while the program still runs.
+        /// The program closes: SCApplicationClosing goes to the listeners before the reply, on which the UI
+        /// closes its window. ForceKill (after an update installer has been started) closes it the same way.
         /// </summary>
-        private void OnMainShutdown(CommandItem item)
+        private void OnShutdown(CommandItem item)
         {
             CommandItem closing = new CommandItem(ECommandNumber.SCApplicationClosing);
+            closing.Reported = true;
             closing.Processed = true;
             Dispatch(closing);
         }
