@@ -450,14 +450,14 @@ namespace Aldavo.StdUI
                             dlgResult = BaseDialog.ShowConfirmationDialog(Singletons.MainFormObj, "Nokia Download!", "", string.Format(
                                 Singletons.LangObj.GetString("MessageBox.CopyToDevice"), System.IO.Path.GetFileName(fileContent.Filename)), "", "");
 
-                        // copy the file to PC direct
+                        // copy the file to the phone
                         if (DialogResult.OK == dlgResult)
                         {
                             FileTransferManager ftm = new FileTransferManager();
                             FileTransferInfo ftUnit = new FileTransferInfo();
                             if (Aldavo.Common.DataTypes.PurchaseSync.ESpecialContent.Valid == phRec.SpecialContent)
                                 ftUnit.DirectMobileClientUpdate = true;
-                            ftUnit.Direction = Aldavo.Common.DataTypes.EFileTransferDirection.DOWNLOAD_TO_PC;
+                            ftUnit.Direction = Aldavo.Common.DataTypes.EFileTransferDirection.ToDevice;
                             ftUnit.SourceFile = fileContent.Filename;
                             ftUnit.UserData = dl.UserData;
                             ftUnit.ContentType = phRec.ContentType;
@@ -501,7 +501,7 @@ namespace Aldavo.StdUI
             startInfo.FileName = fileName;
             startInfo.UseShellExecute = true;
             startInfo.Verb = "open";
-            startInfo.WorkingDirectory = System.IO.Path.GetFullPath(fileName);
+            startInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(fileName));
 
             customAction = new CommandItem(ECommandNumber.CMD_EXEC_CUSTOM_ACTION);
             customAction.Object = startInfo;
@@ -524,13 +524,13 @@ namespace Aldavo.StdUI
                 case EDownloadStatus.Cancelled:
                     BaseDialog.ShowMessageDialog(Singletons.MainFormObj, string.Empty,
                         Singletons.LangObj.GetString("Notification.DownloadCancelled"));
-                    break;
+                    return;
                 case EDownloadStatus.InetError:
                     {
                         BaseDialog.ShowErrorDialog(
                             Singletons.MainFormObj,
-                            Singletons.LangObj.GetString("ErrorMsg.InternetConnection"),
-                            Singletons.LangObj.GetString("ErrorMsg.InternetConnection"));
+                            "ErrorMsg.InternetConnection",
+                            "ErrorMsg.InternetConnection");
                         break;
                     }
             }

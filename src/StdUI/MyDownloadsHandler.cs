@@ -301,7 +301,7 @@ namespace Aldavo.StdUI
 				ProcessToStart.FileName = ListItem.AbsolutePath[0];
 				ProcessToStart.UseShellExecute = true;
 				ProcessToStart.Verb = "open";
-				ProcessToStart.WorkingDirectory = Path.GetFullPath(ListItem.AbsolutePath[0]);
+				ProcessToStart.WorkingDirectory = Path.GetDirectoryName(Path.GetFullPath(ListItem.AbsolutePath[0]));
 
 
 				CommandItem cmdItem = new CommandItem(ECommandNumber.LaunchPCFile);
@@ -335,7 +335,7 @@ namespace Aldavo.StdUI
 					ProcessToStart.FileName = absolutePath[0];
 					ProcessToStart.UseShellExecute = true;
 					ProcessToStart.Verb = "open";
-					ProcessToStart.WorkingDirectory = Path.GetFullPath(absolutePath[0]);
+					ProcessToStart.WorkingDirectory = Path.GetDirectoryName(Path.GetFullPath(absolutePath[0]));
 
 					CommandItem cmdItem = new CommandItem(ECommandNumber.LaunchPCFile);
 					cmdItem.Object = ProcessToStart;
@@ -745,9 +745,8 @@ namespace Aldavo.StdUI
 				return;
 			}
 
-			// True only for Remove, despite the name. Adds happen when this is true and removals
-			// when it is false.
-			bool isNewOrServiceUpdated = (history.UpdateType == EUpdateType.Remove);
+			// True for new and service entries, which are added; false for Remove, which removes.
+			bool isNewOrServiceUpdated = (history.UpdateType != EUpdateType.Remove);
 			bool isRemove = (!isNewOrServiceUpdated);
 
 			if (FindHistoryWithKey(m_HistoryDataUndef, history.Key))

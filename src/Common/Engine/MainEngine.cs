@@ -42,6 +42,7 @@ namespace Engine
             m_phones = new PhoneService(this);
             new ServerService(this);
             new DownloadService(this);
+            new HistoryService(this);
         }
 
         #region IEngine

@@ -77,6 +77,14 @@ namespace Aldavo.Common.DataTypes.PurchaseSync
         public string PaymentMethod { get; set; } = "";
         public string Location { get; set; } = "";
 
+        /// <summary>
+        /// A copy to change: an entry, once reported to the UI, is not changed again.
+        /// </summary>
+        public HistoryData Copy()
+        {
+            return (HistoryData)MemberwiseClone();
+        }
+
         public override bool Equals(object obj)
         {
             HistoryData other = obj as HistoryData;

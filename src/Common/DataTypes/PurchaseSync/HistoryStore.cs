@@ -17,6 +17,8 @@ namespace Aldavo.Common.DataTypes.PurchaseSync
         {
             public HistoryData Data { get; set; }
             public List<string> Dependencies { get; set; }
+            /// <summary>Where the content's file is downloaded from, or null.</summary>
+            public string Uri { get; set; }
         }
 
         #region Members
@@ -64,10 +66,11 @@ namespace Aldavo.Common.DataTypes.PurchaseSync
         /// Adds the entry, or replaces the one with the same key.
         /// </summary>
         /// <param name="dependencies">Files the purchase needs on the phone besides its own, or null.</param>
-        public void Put(HistoryData data, List<string> dependencies)
+        /// <param name="uri">Where the content's file is downloaded from, or null.</param>
+        public void Put(HistoryData data, List<string> dependencies, string uri = null)
         {
             m_entries.RemoveAll(e => e.Data.Key == data.Key);
-            m_entries.Add(new Entry { Data = data, Dependencies = dependencies });
+            m_entries.Add(new Entry { Data = data, Dependencies = dependencies, Uri = uri });
         }
 
         /// <summary>
@@ -85,6 +88,15 @@ namespace Aldavo.Common.DataTypes.PurchaseSync
         {
             Entry entry = m_entries.Find(e => e.Data.Key == key);
             return entry == null ? null : entry.Data;
+        }
+
+        /// <summary>
+        /// Where the content of the entry with the key is downloaded from, or null.
+        /// </summary>
+        public string GetUri(string key)
+        {
+            Entry entry = m_entries.Find(e => e.Data.Key == key);
+            return entry == null ? null : entry.Uri;
         }
 
         /// <summary>
