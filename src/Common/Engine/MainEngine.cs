@@ -45,6 +45,7 @@ namespace Engine
             new ServerService(this);
             new DownloadService(this);
             new PurchaseService(this);
+            new HistoryService(this);
         }
 
         #region IEngine
