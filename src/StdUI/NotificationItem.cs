@@ -72,6 +72,7 @@ namespace Aldavo.StdUI
             CommandItem ci = new CommandItem(ECommandNumber.CMD_NOTIFICATION_KEY_DELETE_BY_BUTTON);
             ci.Object2 = myHistoryDataKey;
             Singletons.EngineObj.EnqueueCommand(ci);
+            Singletons.MainFormObj.myNotificationsWindow.myItemsInNotificationsList.Remove(myHistoryDataKey);
 
             this.Parent.Controls.Remove(this);
             // Brings the first remaining row to the front. Nothing happens when this was the last

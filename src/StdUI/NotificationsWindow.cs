@@ -311,14 +311,12 @@ namespace Aldavo.StdUI
 
 				else if(notification.NotificationForum == NotificationForum.OK_CANCEL)
 				{
-					// The dialog's result is not read here. Both commands are queued once
-					// ShowMessageDialog returns, in the same order as for YESNO.
-					BaseDialog.ShowMessageDialog(Singletons.MainFormObj,
-						"Nokia Download!",
-						GetNotificationMessage(notification));
-					if (notification.CommandItem != null) 
+					// Only OK queues both commands, in the same order as for YESNO.
+					bool accepted = BaseDialog.ShowConfirmationDialog(Singletons.MainFormObj, "Nokia Download!", "", GetNotificationMessage(notification),
+						Singletons.LangObj.GetString("Global.Button.Ok"), Singletons.LangObj.GetString("Global.Button.Cancel")) == DialogResult.OK;
+					if (accepted && notification.CommandItem != null) 
 						Singletons.EngineObj.EnqueueCommand(notification.CommandItem);
-					if (notification.CommandItem != null &&
+					if (accepted && notification.CommandItem != null &&
 						notification.CommandItem.Object2 != null &&
 						notification.CommandItem.Object2 is global::Common.CommandItem)
 						Singletons.EngineObj.EnqueueCommand((global::Common.CommandItem)notification.CommandItem.Object2);

@@ -39,8 +39,9 @@ namespace Aldavo.Common.DataTypes
         SplashScreen,
         Critical,
         OperationSpecific,
-        WINFORMS_MESSAGE_BOX,
         YESNO,
+        /// <summary>A question in a message box (the launch offer): shown as YESNO, whose OK runs the command.</summary>
+        WINFORMS_MESSAGE_BOX = YESNO,
         OK,
         OK_CANCEL
     }

@@ -42,6 +42,8 @@ namespace Engine
             m_phones = new PhoneService(this);
             new ServerService(this);
             new DownloadService(this);
+            new FavoritesService(this);
+            new NotificationService(this);
         }
 
         #region IEngine
