@@ -46,6 +46,8 @@ namespace Engine
             new DownloadService(this);
             new PurchaseService(this);
             new HistoryService(this);
+            new FavoritesService(this);
+            new NotificationService(this);
         }
 
         #region IEngine
