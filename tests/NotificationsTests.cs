@@ -25,6 +25,21 @@ namespace Tests
         {
             m_program = program;
             m_program.WaitFor(() => ProgramFixture.FindAll<CatalogItem>(m_program.MainForm.CatalogWindow).Count >= 5);
+            // The rows the other jobs' tests left on the shared program go first.
+            foreach (NotificationItem row in Rows())
+            {
+                Click(row.myRemoveNotificationButton);
+            }
+            foreach (DownloadsItem row in Downloads())
+            {
+                Click(row.myDownloadActionButton);
+            }
+            m_program.WaitFor(() => Rows().Count == 0 && Downloads().Count == 0);
+        }
+
+        private List<DownloadsItem> Downloads()
+        {
+            return m_program.OnUI(() => ProgramFixture.FindAll<DownloadsItem>(m_program.MainForm.myDownloadsPanel));
         }
 
         private List<NotificationItem> Rows()
