@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -8,7 +7,6 @@ using System.Windows.Forms;
 using Aldavo.Common;
 using Aldavo.Common.Queueing;
 using Aldavo.Common.DataTypes.Configuration10;
-using Aldavo.StdUI.UI.GenericControls;
 using Common;
 
 namespace Aldavo.StdUI
@@ -140,21 +138,9 @@ namespace Aldavo.StdUI
 
         private void Open(VersionData version)
         {
-            string document = Path.Combine(m_documentsFolder, version.DocumentName);
-            devtools.TRACE.LINE("Opening guide " + document);
-            // Mono's shell execute gives up on a document before it tries the desktop's opener, so under Unix
-            // the opener is started by name.
-            ProcessStartInfo start = Environment.OSVersion.Platform == PlatformID.Unix
-                ? new ProcessStartInfo("xdg-open", "\"" + document + "\"") : new ProcessStartInfo(document);
-            try
-            {
-                Process.Start(start);
-            }
-            catch (Win32Exception ex)
-            {
-                devtools.TRACE.LINE("Cannot open " + document + ": " + ex.Message);
-                BaseDialog.ShowErrorDialog(Singletons.MainFormObj, "", "ErrorMsg.Failed.General");
-            }
+            CommandItem launch = new CommandItem(ECommandNumber.LaunchPCFile);
+            launch.Object = new ProcessStartInfo(Path.Combine(m_documentsFolder, version.DocumentName));
+            Singletons.EngineObj.EnqueueCommand(launch);
         }
         #endregion
 

@@ -1206,7 +1206,7 @@ namespace Aldavo.StdUI
             info.FileName = fileName;
             info.UseShellExecute = true;
             info.Verb = "open";
-            info.WorkingDirectory = Path.GetFullPath(fileName);
+            info.WorkingDirectory = Path.GetDirectoryName(Path.GetFullPath(fileName));
             customAction = new CommandItem(ECommandNumber.StartMsiSyncProcess);
             customAction.Object = info;
 

@@ -175,13 +175,21 @@ namespace Engine
 
         /// <summary>
         /// SCStartProcess (CMD_EXEC_CUSTOM_ACTION, LaunchPCFile, StartMsiSyncProcess)(ProcessStartInfo; key or
-        /// –): starts the process on the PC.
+        /// –): starts the process on the PC, or opens the file with the program the system has for it.
         /// </summary>
         private void OnStartProcess(CommandItem item)
         {
             ProcessStartInfo info = (ProcessStartInfo)item.Object;
             devtools.TRACE.LINE("Starting " + info.FileName);
-            Process.Start(info);
+            try
+            {
+                Process.Start(info);
+            }
+            catch (System.ComponentModel.Win32Exception) when (Environment.OSVersion.Platform == PlatformID.Unix && File.Exists(info.FileName))
+            {
+                // Mono's shell execute refuses a document that is not executable: the desktop's opener opens it.
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + info.FileName + "\""));
+            }
         }
 
         /// <summary>
