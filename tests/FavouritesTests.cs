@@ -90,42 +90,18 @@ namespace Tests
             m_program.MainForm.BeginInvoke(new MethodInvoker(() => ProgramFixture.FindAll<Button>(row).First(b => b.Text == text).PerformClick()));
         }
 
-        /// <summary>
-        /// Waits for a modal dialog of type T, lets the test look at it or fill it, and closes it with the result.
-        /// </summary>
-        internal static void Answer<T>(ProgramFixture program, DialogResult result, Action<T> fill = null) where T : Form
-        {
-            T dialog = null;
-            program.WaitFor(() => (dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null);
-            program.OnUI(() =>
-            {
-                if (fill != null)
-                {
-                    fill(dialog);
-                }
-                dialog.DialogResult = result;
-                return true;
-            });
-            program.WaitFor(() => !dialog.Visible);
-        }
-
-        internal static string Texts(Control control)
-        {
-            return string.Join("|", ProgramFixture.FindAll<Label>(control).Select(l => l.Text));
-        }
-
         [Fact]
         public void AddingFromABrowseRowRefusesATakenNameAndListsTheFavouriteWithItsIcon()
         {
             BrowseItem games = GamesRow();
             Click(games, "Add to favourites");
-            Answer<InputDialog>(m_program, DialogResult.OK, d => Assert.Equal("Games", d.EditText));
+            m_program.Answer<InputDialog>(DialogResult.OK, d => Assert.Equal("Games", d.EditText));
             m_program.WaitFor(() => Tiles().Count == 1);
 
             Click(games, "Add to favourites");
-            Answer<InputDialog>(m_program, DialogResult.OK);
-            Answer<BaseDialog>(m_program, DialogResult.OK, d => Assert.Contains("A favourite named \"Games\" already exists.", Texts(d)));
-            Answer<InputDialog>(m_program, DialogResult.OK, d => ProgramFixture.FindAll<TextBox>(d)[0].Text = "My games");
+            m_program.Answer<InputDialog>(DialogResult.OK);
+            m_program.Answer<BaseDialog>(DialogResult.OK, d => Assert.Contains("A favourite named \"Games\" already exists.", ProgramFixture.Texts(d)));
+            m_program.Answer<InputDialog>(DialogResult.OK, d => ProgramFixture.FindAll<TextBox>(d)[0].Text = "My games");
             m_program.WaitFor(() => Tiles().Count == 2);
 
             Assert.Equal(new[] { "Games", "My games" }, m_program.OnUI(() => Tiles().Select(t => t.Label.Text).ToArray()));
@@ -156,8 +132,8 @@ namespace Tests
             m_program.MainForm.BeginInvoke(new MethodInvoker(() => ProgramFixture.FindAll<MenuStrip>(m_program.MainForm)[0].Items.OfType<ToolStripMenuItem>()
                 .SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).First(m => m.Text == "Delete favourites...").PerformClick()));
 
-            Answer<DeleteFavorites>(m_program, DialogResult.OK, d => ProgramFixture.FindAll<ListView>(d)[0].Items[0].Checked = true);
-            Answer<BaseDialog>(m_program, DialogResult.OK, d => Assert.Contains("Delete the selected favourites?", Texts(d)));
+            m_program.Answer<DeleteFavorites>(DialogResult.OK, d => ProgramFixture.FindAll<ListView>(d)[0].Items[0].Checked = true);
+            m_program.Answer<BaseDialog>(DialogResult.OK, d => Assert.Contains("Delete the selected favourites?", ProgramFixture.Texts(d)));
             m_program.WaitFor(() => Tiles().Count == 1);
             Assert.Equal("Two", m_program.OnUI(() => Tiles()[0].Label.Text));
         }

@@ -255,8 +255,9 @@ namespace Tests
             NotificationMessage offer = (NotificationMessage)Items(IsUpdateOffer).Single().Object;
             Assert.Equal("A software update is available.", offer.Description);
 
-            // The notification's button starts the download; once done the installer is offered.
+            // The notification's button starts the download; once done the user is asked to install it.
             m_program.Engine.EnqueueCommand(offer.CommandItem);
+            m_program.Answer<BaseDialog>(DialogResult.Cancel, d => Assert.Contains("Install it now?", ProgramFixture.Texts(d)));
             m_program.WaitFor(() => Items(IsInstallOffer).Count > 0);
             NotificationMessage install = (NotificationMessage)Items(IsInstallOffer).Single().Object;
             Assert.Equal("The software update has been downloaded. Install it now?", install.Description);

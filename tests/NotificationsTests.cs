@@ -102,14 +102,14 @@ namespace Tests
             CommandItem command = new CommandItem(ECommandNumber.UI_NOTIFICATION), chained = new CommandItem(ECommandNumber.UI_NOTIFICATION);
             command.Object2 = chained;
             Notify(ECommandNumber.SHOW_NOTIFICATION_MSG, new NotificationMessage { Description = "Go on?", NotificationForum = NotificationForum.YESNO, CommandItem = command });
-            FavouritesTests.Answer<BaseDialog>(m_program, DialogResult.OK, d => Assert.Contains("Go on?", FavouritesTests.Texts(d)));
+            m_program.Answer<BaseDialog>(DialogResult.OK, d => Assert.Contains("Go on?", ProgramFixture.Texts(d)));
             Assert.True(command.TicketID > 0 && chained.TicketID > 0);
 
             CommandItem declined = new CommandItem(ECommandNumber.UI_NOTIFICATION);
             Notify(ECommandNumber.ShowNotificationMessage, new NotificationMessage { Description = "Carry on?", NotificationForum = NotificationForum.OK_CANCEL, CommandItem = declined });
-            FavouritesTests.Answer<BaseDialog>(m_program, DialogResult.Cancel, d => Assert.Equal(2, ProgramFixture.FindAll<Button>(d).Count(b => b.Visible)));
+            m_program.Answer<BaseDialog>(DialogResult.Cancel, d => Assert.Equal(2, ProgramFixture.FindAll<Button>(d).Count(b => b.Visible)));
             Notify(ECommandNumber.SHOW_NOTIFICATION_MSG, new NotificationMessage { Description = "Done.", NotificationForum = NotificationForum.OK });
-            FavouritesTests.Answer<BaseDialog>(m_program, DialogResult.OK, d => Assert.Contains("Done.", FavouritesTests.Texts(d)));
+            m_program.Answer<BaseDialog>(DialogResult.OK, d => Assert.Contains("Done.", ProgramFixture.Texts(d)));
             Assert.Equal(0ul, declined.TicketID);
             Assert.Empty(Rows());
         }
@@ -144,15 +144,15 @@ namespace Tests
             Assert.Equal(new[] { "New for the phone: waves.3gp", "New on the PC: backup.msi" }, RowTexts().OrderBy(t => t));
 
             Click(Rows().Single(r => r.HistoryDataKey == "k-setup").myNotificationButton);
-            FavouritesTests.Answer<BaseDialog>(m_program, DialogResult.Cancel, d => Assert.Contains("backup.msi has been downloaded. Open it now?", FavouritesTests.Texts(d)));
+            m_program.Answer<BaseDialog>(DialogResult.Cancel, d => Assert.Contains("backup.msi has been downloaded. Open it now?", ProgramFixture.Texts(d)));
 
             Click(Rows().Single(r => r.HistoryDataKey == "k-video").myNotificationButton);
-            FavouritesTests.Answer<BaseDialog>(m_program, DialogResult.OK, d => Assert.Contains("Copy waves.3gp to the phone?", FavouritesTests.Texts(d)));
+            m_program.Answer<BaseDialog>(DialogResult.OK, d => Assert.Contains("Copy waves.3gp to the phone?", ProgramFixture.Texts(d)));
             m_program.WaitFor(() => Rows().Count == 1);
             File.Delete(Directory.GetFiles(Path.Combine(m_program.Home, "Phones"), "waves.3gp", SearchOption.AllDirectories).Single());
             DownloadsItem copyRow = null;
             m_program.WaitFor(() => (copyRow = ProgramFixture.FindAll<DownloadsItem>(m_program.MainForm.myDownloadsPanel)
-                .SingleOrDefault(d => FavouritesTests.Texts(d).Contains("waves.3gp") && FavouritesTests.Texts(d).Contains("Download complete"))) != null);
+                .SingleOrDefault(d => ProgramFixture.Texts(d).Contains("waves.3gp") && ProgramFixture.Texts(d).Contains("Download complete"))) != null);
             Click(copyRow.myDownloadActionButton);
 
             Click(Rows()[0].myRemoveNotificationButton);

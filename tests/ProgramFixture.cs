@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Aldavo.StdUI;
@@ -72,6 +73,30 @@ namespace Tests
                 found.AddRange(FindAll<T>(child));
             }
             return found;
+        }
+
+        /// <summary>
+        /// Waits for a modal dialog of type T, lets the test look at it or fill it, and closes it with the result.
+        /// </summary>
+        public void Answer<T>(DialogResult result, Action<T> fill = null) where T : Form
+        {
+            T dialog = null;
+            WaitFor(() => (dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null);
+            OnUI(() =>
+            {
+                if (fill != null)
+                {
+                    fill(dialog);
+                }
+                dialog.DialogResult = result;
+                return true;
+            });
+            WaitFor(() => !dialog.Visible);
+        }
+
+        public static string Texts(Control control)
+        {
+            return string.Join("|", FindAll<Label>(control).Select(l => l.Text));
         }
 
         public void Dispose()

@@ -244,13 +244,8 @@ namespace Tests
             PurchaseEntity entity = ((Dictionary<string, PurchaseEntity>)m_history.Object2).Values.Single();
             Assert.Equal("games.action.racer racer racer-buy", ((CatalogNode)m_history.Object).Key + " " + entity.Id + " " + entity.PurchaseOptionId);
             // The stand-in never serves a paid item's file: the purchase's download fails and is offered again.
-            m_program.WaitFor(() => Application.OpenForms.OfType<BaseDialog>().Any());
-            m_program.OnUI(() =>
-            {
-                Application.OpenForms.OfType<BaseDialog>().Single().DialogResult = DialogResult.Cancel;
-                ProgramFixture.FindAll<Button>(m_program.MainForm).Single(b => b.Name == "homeBtn").PerformClick();
-                return true;
-            });
+            m_program.Answer<BaseDialog>(DialogResult.Cancel);
+            m_program.OnUI(() => { ProgramFixture.FindAll<Button>(m_program.MainForm).Single(b => b.Name == "homeBtn").PerformClick(); return true; });
             Leave("Close");
         }
     }

@@ -35,13 +35,15 @@ namespace Aldavo.Common.DataTypes
     /// </summary>
     public enum NotificationForum
     {
-        Immediate = 0,
-        SplashScreen,
-        Critical,
+        SplashScreen = 0,
         OperationSpecific,
         YESNO,
         /// <summary>A question in a message box (the launch offer): shown as YESNO, whose OK runs the command.</summary>
         WINFORMS_MESSAGE_BOX = YESNO,
+        /// <summary>The question to install a downloaded update now: shown as YESNO.</summary>
+        Immediate = YESNO,
+        /// <summary>The same question for a forced update.</summary>
+        Critical = YESNO,
         OK,
         OK_CANCEL
     }
