@@ -78,14 +78,9 @@ namespace Tests
         /// </summary>
         private string Answer(DialogResult result)
         {
-            BaseDialog dialog = null;
-            m_program.WaitFor(() => (dialog = Application.OpenForms.OfType<BaseDialog>().FirstOrDefault(f => f.Visible && f.DialogResult == DialogResult.None)) != null);
-            return m_program.OnUI(() =>
-            {
-                string text = string.Join(" ", ProgramFixture.FindAll<Control>(dialog).Select(c => c.Text));
-                dialog.DialogResult = result;
-                return text;
-            });
+            string text = null;
+            m_program.Answer<BaseDialog>(result, dialog => text = ProgramFixture.Texts(dialog));
+            return text;
         }
 
         /// <summary>
@@ -151,10 +146,13 @@ namespace Tests
             }
         }
 
-        private bool Notified(string key)
+        /// <summary>
+        /// The rows of the notifications panel with the text of the key.
+        /// </summary>
+        private int Notices(string key)
         {
-            string text = m_program.OnUI(() => Singletons.LangObj.GetString(key));
-            return Seen(ECommandNumber.AddNotificationMessage, i => ((NotificationMessage)i.Object).Description == text);
+            return m_program.OnUI(() => ProgramFixture.FindAll<NotificationItem>(m_program.MainForm.myNotificationsWindow)
+                .Count(r => r.NotificationMessage == Singletons.LangObj.GetString(key)));
         }
 
         private string Setting(string kind)
@@ -226,10 +224,11 @@ namespace Tests
                 }
                 return cell.Tag;
             });
+            int notices = Notices("Notification.WallpaperSet");
             IAsyncResult drop = Start(() => Tabs.EventClickInstall(row, Tabs.PhoneTreeControl));
             Assert.Contains("sunrise.png: Set as wallpaper", Answer(DialogResult.OK));
             Finish(drop);
-            m_program.WaitFor(() => Tree().Contains("  sunrise.png") && Notified("Notification.WallpaperSet"));
+            m_program.WaitFor(() => Tree().Contains("  sunrise.png") && Notices("Notification.WallpaperSet") > notices);
             Assert.Equal(File.ReadAllBytes(imported), File.ReadAllBytes(Ax("C", "Images", "sunrise.png")));
             Assert.Equal("C:\\Images\\sunrise.png", Setting("wallpaper"));
 
@@ -255,9 +254,10 @@ namespace Tests
         [Fact]
         public void TheTickedPhoneFileIsSetAsRingtone()
         {
+            int notices = Notices("Notification.RingtoneSet");
             Assert.Equal("Set as ringtone", m_program.OnUI(() => Tick(() => Handler.GetSelectedType(), "bell.mid")));
             m_program.OnUI(() => Tick(Handler.ClickEventMobileLaunch, "bell.mid"));
-            m_program.WaitFor(() => Notified("Notification.RingtoneSet"));
+            m_program.WaitFor(() => Notices("Notification.RingtoneSet") > notices);
             Assert.Equal("C:\\Sounds\\Simple\\bell.mid", Setting("ringtone"));
 
             Restore(Ax("settings.xml"));

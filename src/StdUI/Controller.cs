@@ -457,7 +457,7 @@ namespace Aldavo.StdUI
                             FileTransferInfo ftUnit = new FileTransferInfo();
                             if (Aldavo.Common.DataTypes.PurchaseSync.ESpecialContent.Valid == phRec.SpecialContent)
                                 ftUnit.DirectMobileClientUpdate = true;
-                            ftUnit.Direction = Aldavo.Common.DataTypes.EFileTransferDirection.FromPC;
+                            ftUnit.Direction = Aldavo.Common.DataTypes.EFileTransferDirection.ToDevice;
                             ftUnit.SourceFile = fileContent.Filename;
                             ftUnit.UserData = dl.UserData;
                             ftUnit.ContentType = phRec.ContentType;
@@ -501,7 +501,7 @@ namespace Aldavo.StdUI
             startInfo.FileName = fileName;
             startInfo.UseShellExecute = true;
             startInfo.Verb = "open";
-            startInfo.WorkingDirectory = System.IO.Path.GetFullPath(fileName);
+            startInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(fileName));
 
             customAction = new CommandItem(ECommandNumber.CMD_EXEC_CUSTOM_ACTION);
             customAction.Object = startInfo;
@@ -524,13 +524,13 @@ namespace Aldavo.StdUI
                 case EDownloadStatus.Cancelled:
                     BaseDialog.ShowMessageDialog(Singletons.MainFormObj, string.Empty,
                         Singletons.LangObj.GetString("Notification.DownloadCancelled"));
-                    break;
+                    return;
                 case EDownloadStatus.InetError:
                     {
                         BaseDialog.ShowErrorDialog(
                             Singletons.MainFormObj,
-                            Singletons.LangObj.GetString("ErrorMsg.InternetConnection"),
-                            Singletons.LangObj.GetString("ErrorMsg.InternetConnection"));
+                            "ErrorMsg.InternetConnection",
+                            "ErrorMsg.InternetConnection");
                         break;
                     }
             }
@@ -772,6 +772,8 @@ namespace Aldavo.StdUI
                 SkinLoader.LoadSkin(modelBasedTheme, null);
                 // This will cause the skin to reset only for the listener using ModelBasedSkinChanger
                 Singletons.MainFormObj.SkinningListeners.Invoke();
+                // The reskin put back the skin's phone picture: show the model's again
+                Singletons.MainFormObj.SetDeviceImageVisible(ActiveDevice, true, ActiveDevice.IsConnected);
             }
         }
 

@@ -67,7 +67,7 @@ namespace Engine
         #region Detection
         /// <summary>
         /// Registers a phone command: it runs under the lock, and a phone that stops answering makes it a
-        /// COMMUNICATION_ERROR.
+        /// COMMUNICATION_ERROR, and is reported unplugged at once if it is (not only at the next poll).
         /// </summary>
         private void Handle(ECommandNumber number, CommandHandler handler)
         {
@@ -83,6 +83,7 @@ namespace Engine
                     {
                         devtools.TRACE.LINE("Phone link lost on " + item.CommandNumber + ": " + ex.Message);
                         item.ErrorCode = AldavoError.COMMUNICATION_ERROR;
+                        Detect(true);
                     }
                 }
             });
@@ -174,9 +175,9 @@ namespace Engine
         }
 
         /// <summary>
-        /// Makes the phone in Object the active one, valid when plugged in with the phone client installed. A
-        /// known phone that is not plugged in becomes active offline; a phone no longer known cannot be opened
-        /// (FileSystemOpenError).
+        /// Makes the phone in Object the active one and reports SCStartDevicesPopulate with it. A known phone
+        /// that is not plugged in becomes active offline; a phone no longer known cannot be opened
+        /// (FileSystemOpenError). A phone plugged in without the phone client can be used from the PC only (OnlyPcClientIsSupported): no catalogues for it.
         /// </summary>
         private void OnSetActiveDevice(CommandItem item)
         {
@@ -189,7 +190,7 @@ namespace Engine
             device.ReadMemory();
             if (device.IsConnected)
             {
-                device.CheckClient();
+                device.DeviceValidity = device.HasClient ? EDeviceValidity.Valid : EDeviceValidity.OnlyPcClientIsSupported;
             }
             PhoneDevice previous = m_engine.ActiveDevice as PhoneDevice;
             if (previous != null)
@@ -199,6 +200,9 @@ namespace Engine
             device.IsFileSystemOpen = true;
             m_engine.ActiveDevice = device;
             item.Object = device;
+            CommandItem populate = new CommandItem(ECommandNumber.SCStartDevicesPopulate);
+            populate.Object = device;
+            m_engine.Report(populate);
         }
 
         private void OnGetActiveDevice(CommandItem item)

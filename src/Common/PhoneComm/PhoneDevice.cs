@@ -267,17 +267,17 @@ namespace Aldavo.PhoneComm.Device
             return files;
         }
 
+        /// <summary>
+        /// True when the phone client, which the catalogues need on the phone, is installed.
+        /// </summary>
+        internal bool HasClient
+        {
+            get { return Link.GetApplications().Exists(a => a.Value == ClientUid); }
+        }
+
         internal List<ApplicationInfo> GetApplications()
         {
             return Link.GetApplications().ConvertAll(a => new ApplicationInfo { Name = a.Key, Uid = a.Value });
-        }
-
-        /// <summary>
-        /// Valid while the phone client is installed; without it only the PC client works with the phone.
-        /// </summary>
-        internal void CheckClient()
-        {
-            m_validity = Link.GetApplications().Exists(a => a.Value == ClientUid) ? EDeviceValidity.Valid : EDeviceValidity.OnlyPcClientIsSupported;
         }
 
         /// <summary>
