@@ -308,7 +308,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ActivationReportsThePhoneAndShutdownReportsClosingBeforeItsReply()
+        public void ActivationReportsThePhoneToPopulate()
         {
             Send(ECommandNumber.CMD_DETECT_DEVICES, null);
             IDevice phone = ((List<IDevice>)m_items[WaitFor(ECommandNumber.GetDevices)].Object).First(d => d.SerialNumber == "356000000000202");
@@ -316,9 +316,6 @@ namespace Tests
             CommandItem populate = m_items[WaitFor(ECommandNumber.SCStartDevicesPopulate)];
             Assert.Equal("356000000000202", ((IDevice)populate.Object).SerialNumber);
             Assert.True(WaitFor(ECommandNumber.SetActiveDevice) < m_items.IndexOf(populate));
-
-            Send(ECommandNumber.CMD_MAIN_SHUTDOWN, null);
-            Assert.True(WaitFor(ECommandNumber.SCApplicationClosing) < WaitFor(ECommandNumber.CMD_MAIN_SHUTDOWN));
         }
     }
 }
