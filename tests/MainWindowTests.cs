@@ -170,11 +170,11 @@ namespace Tests
         public void AboutShowsTheRunningVersionAndExitAsksFirst()
         {
             AboutDialog about = OpenFromMenu<AboutDialog>("helpToolStripMenuItem", "aboutNokiaDownloadToolStripMenuItem");
-            Assert.True(m_program.OnUI(() => Shows(about, Singletons.SettingsObj.RunningVersion.ToString(4)) && Shows(about, Window.Text)));
+            m_program.WaitFor(() => Shows(about, Singletons.SettingsObj.RunningVersion.ToString(4)) && Shows(about, Window.Text));
             m_program.OnUI(() => { about.Close(); return true; });
 
             BaseDialog exit = OpenFromMenu<BaseDialog>("fileToolStripMenuItem", "exitToolStripMenuItem");
-            Assert.True(m_program.OnUI(() => Shows(exit, "Exit the program?")));
+            m_program.WaitFor(() => Shows(exit, "Exit the program?"));
             Press(exit, DialogResult.Cancel);
             Assert.True(m_program.OnUI(() => Window.Visible && Window.SoftKill));
             Assert.Empty(Items(i => i.CommandNumber == ECommandNumber.CMD_MAIN_SHUTDOWN));
@@ -198,7 +198,7 @@ namespace Tests
             DeletePhone choose = OpenFromMenu<DeletePhone>("toolsToolStripMenuItem", "deleteDeviceToolStripMenuItem");
             m_program.OnUI(() => ProgramFixture.FindAll<ComboBox>(choose).Single().SelectedItem = "Work phone");
             BaseDialog refused = Open<BaseDialog>(() => ProgramFixture.FindAll<Button>(choose).First(b => b.DialogResult == DialogResult.OK).PerformClick());
-            Assert.True(m_program.OnUI(() => Shows(refused, "A connected phone cannot be removed.")));
+            m_program.WaitFor(() => Shows(refused, "A connected phone cannot be removed."));
             Press(refused, DialogResult.OK);
 
             Plug("BX-200", false);
@@ -206,7 +206,7 @@ namespace Tests
             choose = OpenFromMenu<DeletePhone>("toolsToolStripMenuItem", "deleteDeviceToolStripMenuItem");
             m_program.OnUI(() => ProgramFixture.FindAll<ComboBox>(choose).Single().SelectedItem = "Home phone");
             BaseDialog confirm = Open<BaseDialog>(() => ProgramFixture.FindAll<Button>(choose).First(b => b.DialogResult == DialogResult.OK).PerformClick());
-            Assert.True(m_program.OnUI(() => Shows(confirm, "Remove the phone \"Home phone\" from the list of phones?")));
+            m_program.WaitFor(() => Shows(confirm, "Remove the phone \"Home phone\" from the list of phones?"));
             Press(confirm, DialogResult.OK);
             m_program.WaitFor(() => !Window.phoneCombo.Items.Contains("Home phone"));
 
@@ -311,7 +311,7 @@ namespace Tests
 
             Plug("AX-500", false);
             BaseDialog lost = Open<BaseDialog>(() => { });
-            Assert.True(m_program.OnUI(() => Shows(lost, "The connection to the phone was lost.")));
+            m_program.WaitFor(() => Shows(lost, "The connection to the phone was lost."));
             Press(lost, DialogResult.OK);
             Plug("AX-500", true);
             WaitOnline("Work phone");
