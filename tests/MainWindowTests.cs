@@ -97,9 +97,15 @@ namespace Tests
             lock (s_items) { return s_items.Where(match).ToList(); }
         }
 
+        /// <summary>
+        /// Refreshes and waits until the phone's configuration has been answered and the catalogues it names.
+        /// </summary>
         private void Refresh()
         {
+            int answered = Items(i => i.CommandNumber == ECommandNumber.GetAllowedEvents).Count;
             Menu("toolsToolStripMenuItem", "refreshContentToolStripMenuItem");
+            m_program.WaitFor(() => Items(i => i.CommandNumber == ECommandNumber.GetAllowedEvents).Count > answered
+                && !m_program.Controller.PendingCatalogRequests());
         }
 
         private string PhoneFile(string model, string name)
@@ -110,7 +116,7 @@ namespace Tests
         private void Plug(string model, bool connected)
         {
             string file = PhoneFile(model, "phone.xml");
-            File.WriteAllText(file, File.ReadAllText(file).Replace(connected ? "connected=\"no\"" : "connected=\"yes\"",
+            TestFolders.Rewrite(file, File.ReadAllText(file).Replace(connected ? "connected=\"no\"" : "connected=\"yes\"",
                 connected ? "connected=\"yes\"" : "connected=\"no\""));
         }
 
@@ -288,10 +294,10 @@ namespace Tests
         {
             string applications = PhoneFile("AX-500", "applications.xml");
             string withClient = File.ReadAllText(applications);
-            File.WriteAllText(applications, withClient.Replace("0x20007803", "0x20000000"));
+            TestFolders.Rewrite(applications, withClient.Replace("0x20007803", "0x20000000"));
             Refresh();
             m_program.WaitFor(() => Window.ShowError && Shows(Window, "Phone not supported"));
-            File.WriteAllText(applications, withClient);
+            TestFolders.Rewrite(applications, withClient);
             Refresh();
             WaitOnline("Work phone");
 

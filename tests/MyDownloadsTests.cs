@@ -194,10 +194,10 @@ namespace Tests
             m_program.WaitFor(() => Tree().Contains("  memo.txt"));
 
             string description = File.ReadAllText(Ax("phone.xml"));
-            File.WriteAllText(Ax("phone.xml"), description.Replace("<drive letter=\"E\"", "<!-- E --><unused"));
+            TestFolders.Rewrite(Ax("phone.xml"), description.Replace("<drive letter=\"E\"", "<!-- E --><unused"));
             m_program.Engine.EnqueueCommand(new CommandItem(ECommandNumber.GetMemoryStatuses));
             m_program.WaitFor(() => !Tree().Contains("Memory card") && Tree().Contains("Phone memory"));
-            File.WriteAllText(Ax("phone.xml"), description);
+            TestFolders.Rewrite(Ax("phone.xml"), description);
             m_program.Engine.EnqueueCommand(new CommandItem(ECommandNumber.GetMemoryStatuses));
             m_program.WaitFor(() => Tree().Contains("Memory card") && Tree().Contains("  memo.txt"));
 
@@ -340,7 +340,7 @@ namespace Tests
         {
             string cx = Path.Combine(m_phones, "CX-900");
             string description = File.ReadAllText(Path.Combine(cx, "phone.xml"));
-            File.WriteAllText(Path.Combine(cx, "phone.xml"), description.Replace("connected=\"no\"", "connected=\"yes\""));
+            TestFolders.Rewrite(Path.Combine(cx, "phone.xml"), description.Replace("connected=\"no\"", "connected=\"yes\""));
             Assert.Contains("A client for the phone is available", Answer(DialogResult.OK));
             m_program.WaitFor(() => Tree().Contains(" client") && m_program.Controller.ActiveDevice.SerialNumber == "356000000000903"
                 && m_program.Controller.ActiveDevice.IsCatalogsCompatible && Seen(ECommandNumber.MobileClientInstalled, i => true));
@@ -351,7 +351,7 @@ namespace Tests
 
             m_program.OnUI(() => { m_program.Controller.PhoneHandler.ChangePhone(m_program.MainForm.phoneCombo.Items.IndexOf("Work phone")); return 0; });
             m_program.WaitFor(() => m_program.Controller.ActiveDevice.SerialNumber == "356000000000501" && Tree().Contains(" Chess"));
-            File.WriteAllText(Path.Combine(cx, "phone.xml"), description);
+            TestFolders.Rewrite(Path.Combine(cx, "phone.xml"), description);
             File.Copy(Path.Combine(m_samples, "CX-900", "applications.xml"), Path.Combine(cx, "applications.xml"), true);
             File.Delete(Path.Combine(cx, "C", "Others", "client.jar"));
         }

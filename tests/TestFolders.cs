@@ -37,6 +37,15 @@ namespace Tests
             return phones;
         }
 
+        /// <summary>
+        /// Writes a file of a sample phone at once: the phone stand-in may be reading it at that moment.
+        /// </summary>
+        public static void Rewrite(string file, string text)
+        {
+            File.WriteAllText(file + ".new", text);
+            File.Replace(file + ".new", file, null);
+        }
+
         public static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
