@@ -169,9 +169,13 @@ namespace ContentServer
                     response.StatusCode = 404;
                 }
             }
-            catch (IOException)
+            catch (IOException ex)
             {
-                response.StatusCode = 404;
+                // A file that is not there; a transfer that the client dropped has sent its headers already.
+                if (!(ex.InnerException is System.Net.Sockets.SocketException))
+                {
+                    response.StatusCode = 404;
+                }
             }
             Console.WriteLine(response.StatusCode + " " + context.Request.Url.PathAndQuery);
             response.Close();
