@@ -173,6 +173,12 @@ namespace Tests
             Assert.NotNull(Find<AldavoButton>(preview, "Buy"));
             m_program.OnUI(() => { preview.Close(); return 0; });
             m_program.WaitFor(() => !preview.Visible);
+
+            // Other previews open with the program the system has for them.
+            OpenFavourite("media.sounds");
+            WaitForListing("media.sounds.bells", "media.sounds.chime");
+            string opened = m_program.Opened(() => Click(Find<AldavoButton>(m_program.OnUI(() => Line("media.sounds.bells")), "Preview")));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "files", "previews", "bells.mid")), File.ReadAllBytes(opened));
             CloseBrowsePane();
         }
 

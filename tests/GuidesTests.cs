@@ -26,15 +26,6 @@ namespace Tests
         [Fact]
         public void UpdateDownloadsTheLatestIssueAndViewOpensIt()
         {
-            // The desktop's opener is a script that writes down the file it is asked to open.
-            string bin = Path.Combine(m_program.Home, "bin");
-            string opener = Path.Combine(bin, "xdg-open");
-            string opened = Path.Combine(bin, "opened");
-            Directory.CreateDirectory(bin);
-            File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" > '" + opened + ".part' && mv '" + opened + ".part' '" + opened + "'\n");
-            Process.Start(new ProcessStartInfo("chmod", "+x " + opener) { UseShellExecute = false }).WaitForExit();
-            string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
             try
             {
                 Click("guidesBtn");
@@ -55,13 +46,11 @@ namespace Tests
                 string document = Path.Combine(folder, "Manuals", "quickstart-2.txt");
                 Assert.StartsWith("AX-500 Quick start guide, issue 2", File.ReadAllText(document));
 
-                m_program.OnUI(() => { ProgramFixture.FindAll<AldavoButton>(row).Single(b => b.Text == "View").PerformClick(); return true; });
-                m_program.WaitFor(() => File.Exists(opened));
-                Assert.Equal(document, File.ReadAllText(opened).Trim());
+                Assert.Equal(document, m_program.Opened(() => m_program.OnUI(() => { ProgramFixture.FindAll<AldavoButton>(row).Single(b => b.Text == "View").PerformClick(); return true; })));
 
                 // The history was saved encrypted and reads back with issue 2 downloaded.
                 Assert.False(File.Exists(Path.Combine(folder, "manuals.xml")));
-                string copy = Path.Combine(bin, "history");
+                string copy = Path.Combine(m_program.Home, "history");
                 File.Copy(Path.Combine(folder, "manuals"), copy);
                 ManualHistory history = new ManualHistory();
                 history.LoadFromFile(copy + ".xml");
@@ -72,7 +61,6 @@ namespace Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("PATH", path);
                 Click("homeBtn");
             }
         }

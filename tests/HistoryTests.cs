@@ -184,9 +184,7 @@ namespace Tests
             m_program.OnUI(() => Handler.ClickEventRemoveNotification(Rows(Tabs.PCFileList, "sunset")[0], null));
             m_program.WaitFor(() => Rows(Tabs.PCFileList, "sunset").Count == 1);
 
-            Download("extras.web", "extras.web.news");
-            m_program.WaitFor(() => Seen(ECommandNumber.SCStartProcess).Any());
-            Assert.Equal(m_program.Server.Address + "/files/web/news.html", ((ProcessStartInfo)Seen(ECommandNumber.SCStartProcess).Last().Object).FileName);
+            Assert.Equal(m_program.Server.Address + "/files/web/news.html", m_program.Opened(() => Download("extras.web", "extras.web.news")));
             Assert.Empty(Rows(Tabs.HistoryTabFileList, "news"));
         }
 

@@ -230,8 +230,14 @@ namespace Tests
             Process wizard = Singletons.SettingsObj.GCWProcess;
             Assert.EndsWith("GCWizard.exe", wizard.StartInfo.FileName);
             Assert.False(wizard.HasExited);
+            // The user closes it; the program learns it only at the next start, which starts a new one.
             wizard.CloseMainWindow();
-            Assert.True(wizard.WaitForExit(10000));
+            m_program.WaitFor(() => !Directory.Exists("/proc/" + wizard.Id));
+            Window.BeginInvoke(new Action(() => ((ToolStripMenuItem)Window.MainMenuStrip.Items["toolsToolStripMenuItem"]).DropDownItems["addNewDeviceToolStripMenuItem"].PerformClick()));
+            m_program.WaitFor(() => Singletons.SettingsObj.GCWProcess != wizard);
+            Assert.False(Singletons.SettingsObj.GCWProcess.HasExited);
+            Singletons.SettingsObj.GCWProcess.CloseMainWindow();
+            Assert.True(Singletons.SettingsObj.GCWProcess.WaitForExit(10000));
         }
 
         [Fact]
@@ -297,6 +303,8 @@ namespace Tests
             TestFolders.Rewrite(applications, withClient.Replace("0x20007803", "0x20000000"));
             Refresh();
             m_program.WaitFor(() => Window.ShowError && Shows(Window, "Phone not supported"));
+            LinkLabel link = m_program.OnUI(() => ProgramFixture.FindAll<LinkLabel>(Window).Single(l => l.Visible && l.Text.Contains("/compatibility")));
+            Assert.Equal("http://127.0.0.1:8642/compatibility", m_program.Opened(() => m_program.OnUI(() => ProgramFixture.ClickLink(link))));
             TestFolders.Rewrite(applications, withClient);
             Refresh();
             WaitOnline("Work phone");

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Aldavo.StdUI;
@@ -92,6 +94,43 @@ namespace Tests
                 return true;
             });
             WaitFor(() => !dialog.Visible);
+        }
+
+        /// <summary>
+        /// Runs the action with the desktop's opener replaced by a script that writes down what it is asked to
+        /// open, and returns that once it is written.
+        /// </summary>
+        public string Opened(Action action)
+        {
+            string bin = Path.Combine(Home, "bin");
+            string opener = Path.Combine(bin, "xdg-open");
+            string opened = Path.Combine(bin, "opened");
+            Directory.CreateDirectory(bin);
+            File.Delete(opened);
+            File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" > '" + opened + ".part' && mv '" + opened + ".part' '" + opened + "'\n");
+            Process.Start(new ProcessStartInfo("chmod", "+x " + opener) { UseShellExecute = false }).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+            try
+            {
+                action();
+                WaitFor(() => File.Exists(opened));
+                return File.ReadAllText(opened).Trim();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        /// <summary>
+        /// Clicks the label's first link as the user does (its LinkClicked event).
+        /// </summary>
+        public static bool ClickLink(LinkLabel label)
+        {
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(label, new object[] { new LinkLabelLinkClickedEventArgs(label.Links[0]) });
+            return true;
         }
 
         public static string Texts(Control control)

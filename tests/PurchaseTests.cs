@@ -166,8 +166,10 @@ namespace Tests
             });
             Buy("EUR 3.00");
             Assert.True(m_program.OnUI(() => Form.disclaimerWindow.Visible));
-            Assert.Contains("Games bought in this catalogue are licensed for one phone only.",
-                m_program.OnUI(() => ProgramFixture.FindAll<Control>(Form.disclaimerWindow).Select(c => c.Text).ToList()));
+            LinkLabel terms = m_program.OnUI(() => ProgramFixture.FindAll<LinkLabel>(Form.disclaimerWindow).Single());
+            string address = m_program.Server.Address + "/files/web/terms.html";
+            Assert.Equal("Games bought in this catalogue are licensed for one phone only. The full terms: " + address, m_program.OnUI(() => terms.Text));
+            Assert.Equal(address, m_program.Opened(() => m_program.OnUI(() => ProgramFixture.ClickLink(terms))));
             Click(() => Form.disclaimerWindow, "Decline");
             m_program.WaitFor(() => !Form.disclaimerWindow.Visible && Form.BrowseWindow.Visible && Line("games.action.racer") != null);
 

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Text;
 
 using Aldavo.Common.DataTypes.Preminet20;
+using Common;
 
 namespace Aldavo.StdUI
 {
@@ -140,7 +141,7 @@ namespace Aldavo.StdUI
 
         private void MyMessageArea_LinkClicked(object sender, LinkClickedEventArgs e)
         {
-            System.Diagnostics.Process.Start(e.LinkText);	
+            Shell.Open(e.LinkText);	
         }
         /// <summary>
         /// This is the handler wired in the designer. It opens the stored LinkData, not the label
@@ -149,7 +150,7 @@ namespace Aldavo.StdUI
         private void OnLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             // Send the URL to the operating system.
-            System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
+            Shell.Open(e.Link.LinkData.ToString());
         }
     }
 }

@@ -873,9 +873,9 @@ namespace Aldavo.StdUI
                         process.Close();
                         process = null;
                     }
-                    catch (ArgumentException)
+                    catch (Exception ex) when (ex is ArgumentException || ex is InvalidOperationException)
                     {
-                        // Process not running. Can ignore as we are doing fresh start anyway with new process
+                        // Process not running, or exited. Can ignore as we are doing fresh start anyway with new process
                         process = null;
                     }
                 }
@@ -1109,7 +1109,7 @@ namespace Aldavo.StdUI
 
         void OnClickIncompatibleDeviceLink(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Process.Start(e.Link.LinkData.ToString());
+            Shell.Open(e.Link.LinkData.ToString());
         }
 
         private void addNewDeviceToolStripMenuItem_Click(object sender, EventArgs e)

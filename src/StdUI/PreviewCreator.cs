@@ -150,7 +150,7 @@ namespace Aldavo.StdUI
                 }
                 else
                 {
-                    System.Diagnostics.Process.Start(fileName);
+                    Shell.Open(fileName);
                 }
             }
             catch
@@ -163,7 +163,7 @@ namespace Aldavo.StdUI
                     {
                         throw new InvalidOperationException("Preview address is not a web address.");
                     }
-                    System.Diagnostics.Process.Start(address);
+                    Shell.Open(address);
                 }
                 catch (Exception e)
                 {

@@ -12,6 +12,8 @@
 //       children with theirs and their children bare (Key and Value only), plus the DataBlocks their icons use.
 //       A session other than this run's gives the error "416", an unknown node "404": a Catalog20 with an Error
 //       table (<Error><Error key="416"><Message><BodyText Value="..."/></Message></Error></Error>).
+//   /compatibility
+//       a page naming the phone models that data/configuration has a configuration for.
 //   /files/<path>
 //       data/files/<path>, typed by its extension; 403 for the file of any purchase option that is not free:
 //       a paid item's file is never served.
@@ -155,6 +157,12 @@ namespace ContentServer
                 {
                     XElement reply = Pay(path, context.Request.QueryString["item"], context.Request.QueryString["option"], context.Request.QueryString["method"]);
                     Send(response, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(reply.ToString()));
+                }
+                else if (path == "compatibility")
+                {
+                    string models = string.Join(", ", Directory.GetFiles(Path.Combine(m_data, "configuration"), "*.xml").Select(Path.GetFileNameWithoutExtension).OrderBy(m => m));
+                    Send(response, "text/html; charset=utf-8", Encoding.UTF8.GetBytes("<html><body><h1>Supported phones</h1><p>Catalogues are available for these phone models: "
+                        + models + ".</p></body></html>"));
                 }
                 else if (path.StartsWith("files/") && m_paidFiles.Contains(path.Substring(6)))
                 {

@@ -181,15 +181,7 @@ namespace Engine
         {
             ProcessStartInfo info = (ProcessStartInfo)item.Object;
             devtools.TRACE.LINE("Starting " + info.FileName);
-            try
-            {
-                Process.Start(info);
-            }
-            catch (System.ComponentModel.Win32Exception) when (Environment.OSVersion.Platform == PlatformID.Unix && File.Exists(info.FileName))
-            {
-                // Mono's shell execute refuses a document that is not executable: the desktop's opener opens it.
-                Process.Start(new ProcessStartInfo("xdg-open", "\"" + info.FileName + "\""));
-            }
+            Shell.Open(info);
         }
 
         /// <summary>
