@@ -141,6 +141,22 @@ namespace Tests
         }
 
         /// <summary>
+        /// Unplugs the Work phone, or plugs it back in, and waits until the pane warns that the phone is not connected
+        /// and dims its action button, or clears both.
+        /// </summary>
+        private void Plug(bool connected, string action)
+        {
+            string file = Path.Combine(m_program.Home, "Phones", "AX-500", "phone.xml");
+            TestFolders.Rewrite(file, File.ReadAllText(file).Replace("connected=\"" + (connected ? "no" : "yes"), "connected=\"" + (connected ? "yes" : "no")));
+            if (!connected)
+            {
+                m_program.Answer<BaseDialog>(DialogResult.OK);
+            }
+            m_program.WaitFor(() => ProgramFixture.FindAll<Label>(Form.PurchaseForm).Any(l => l.Visible && l.Text == "The phone is not connected.") != connected
+                && ProgramFixture.FindAll<AldavoButton>(Form.PurchaseForm).Any(b => b.Visible && b.Text == action && b.Enabled == connected));
+        }
+
+        /// <summary>
         /// Leaves the purchase pane by its Cancel (Close after a completed purchase) for the item's folder.
         /// </summary>
         private void Leave(string text)
@@ -229,11 +245,16 @@ namespace Tests
             BuyRacer("EUR 3.00");
             Choose("Text message");
             Assert.Equal("Purchase, Step 1 of 4", Step());
+            // The text goes from the phone: unplugged mid-purchase, the pane warns until it is plugged back in.
+            Plug(false, "Next");
+            Plug(true, "Next");
             Click(() => Form.PurchaseForm, "Next");
             m_program.WaitFor(() => Form.PurchaseForm.WindowTitle == "Terms of service");
             Click(() => Form.PurchaseForm, "Accept");
             m_program.WaitFor(() => Form.PurchaseForm.WindowTitle == "Confirm purchase");
             Assert.Equal("Confirm purchase, Step 3 of 4", Step());
+            Plug(false, "Confirm");
+            Plug(true, "Confirm");
 
             m_program.Server.PayNext();
             m_history = null;

@@ -25,7 +25,8 @@ namespace Aldavo.Common.Queueing
         ECmdGetDevices = GetDevices,
         SetActiveDevice,
         ActiveDeviceChanged = SetActiveDevice,
-        MainPanel_ActiveDevice = SetActiveDevice,
+        /// <summary>The active phone with its connection state: after activation and when it is plugged in or out.</summary>
+        MainPanel_ActiveDevice,
         GetActiveDevice,
         GetPathsByDeviceSerialAsPath,
         GetPathsByDeviceSerialAsPathReceived = GetPathsByDeviceSerialAsPath,

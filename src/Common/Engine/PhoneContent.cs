@@ -308,10 +308,11 @@ namespace Engine
         }
 
         /// <summary>
-        /// Opens the source, then the target, and copies, reporting progress, until the end or a cancel.
+        /// Opens the source, then the target, and copies, reporting progress and, at each step of it,
+        /// RefreshReceived, until the end or a cancel.
         /// </summary>
         /// <returns>EInstallResultCodes Success or Cancelled.</returns>
-        private static uint Copy(Func<Stream> openSource, Func<Stream> createTarget, BaseFileTransferInfo info)
+        private uint Copy(Func<Stream> openSource, Func<Stream> createTarget, BaseFileTransferInfo info)
         {
             using (Stream source = openSource())
             using (Stream target = createTarget())
@@ -324,6 +325,7 @@ namespace Engine
                     target.Write(buffer, 0, read);
                     done += read;
                     info.ReportProgress((int)(done * 100 / source.Length));
+                    m_engine.Report(new CommandItem(ECommandNumber.RefreshReceived));
                 }
             }
             return (uint)(info.IsCancelled ? EInstallResultCodes.Cancelled : EInstallResultCodes.Success);

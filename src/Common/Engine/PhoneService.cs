@@ -67,7 +67,8 @@ namespace Engine
         #region Detection
         /// <summary>
         /// Registers a phone command: it runs under the lock, and a phone that stops answering makes it a
-        /// COMMUNICATION_ERROR, and is reported unplugged at once if it is (not only at the next poll).
+        /// COMMUNICATION_ERROR, and is reported unplugged at once if it is (not only at the next poll). Each is
+        /// followed by RefreshReceived, which steps the phone-busy animation.
         /// </summary>
         private void Handle(ECommandNumber number, CommandHandler handler)
         {
@@ -86,6 +87,7 @@ namespace Engine
                         Detect(true);
                     }
                 }
+                m_engine.Report(new CommandItem(ECommandNumber.RefreshReceived));
             });
         }
 
@@ -103,7 +105,7 @@ namespace Engine
 
         /// <summary>
         /// Compares the phones plugged in with the known ones: a new phone is remembered, and each phone
-        /// plugged in or out is reported when asked.
+        /// plugged in or out is reported when asked, the active one also as MainPanel_ActiveDevice.
         /// </summary>
         private void Detect(bool report)
         {
@@ -116,6 +118,7 @@ namespace Engine
                     {
                         device.Detach();
                         Tell(report, ECommandNumber.PhoneDisconnected, device);
+                        Tell(report && device == m_engine.ActiveDevice, ECommandNumber.MainPanel_ActiveDevice, device);
                     }
                 }
                 foreach (Phone phone in plugged)
@@ -131,6 +134,7 @@ namespace Engine
                     {
                         device.Attach(phone);
                         Tell(report, ECommandNumber.PhoneConnected, device);
+                        Tell(report && device == m_engine.ActiveDevice, ECommandNumber.MainPanel_ActiveDevice, device);
                     }
                 }
             }
@@ -175,7 +179,7 @@ namespace Engine
         }
 
         /// <summary>
-        /// Makes the phone in Object the active one and reports SCStartDevicesPopulate with it. A known phone
+        /// Makes the phone in Object the active one and reports SCStartDevicesPopulate and MainPanel_ActiveDevice with it. A known phone
         /// that is not plugged in becomes active offline; a phone no longer known cannot be opened
         /// (FileSystemOpenError). A phone plugged in without the phone client can be used from the PC only (OnlyPcClientIsSupported): no catalogues for it.
         /// </summary>
@@ -203,6 +207,7 @@ namespace Engine
             CommandItem populate = new CommandItem(ECommandNumber.SCStartDevicesPopulate);
             populate.Object = device;
             m_engine.Report(populate);
+            Tell(true, ECommandNumber.MainPanel_ActiveDevice, device);
         }
 
         private void OnGetActiveDevice(CommandItem item)
