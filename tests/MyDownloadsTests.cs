@@ -260,6 +260,13 @@ namespace Tests
             m_program.WaitFor(() => Notices("Notification.RingtoneSet") > notices);
             Assert.Equal("C:\\Sounds\\Simple\\bell.mid", Setting("ringtone"));
 
+            // With an image and a sound ticked, the first gives both the command and the file.
+            notices = Notices("Notification.WallpaperSet");
+            Assert.Equal("Set as wallpaper", m_program.OnUI(() => Tick(() => Handler.GetSelectedType(), "beach.png", "bell.mid")));
+            m_program.OnUI(() => Tick(Handler.ClickEventMobileLaunch, "beach.png", "bell.mid"));
+            m_program.WaitFor(() => Notices("Notification.WallpaperSet") > notices);
+            Assert.Equal("C:\\Images\\beach.png", Setting("wallpaper"));
+
             Restore(Ax("settings.xml"));
         }
 

@@ -168,8 +168,8 @@ namespace Aldavo.StdUI
 
 		/// <summary>
 		/// Sets the selected phone file as wallpaper, ringtone or theme on the phone. With several
-		/// items selected, the last one gives the file name, while GetSelectedContentType looks
-		/// only at the first.
+		/// items selected, the first one gives both the file name and, through
+		/// GetSelectedContentType, the type.
 		/// </summary>
 		public AldavoError ClickEventMobileLaunch(object target, object sender)
 		{
@@ -177,8 +177,8 @@ namespace Aldavo.StdUI
 			{
 				// Build file list
 				List<object> selTags = GetSelectedFilesMobile(m_MyDownloadsWindow.PhoneTree, false);
-				// Stays empty when nothing usable is selected; the command is still built from the
-				// first item's content type.
+				// Stays empty when the first item is not usable; the command is still built from its
+				// content type.
 				string launchFileName = "";
 				foreach (object item in selTags)
 				{
@@ -190,6 +190,7 @@ namespace Aldavo.StdUI
 					{
 						launchFileName = ((ApplicationInfo)item).Name;
 					}
+					break;
 				}
 				CommandItem cmdItem = new CommandItem();
 
