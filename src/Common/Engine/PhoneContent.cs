@@ -308,7 +308,7 @@ namespace Engine
         }
 
         /// <summary>
-        /// Opens the source, then the target, and copies, reporting progress and, at each step of it,
+        /// Opens the source, then the target, and copies, reporting progress and, at each percent of it,
         /// RefreshReceived, until the end or a cancel.
         /// </summary>
         /// <returns>EInstallResultCodes Success or Cancelled.</returns>
@@ -322,10 +322,14 @@ namespace Engine
                 int read;
                 while (!info.IsCancelled && (read = source.Read(buffer, 0, buffer.Length)) > 0)
                 {
+                    long before = done * 100 / source.Length;
                     target.Write(buffer, 0, read);
                     done += read;
                     info.ReportProgress((int)(done * 100 / source.Length));
-                    m_engine.Report(new CommandItem(ECommandNumber.RefreshReceived));
+                    if (done * 100 / source.Length != before)
+                    {
+                        m_engine.Report(new CommandItem(ECommandNumber.RefreshReceived));
+                    }
                 }
             }
             return (uint)(info.IsCancelled ? EInstallResultCodes.Cancelled : EInstallResultCodes.Success);
