@@ -206,9 +206,8 @@ namespace Tests
             thread.Join();
             m_program.WaitFor(() => Rows(Tabs.PCTabFileList, "backup").Count == 0);
             Assert.False(File.Exists(installer));
-            HistoryData deleted = (HistoryData)Rows(Tabs.HistoryTabFileList, "backup")[0].DataTag;
-            Assert.True(deleted.DownloadAgainButton);
-            Assert.False(deleted.ContentInPC);
+            m_program.WaitFor(() => Rows(Tabs.HistoryTabFileList, "backup").Any(row => ((HistoryData)row.DataTag).DownloadAgainButton));
+            Assert.False(((HistoryData)Rows(Tabs.HistoryTabFileList, "backup")[0].DataTag).ContentInPC);
 
             offers = LaunchOffers().Count;
             m_program.OnUI(() => Handler.ClickEventDownloadAgain(Rows(Tabs.HistoryTabFileList, "backup")[0], null));
