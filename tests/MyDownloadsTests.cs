@@ -349,10 +349,12 @@ namespace Tests
             string description = File.ReadAllText(Path.Combine(cx, "phone.xml"));
             TestFolders.Rewrite(Path.Combine(cx, "phone.xml"), description.Replace("connected=\"no\"", "connected=\"yes\""));
             Assert.Contains("A client for the phone is available", Answer(DialogResult.OK));
-            m_program.WaitFor(() => Tree().Contains(" client") && m_program.Controller.ActiveDevice.SerialNumber == "356000000000903"
+            // The tree is drawn again as the phone becomes valid: its lines are read from the one that shows the client.
+            List<string> tree = null;
+            m_program.WaitFor(() => (tree = Tree()).Contains(" client") && m_program.Controller.ActiveDevice.SerialNumber == "356000000000903"
                 && m_program.Controller.ActiveDevice.IsCatalogsCompatible && Seen(ECommandNumber.MobileClientInstalled, i => true));
-            Assert.Equal(new[] { "Phone memory", "Mass memory", "Applications" }, Tree().Where(line => !line.StartsWith(" ")));
-            Assert.Contains("  forest.png", Tree());
+            Assert.Equal(new[] { "Phone memory", "Mass memory", "Applications" }, tree.Where(line => !line.StartsWith(" ")));
+            Assert.Contains("  forest.png", tree);
             Assert.Equal(new[] { "Music player 0x2000A001", "client 0x20007803" },
                 XElement.Load(Path.Combine(cx, "applications.xml")).Elements().Select(a => (string)a.Attribute("name") + " " + (string)a.Attribute("uid")));
 
