@@ -183,10 +183,7 @@ namespace Tests
 
         private void Plug(string model, bool connected)
         {
-            string file = Path.Combine(m_phones, model, "phone.xml");
-            XElement description = XElement.Load(file);
-            description.SetAttributeValue("connected", connected ? "yes" : "no");
-            description.Save(file);
+            TestFolders.Plug(m_phones, model, connected);
         }
     }
 }

@@ -115,9 +115,7 @@ namespace Tests
 
         private void Plug(string model, bool connected)
         {
-            string file = PhoneFile(model, "phone.xml");
-            TestFolders.Rewrite(file, File.ReadAllText(file).Replace(connected ? "connected=\"no\"" : "connected=\"yes\"",
-                connected ? "connected=\"yes\"" : "connected=\"no\""));
+            TestFolders.Plug(Path.Combine(m_program.Home, "Phones"), model, connected);
         }
 
         private void ChoosePhone(string name)

@@ -82,10 +82,7 @@ namespace Tests
 
         private void Plug(string model, bool connected)
         {
-            string file = Path.Combine(m_phones, model, "phone.xml");
-            XElement description = XElement.Load(file);
-            description.SetAttributeValue("connected", connected ? "yes" : "no");
-            description.Save(file);
+            TestFolders.Plug(m_phones, model, connected);
         }
 
         private IDevice Device(string serial)

@@ -146,8 +146,7 @@ namespace Tests
         /// </summary>
         private void Plug(bool connected, string action)
         {
-            string file = Path.Combine(m_program.Home, "Phones", "AX-500", "phone.xml");
-            TestFolders.Rewrite(file, File.ReadAllText(file).Replace("connected=\"" + (connected ? "no" : "yes"), "connected=\"" + (connected ? "yes" : "no")));
+            TestFolders.Plug(Path.Combine(m_program.Home, "Phones"), "AX-500", connected);
             if (!connected)
             {
                 m_program.Answer<BaseDialog>(DialogResult.OK);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Xml.Linq;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -44,6 +45,17 @@ namespace Tests
         {
             File.WriteAllText(file + ".new", text);
             File.Replace(file + ".new", file, null);
+        }
+
+        /// <summary>
+        /// Plugs a sample phone in or out: its description says whether it is connected.
+        /// </summary>
+        public static void Plug(string phones, string model, bool connected)
+        {
+            string file = Path.Combine(phones, model, "phone.xml");
+            XElement description = XElement.Load(file);
+            description.SetAttributeValue("connected", connected ? "yes" : "no");
+            Rewrite(file, description.ToString());
         }
 
         public static int FreePort()
