@@ -126,6 +126,7 @@ namespace Tests
             Assert.Contains("Preview", texts);
             Assert.Contains("Buy", texts);
             Assert.DoesNotContain("Download", texts);
+            Assert.False(Find<AldavoButton>(details, "Preview").Bounds.IntersectsWith(Find<AldavoButton>(details, "Buy").Bounds));
 
             Click(Find<Label>(details, "Back"));
             Assert.Equal("Essentials > Games > Puzzle", WaitForListing("games.puzzle.blocks", "games.puzzle.sudoku"));

@@ -111,6 +111,14 @@ namespace Tests
             Assert.Equal("a b.txt", first.DocumentName);
             Assert.Equal("2024-02-01", first.Timestamp);
             Assert.False(back.Versions[3].Downloaded);
+
+            // A write that fails (here a folder holds the plain file's name) keeps the history saved before.
+            Directory.CreateDirectory(file);
+            history.SaveToFile(file);
+            Directory.Delete(file);
+            loaded = new ManualHistory();
+            loaded.LoadFromFile(file);
+            Assert.Equal("Guide & tips", loaded.Manuals["guide"].Name);
         }
     }
 }

@@ -409,6 +409,15 @@ namespace Tests
             Aldavo.Ui.SkinLoading.ISkinReader reader = Aldavo.Ui.SkinLoading.SkinReaderFactory.GetReader(settings, "AX-500", null);
             Assert.IsType<Aldavo.Ui.SkinLoading.ZipSkinReader>(reader);
             Assert.Equal(Color.FromArgb(20, 40, 80), reader.GetColor("COLOR1000"));
+
+            // Colours written with closing tags read as the self-closing ones do.
+            string extracted = Path.Combine(m_home, "extracted");
+            Directory.CreateDirectory(extracted);
+            File.WriteAllText(Path.Combine(extracted, "colors.xml"), "<colors><color name=\"COLOR1000\" red=\"1\" green=\"2\" blue=\"3\"></color>"
+                + "<color name=\"COLOR1001\" red=\"4\" green=\"5\" blue=\"6\"/></colors>");
+            Aldavo.Ui.SkinLoading.FileReader files = new Aldavo.Ui.SkinLoading.FileReader();
+            files.OpenArchive(extracted, null);
+            Assert.Equal(Color.FromArgb(4, 5, 6), files.GetColor("COLOR1001"));
         }
     }
 }

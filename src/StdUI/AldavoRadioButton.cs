@@ -115,5 +115,15 @@ namespace Aldavo.StdUI {
 				SkinnifyMe();
 			}
 		}
+
+		/// <summary>
+		/// Stops skin changes reaching a disposed button.
+		/// </summary>
+		protected override void Dispose(bool disposing) {
+			if (disposing && MainForm.mainForm != null) {
+				MainForm.mainForm.SkinningListeners -= this.SkinnifyMe;
+			}
+			base.Dispose(disposing);
+		}
 	}
 }

@@ -607,15 +607,22 @@ namespace Aldavo.StdUI
 		private void IntroduceItemDelayed(string keyParent, string keyItem)
 		{
 			KeyValuePair<string, string> item = new KeyValuePair<string, string>(keyParent, keyItem);
-			this.m_newContentIntroductionsBatch.Add(item);
+			// The UI thread adds while the engine thread may commit.
+			lock (this.m_newContentIntroductionsBatch)
+			{
+				this.m_newContentIntroductionsBatch.Add(item);
+			}
 		}
 		private void CommitDelayedIntroductions()
 		{
-			foreach (KeyValuePair<string, string> introduction in this.m_newContentIntroductionsBatch)
+			lock (this.m_newContentIntroductionsBatch)
 			{
-				this.m_newContentCache.Introduce(introduction.Key, introduction.Value);
+				foreach (KeyValuePair<string, string> introduction in this.m_newContentIntroductionsBatch)
+				{
+					this.m_newContentCache.Introduce(introduction.Key, introduction.Value);
+				}
+				this.m_newContentIntroductionsBatch.Clear();
 			}
-			this.m_newContentIntroductionsBatch.Clear();
 		}
 		/// <summary>
 		/// Debug dump of a sibling chain. depth is incremented in place, so each later sibling that

@@ -766,6 +766,11 @@ namespace Aldavo.StdUI
             {
                 return;
             }
+            // A failed or cancelled download leaves no theme to load.
+            if (status != 0)
+            {
+                return;
+            }
             string modelBasedTheme = ActiveDevice.DeviceModel;
             if (System.IO.Path.GetFileNameWithoutExtension(fileName).Equals(modelBasedTheme+"_theme"))
             {

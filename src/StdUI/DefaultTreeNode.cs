@@ -175,13 +175,13 @@ namespace Aldavo.StdUI
             }
             set
             {
-                // The box is updated before the field. A CheckedChanged handler that reads
-                // Selected will still see the old value.
+                // The field is updated before the box, so a CheckedChanged handler that reads
+                // Selected sees the new value.
+                this.mySelected = value;
                 if (this.myUICheckBox != null)
                 {
                     this.myUICheckBox.Checked = value;
                 }
-                this.mySelected = value;
             }
         }
 

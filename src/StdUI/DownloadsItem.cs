@@ -323,6 +323,8 @@ namespace Aldavo.StdUI
         /// </summary>
         private void OnIdleTimerTick(object sender, EventArgs e)
         {
+            // One tick ends the row, so the timer stops here.
+            ((Timer)sender).Enabled = false;
             try
             {
                 Parent.Controls.Remove(this);

@@ -256,6 +256,8 @@ namespace Aldavo.StdUI
 				{
 					stream = new MemoryStream(bytes);
 					bitmap = (Bitmap)Image.FromStream(stream);
+					// The bitmap reads from its stream for as long as it lives, so it stays open.
+					stream = null;
 				}
 			}
 			catch (ArgumentException)
@@ -305,8 +307,13 @@ namespace Aldavo.StdUI
 
 			// The rasterizer's Identifier, set by the resolver, is the waiter key.
 			m_icons[((Rasterizer)worker.UserData).Identifier] = (Bitmap)e.Result;
-			m_waiters[((Rasterizer)worker.UserData).Identifier]((Bitmap)e.Result);
-			m_waiters.Remove(((Rasterizer)worker.UserData).Identifier);
+			// A second rasterizer of the same icon finds its waiter already served and removed.
+			IconSetter iconSetter;
+			if (m_waiters.TryGetValue(((Rasterizer)worker.UserData).Identifier, out iconSetter))
+			{
+				iconSetter((Bitmap)e.Result);
+				m_waiters.Remove(((Rasterizer)worker.UserData).Identifier);
+			}
 		}
 
 	}

@@ -200,6 +200,12 @@ namespace Aldavo.StdUI {
             }
             for (int index = 0; index < control.Controls.Count; index++) {
                 Control subControl = control.Controls[index];
+                // A nested container gets its handlers, and its children theirs, from the
+                // recursion alone; attaching them here too would raise each event twice.
+                if (subControl.Controls.Count > 0) {
+                    SetEventHandling(subControl, parent, tooltipText);
+                    continue;
+                }
                 subControl.MouseEnter += this.onMouseOverSubPanel;
                 subControl.Click += this.OnMouseClickSubPanel;
                 subControl.DoubleClick += this.OnDoubleClick;
@@ -211,9 +217,6 @@ namespace Aldavo.StdUI {
                     m_rowParent.Add(subControl, parent);
                 }
                 toolTip.SetToolTip(subControl, tooltipText);
-                if (subControl.Controls.Count > 0) {
-                    SetEventHandling(subControl, parent, tooltipText);
-                }
             }
         }
 
@@ -319,6 +322,7 @@ namespace Aldavo.StdUI {
             m_ListContents.Clear();
             m_NotificationContents.Clear();
             m_SyncListAndUI.Clear();
+            m_rowParent.Clear();
             int count = listArea.Controls.Count;
             // Disposing a control removes it from its parent's collection, so going backwards
             // keeps the remaining indices valid.
@@ -541,6 +545,9 @@ namespace Aldavo.StdUI {
         protected override void Dispose(bool disposing) {
             if (disposing && (this.components != null)) {
                 this.components.Dispose();
+            }
+            if (disposing && MainForm.mainForm != null) {
+                MainForm.mainForm.SkinningListeners -= this.SkinnifyMe;
             }
             base.Dispose(disposing);
         }

@@ -89,8 +89,8 @@ namespace Aldavo.StdUI
             {
                 try
                 {
-                    // The manager is built once from m_language; later changes to the namespace do
-                    // not rebuild it.
+                    // The manager is built from m_language, again after each change of the
+                    // namespace.
                     if (m_resourceManager == null)
                     {
 
@@ -141,9 +141,11 @@ namespace Aldavo.StdUI
             }
             set
             {
-                // Listeners are told after the new namespace is stored so they read the updated
-                // value.
+                // Listeners are told after the new namespace, its language (the last part) and
+                // a cleared manager are stored, so they read the new language's strings.
                 m_namespace = value;
+                m_language = value.Substring(value.LastIndexOf('.') + 1);
+                m_resourceManager = null;
 
                 try
                 {

@@ -466,13 +466,14 @@ namespace Aldavo.StdUI
                 }
                 catch (Exception)
                 {
-                    // ignore actual error; just forget to save history
+                    // ignore actual error; just forget to save history and keep the encrypted
+                    // copy of the last one
+                    return;
                 }
             }
 
             // The plain XML is encrypted to the extensionless name and then removed, so only the
-            // encrypted copy remains on disk. This runs even after a failed write, which may leave
-            // a partial file.
+            // encrypted copy remains on disk.
             Encrypt(fileName, RemoveFileExtension(fileName));
 
             File.Delete(fileName);

@@ -270,6 +270,7 @@ namespace Aldavo.StdUI
 				openFileDialog1.Multiselect = true;
 				openFileDialog1.ShowDialog();
 				ImportFile(openFileDialog1.FileNames, true);
+				openFileDialog1.Dispose();
 			}
 			return AldavoError.NO_ERROR;
 		}
@@ -1147,8 +1148,10 @@ namespace Aldavo.StdUI
 				catch (System.Exception x)
 				{
 					// An exception ends the whole batch: files already copied stay, the rest are
-					// skipped, and EndUpdate is not reached on this path.
+					// skipped, and the error is returned.
 					TRACE.LINE(x.ToString());
+					m_MyDownloadsWindow.EndUpdate();
+					error = AldavoError.GENERAL_ERROR;
 				}
 			}
 			else
@@ -2110,8 +2113,8 @@ namespace Aldavo.StdUI
 				m_MyDownloadsWindow.PhoneTree.addChild(appfolder);
 			}
 			appfolder.clearChilds();
-			// m_appList is null until the first GetFileList result arrives.
-			foreach (ApplicationInfo appInfo in m_appList)
+			// m_appList is null until a GetFileList result arrives; the folders are drawn without it.
+			foreach (ApplicationInfo appInfo in m_appList ?? new List<ApplicationInfo>())
 			{
 				string key = appInfo.Name;
 				TreeNode folder = FindChildWithTag(appfolder, key, true);

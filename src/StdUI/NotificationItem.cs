@@ -17,9 +17,12 @@ namespace Aldavo.StdUI
         /// send this key.
         /// </summary>
         private string myHistoryDataKey = string.Empty;
+        private ToolTip myToolTip = new ToolTip();
         public NotificationItem()
         {
             InitializeComponent();
+            // A row starts without a command, so without the action button.
+            NotificationCommandItem = null;
             // Button images are loaded only when a language object exists.
             if (Singletons.LangObj != null)
             {
@@ -34,10 +37,9 @@ namespace Aldavo.StdUI
             set
             {
                 myNotificationMessageLabel.Text = value;
-                // The font is replaced on every set, and the tooltip repeats the full message.
+                // The font is replaced on every set, and the row's tooltip repeats the full message.
                 myNotificationMessageLabel.Font = new Font("Nokia Sans", 8.25f, FontStyle.Regular);
-                ToolTip tp = new ToolTip();
-                tp.SetToolTip(myNotificationMessageLabel, value);
+                myToolTip.SetToolTip(myNotificationMessageLabel, value);
             }
         }
         public NotificationsWindow.OnNotificationTransfer NotificationCommandItem
@@ -113,6 +115,10 @@ namespace Aldavo.StdUI
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                myToolTip.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -198,6 +198,7 @@ namespace Aldavo.StdUI
 									// Removing from Controls invalidates the enumerator, so the
 									// loop must break right after the single removal.
 									myBgPanel.Controls.Remove(item);
+									item.Dispose();
 									if (myBgPanel.Controls.Count > 0)
 									{
 										myBgPanel.Controls[0].BringToFront();

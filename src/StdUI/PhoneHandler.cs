@@ -33,7 +33,7 @@ namespace Aldavo.StdUI
         /// <summary>
         /// Phone list for combo box
         /// </summary>
-        private List<IDevice> m_DeviceList;
+        private List<IDevice> m_DeviceList = new List<IDevice>();
 
         /// <summary>
         /// Contains connected phone paths
@@ -93,7 +93,7 @@ namespace Aldavo.StdUI
                 case ECommandNumber.RemoveDevice:
                     {
                         IDevice device = (IDevice)item.Object;
-                        if (device.SerialNumber == ActiveDevice.SerialNumber)
+                        if (ActiveDevice != null && device.SerialNumber == ActiveDevice.SerialNumber)
                         {
                             m_activeDevice = null;
                         }
@@ -233,6 +233,7 @@ namespace Aldavo.StdUI
                             if (m_activeDevice == null)
                             {
                                 Singletons.MainFormObj.SetOnlineStatus(false);
+                                break;
                             }
 
                             // Start server connect
@@ -810,7 +811,7 @@ namespace Aldavo.StdUI
                         percent.ToString(), usedKBytes.ToString()));
             }
             
-            else if (devMemStatus.Count > 0)
+            else if (hddMemStatus.Count > 0)
             {// if ends
                 int percentDevice = GetPercent(devMemStatus);
                 int percentHard = GetPercent(hddMemStatus);

@@ -183,6 +183,11 @@ namespace Aldavo.StdUI
 
         public AldavoError ShowDialog(string fileName)
         {
+            // The dialog's controls belong to the UI thread, so the whole preview is set up there.
+            if (m_parent.InvokeRequired)
+            {
+                return (AldavoError)m_parent.Invoke(new Func<string, AldavoError>(ShowDialog), fileName);
+            }
             AldavoError status = AldavoError.OK;
             PreviewForm dialog = Singletons.MainFormObj.PreviewDlg;
             Size size = new Size();
@@ -265,10 +270,10 @@ namespace Aldavo.StdUI
                     dialog.ShowBuyButton(false);
                 }
 
-                if (m_parent.InvokeRequired)
-                {
-                    m_parent.Invoke(new ShowDialogEvent(dialog.ShowDialog), new object[] { m_parent });
-                }
+                dialog.ShowDialog(m_parent);
+                // The dialog is used again for the next preview; this picture and its file are freed.
+                dialog.ContentPreviewPanel.BackgroundImage = null;
+                contents.Dispose();
             }
             catch (Exception e)
             {

@@ -101,11 +101,14 @@ namespace Aldavo.StdUI
             m_progressBar.Size = new Size((int)progressLength, m_progressBar.Size.Height);
             // The end cap gets the filled image only when the bar exactly matches the track, which
             // happens only when step equals total. The height is never changed, so only the width
-            // decides. Nothing here puts the empty end cap back, so a later smaller step leaves
-            // whatever image was set last.
+            // decides. A smaller step puts the empty end cap back.
             if (m_progressBar.Size == m_progressBarBack.Size)
             {
                 m_progressEnd.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9049");
+            }
+            else
+            {
+                m_progressEnd.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9046");
             }
         }
 

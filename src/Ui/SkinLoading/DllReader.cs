@@ -44,10 +44,9 @@ namespace Aldavo.Ui.SkinLoading
 
 			// The embedded resource name repeats the theme three times, so the default theme is
 			// read from "Classic.Classic.Classic.resources".
-			m_currentSkin =
-				new ResourceSet(
-					m_rscAssy.GetManifestResourceStream(
-					theme + "." + theme + "." + theme + ".resources"));
+			System.IO.Stream stream = m_rscAssy.GetManifestResourceStream(
+					theme + "." + theme + "." + theme + ".resources");
+			m_currentSkin = (stream == null) ? null : new ResourceSet(stream);
 
 			if (m_currentSkin == null)
 				error = AldavoError.RSC_SKIN_MISSING;

@@ -73,7 +73,7 @@ namespace Aldavo.Ui.SkinLoading
                 if (reader.IsEmptyElement)
                     reader.Read(); // Empty element doesn't have any child nodes.
                 else
-                    reader.ReadEndElement(); //Continue to next node.
+                    reader.Skip(); // Past the end tag, to the next node.
 
                 returnValue = true;
             }

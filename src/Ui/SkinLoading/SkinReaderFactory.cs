@@ -56,9 +56,9 @@ namespace Aldavo.Ui.SkinLoading
             else if (isNSeries)
             {
                 reader = new DllReader();
-                // The default theme is tried only when NSeries.dll fails to open, because &&
-                // short-circuits on the first successful open.
-                if (reader.OpenArchive(theSkinsFolder + "NSeries.dll", "NSeries") != 0 &&
+                // The default theme is tried only when NSeries.dll is missing or fails to open,
+                // because && short-circuits on the first successful open.
+                if ((!File.Exists(theSkinsFolder + "NSeries.dll") || reader.OpenArchive(theSkinsFolder + "NSeries.dll", "NSeries") != 0) &&
                     reader.OpenArchive(theSkinsFolder + settings.DefaultTheme + ".dll", settings.DefaultTheme) != 0)
                 {
                     throw new Exception("Unable to open dll resource archive.");

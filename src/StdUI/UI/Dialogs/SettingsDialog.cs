@@ -120,6 +120,8 @@ namespace Aldavo.StdUI.UI.Dialogs
         private void OnClose(object sender, FormClosedEventArgs e)
         {
             MainForm.mainForm.DimUI(false);
+            // A closed dialog is not shown again, so it takes no more skin changes.
+            MainForm.mainForm.SkinningListeners -= SkinnifyMe;
         }
 
         #endregion

@@ -52,6 +52,10 @@ namespace Aldavo.StdUI.UI.GenericControls
             {
                 components.Dispose();
             }
+            if (disposing && MainForm.mainForm != null)
+            {
+                MainForm.mainForm.SkinningListeners -= SkinnifyMe;
+            }
             base.Dispose(disposing);
         }
 
@@ -173,7 +177,10 @@ namespace Aldavo.StdUI.UI.GenericControls
             // Only the accept button remains, and the form has no CancelButton, so Escape does not
             // close the dialog.
             messageDialog.Controls.Remove(messageDialog.MyCancelButton);
-            return messageDialog.ShowDialog();
+            using (messageDialog)
+            {
+                return messageDialog.ShowDialog();
+            }
         } // ShowMessageDialog
         
         /// <summary>
@@ -197,7 +204,10 @@ namespace Aldavo.StdUI.UI.GenericControls
             confirmationDialog.Font = new Font("Nokia Sans", 8.25f, FontStyle.Regular);
             confirmationDialog.MyCancelButton.Text = cancelText.Equals(string.Empty) ? Singletons.LangObj.GetString("Disclaimer.Button.Decline") : cancelText;
             confirmationDialog.MyCancelButton.Font = new Font("Nokia Sans", 8.25f, FontStyle.Regular);
-            return confirmationDialog.ShowDialog();
+            using (confirmationDialog)
+            {
+                return confirmationDialog.ShowDialog();
+            }
         }
 
         /// <summary>
@@ -224,7 +234,10 @@ namespace Aldavo.StdUI.UI.GenericControls
             confirmationDialog.MyCancelButton.Font = new Font("Nokia Sans", 8.25f, FontStyle.Regular);
             confirmationDialog.MyCancelButton.Width = 80;
             confirmationDialog.MyCancelButton.Location = new Point(confirmationDialog.MyCancelButton.Location.X + 40, confirmationDialog.MyCancelButton.Location.Y);
-            return confirmationDialog.ShowDialog();
+            using (confirmationDialog)
+            {
+                return confirmationDialog.ShowDialog();
+            }
         } // ShowYesNoDialog
 
         /// <summary>
@@ -248,7 +261,10 @@ namespace Aldavo.StdUI.UI.GenericControls
             // AutoSize has changed the width after Text was set.
             errorDialog.MyAcceptButton.Location = new Point(errorDialog.Width / 2 - errorDialog.MyAcceptButton.Width / 2, errorDialog.MyAcceptButton.Location.Y);
             errorDialog.Controls.Remove(errorDialog.MyCancelButton);
-            return errorDialog.ShowDialog();
+            using (errorDialog)
+            {
+                return errorDialog.ShowDialog();
+            }
         } // ShowErrorDialog
 
         /// <summary>
@@ -279,7 +295,10 @@ namespace Aldavo.StdUI.UI.GenericControls
             disclaimerDialog.MyAcceptButton.Font = new Font("Nokia Sans", 8.25f, FontStyle.Regular);
             disclaimerDialog.MyCancelButton.Text = Singletons.LangObj.GetString("Disclaimer.Button.Decline");
             disclaimerDialog.MyCancelButton.Font = new Font("Nokia Sans", 8.25f, FontStyle.Regular);
-            return disclaimerDialog.ShowDialog();
+            using (disclaimerDialog)
+            {
+                return disclaimerDialog.ShowDialog();
+            }
         } // ShowDisclaimerDialog
         #endregion
 
