@@ -198,25 +198,9 @@ namespace Aldavo.StdUI {
             if (!m_rowParent.ContainsKey(control)) {
                 m_rowParent.Add(control, parent);
             }
+            // Each child, nested containers included, gets its handlers once, from the recursion.
             for (int index = 0; index < control.Controls.Count; index++) {
-                Control subControl = control.Controls[index];
-                // A nested container gets its handlers, and its children theirs, from the
-                // recursion alone; attaching them here too would raise each event twice.
-                if (subControl.Controls.Count > 0) {
-                    SetEventHandling(subControl, parent, tooltipText);
-                    continue;
-                }
-                subControl.MouseEnter += this.onMouseOverSubPanel;
-                subControl.Click += this.OnMouseClickSubPanel;
-                subControl.DoubleClick += this.OnDoubleClick;
-                subControl.MouseLeave += this.OnMouseLeaveSubPanel;
-                subControl.MouseDown += this.OnMouseDown;
-                subControl.MouseUp += this.OnMouseUp;
-                subControl.MouseMove += this.OnMouseMove;
-                if (!m_rowParent.ContainsKey(subControl)) {
-                    m_rowParent.Add(subControl, parent);
-                }
-                toolTip.SetToolTip(subControl, tooltipText);
+                SetEventHandling(control.Controls[index], parent, tooltipText);
             }
         }
 

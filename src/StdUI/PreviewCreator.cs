@@ -129,8 +129,6 @@ namespace Aldavo.StdUI
         {
         }
 
-        public delegate DialogResult ShowDialogEvent(Form form);
-
         public void ShowPreview(object stateInfo)
         {
             object[] pair = (object[])(stateInfo as object[]);
