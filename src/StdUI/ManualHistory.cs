@@ -166,7 +166,7 @@ namespace Aldavo.StdUI
         {
             get
             {
-                // recalculated on each read: a version may have been downloaded since (B92)
+                // recalculated on each read: a version may have been downloaded since
                 m_currentVersion = -1;
                 if (-1 == m_currentVersion)
                 {
