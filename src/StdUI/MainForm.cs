@@ -385,9 +385,9 @@ namespace Aldavo.StdUI
 
             // Each drop-down entry is cast to ToolStripMenuItem, so every entry in these menus
             // must be a menu item.
-            foreach (ToolStripMenuItem tsMI in mainMenu.Items)
+            foreach (ToolStripMenuItem topMenuItem in mainMenu.Items)
             {
-                foreach (ToolStripMenuItem dropDownItem in tsMI.DropDownItems)
+                foreach (ToolStripMenuItem dropDownItem in topMenuItem.DropDownItems)
                 {
                     dropDownItem.BackColor = SkinLoader.GetColor("COLOR1001");
                     dropDownItem.ForeColor = SkinLoader.GetColor("COLOR1004");
@@ -690,8 +690,7 @@ namespace Aldavo.StdUI
         {
             // SelectionChangeCommitted fires only on a user choice, so setting the combo from code
             // does not switch phones here. The combo index is passed as the phone index.
-            ComboBox sourceBox = ((ComboBox)sender);
-            Singletons.ControllerObj.PhoneHandler.ChangePhone(sourceBox.SelectedIndex);
+            Singletons.ControllerObj.PhoneHandler.ChangePhone(((ComboBox)sender).SelectedIndex);
         }
 
         public void OnUIEvent(CommandItem item, IEngine engine, ISettings settings)
@@ -778,9 +777,9 @@ namespace Aldavo.StdUI
         }
 
         //Is application online
-        public void SetOnlineStatus(bool status)
+        public void SetOnlineStatus(bool online)
         {
-            if (status)
+            if (online)
             {
                 onlineIcon.BackgroundImage = SkinLoader.GetBitmap("PNG10001");
                 myOnlineStatusLabel.Text = Singletons.LangObj.GetString("ConnectionStatus.Online");
@@ -805,10 +804,10 @@ namespace Aldavo.StdUI
 
             // Online shows the catalogue, browse, favourites and mini-browser windows, and offline
             // hides them. This runs for both states.
-            catalogWindow.Visible = status;
-            browseWindow.Visible = status;
-            this.FavouritesWindow.Visible = status;
-            miniWebBrowser.Visible = status;
+            catalogWindow.Visible = online;
+            browseWindow.Visible = online;
+            this.FavouritesWindow.Visible = online;
+            miniWebBrowser.Visible = online;
         }
 
         //Load device image bitmap (invisible normally)
@@ -896,14 +895,12 @@ namespace Aldavo.StdUI
         private Bitmap ReadDeviceImage(string deviceModelName)
         {
             Bitmap image = null;
-            string bytes = String.Empty;
-
-            bytes = Folders.GetDevicesFolder() + Path.DirectorySeparatorChar + deviceModelName + "_device.zip";
+            string archivePath = Folders.GetDevicesFolder() + Path.DirectorySeparatorChar + deviceModelName + "_device.zip";
 
             // A missing or unreadable archive gives null here, and the skin's default phone bitmap
             // is used instead. This method therefore never returns null unless that skin bitmap is
             // null.
-            if ((image = ReadDeviceImageFromArchive(bytes)) == null)
+            if ((image = ReadDeviceImageFromArchive(archivePath)) == null)
             {
                 image = SkinLoader.GetBitmap("PNG2014");
             }
@@ -918,9 +915,9 @@ namespace Aldavo.StdUI
 
             try
             {
-                // The image is read only when OpenArchive returns 0. CloseArchive runs in every
+                // The image is read only when OpenArchive returns OK. CloseArchive runs in every
                 // case, including a failed open.
-                if (reader.OpenArchive(archiveName, null) == 0)
+                if (reader.OpenArchive(archiveName, null) == (uint)AldavoError.OK)
                 {
                     image = reader.GetDeviceImage();
                 }
@@ -958,17 +955,17 @@ namespace Aldavo.StdUI
                 {
                     m_DeviceImage = value;
                     m_DeviceImageDimmed = new Bitmap(m_DeviceImage);
-                    for (int height = 0; height < m_DeviceImageDimmed.Height; height++)
+                    for (int y = 0; y < m_DeviceImageDimmed.Height; y++)
                     {
-                        for (int width = 0; width < m_DeviceImageDimmed.Width; width++)
+                        for (int x = 0; x < m_DeviceImageDimmed.Width; x++)
                         {
-                            Color oldColor = m_DeviceImage.GetPixel(width, height);
+                            Color oldColor = m_DeviceImage.GetPixel(x, y);
                             if (oldColor.A > 0)
                             {
                                 // Every pixel that is not fully transparent gets alpha 64 and
                                 // keeps its colour. Fully transparent pixels are left as they are,
                                 // so the outline does not change.
-                                m_DeviceImageDimmed.SetPixel(width, height, Color.FromArgb(64, oldColor.R, oldColor.G, oldColor.B));
+                                m_DeviceImageDimmed.SetPixel(x, y, Color.FromArgb(64, oldColor.R, oldColor.G, oldColor.B));
                             }
                         }
                     }
@@ -1007,38 +1004,38 @@ namespace Aldavo.StdUI
             if (hdc == IntPtr.Zero)
                 return;
 
-            Graphics doubleBuffer = Graphics.FromHdc(hdc);
+            Graphics graphics = Graphics.FromHdc(hdc);
 
             // Move and resize title bar to cover borders and original title and system buttons
 
             Rectangle rect = new Rectangle(new Point(0, 0), Singletons.MainFormObj.Size);
-            Pen p = new Pen(SkinLoader.GetColor("COLOR1000"));
-            p.Width = 8;
-            doubleBuffer.DrawRectangle(p, new Rectangle(new Point(0, 0), new Size(rect.Width, rect.Height)));
+            Pen borderPen = new Pen(SkinLoader.GetColor("COLOR1000"));
+            borderPen.Width = 8;
+            graphics.DrawRectangle(borderPen, new Rectangle(new Point(0, 0), new Size(rect.Width, rect.Height)));
 
             int borderWidth = (Singletons.MainFormObj.Width - Singletons.MainFormObj.ClientSize.Width) / 2;
             int titleHeight = Singletons.MainFormObj.Height - Singletons.MainFormObj.ClientSize.Height - borderWidth;
 
 
             Bitmap topBitmap = SkinLoader.GetCombinedBitmap("PNG1000", "PNG1001", "PNG1002");
-            doubleBuffer.DrawImage(topBitmap, new Rectangle(0, 0, rect.Width, titleHeight));
+            graphics.DrawImage(topBitmap, new Rectangle(0, 0, rect.Width, titleHeight));
 
             Icon logo = Singletons.MainFormObj.Icon;
             Rectangle logoPos = new Rectangle(10, 8, titleHeight / 2, titleHeight / 2);
-            doubleBuffer.DrawIcon(logo, logoPos);
+            graphics.DrawIcon(logo, logoPos);
 
             Font titleFont = new Font("Nokia Sans", 10, FontStyle.Bold);
-            SolidBrush fontColor = new SolidBrush(Color.White);
+            SolidBrush titleBrush = new SolidBrush(Color.White);
             Point fontPos = new Point(36, 6);
 
             string myTitle = Singletons.MainFormObj.Text;
 
-            doubleBuffer.DrawString(myTitle, titleFont, fontColor, (PointF)fontPos);
+            graphics.DrawString(myTitle, titleFont, titleBrush, fontPos);
 
-            DrawSystemButtons(ref doubleBuffer);
+            DrawSystemButtons(ref graphics);
 
             // The Graphics is disposed before the DC is released, because it draws on that DC.
-            doubleBuffer.Dispose();
+            graphics.Dispose();
 
             Win32API.ReleaseDC(Singletons.MainFormObj.Handle, hdc);
         }
@@ -1047,25 +1044,25 @@ namespace Aldavo.StdUI
         /// Three 18 px buttons are drawn right to left, 5 px from the right edge and 8 px from the
         /// top. With Width 1110 they land at x = 1087, 1069 and 1051.
         /// </summary>
-        static void DrawSystemButtons(ref Graphics doubleBuffer)
+        static void DrawSystemButtons(ref Graphics graphics)
         {
-            int w = 18;
-            int spacing = 5;
+            int buttonSize = 18;
+            int rightMargin = 5;
 
             Bitmap btnSource = SkinLoader.GetBitmap("PNG1009");
-            Rectangle btnPos = new Rectangle(Singletons.MainFormObj.Width - spacing - w, 8, w, w);
+            Rectangle btnPos = new Rectangle(Singletons.MainFormObj.Width - rightMargin - buttonSize, 8, buttonSize, buttonSize);
 
-            doubleBuffer.DrawImage(btnSource, btnPos);
+            graphics.DrawImage(btnSource, btnPos);
 
             btnSource = SkinLoader.GetBitmap("PNG1008");
-            btnPos = new Rectangle(Singletons.MainFormObj.Width - spacing - w * 2, 8, w, w);
+            btnPos = new Rectangle(Singletons.MainFormObj.Width - rightMargin - buttonSize * 2, 8, buttonSize, buttonSize);
 
-            doubleBuffer.DrawImage(btnSource, btnPos);
+            graphics.DrawImage(btnSource, btnPos);
 
             btnSource = SkinLoader.GetBitmap("PNG1006");
-            btnPos = new Rectangle(Singletons.MainFormObj.Width - spacing - w * 3, 8, w, w);
+            btnPos = new Rectangle(Singletons.MainFormObj.Width - rightMargin - buttonSize * 3, 8, buttonSize, buttonSize);
 
-            doubleBuffer.DrawImage(btnSource, btnPos);
+            graphics.DrawImage(btnSource, btnPos);
         }
 
         #endregion new file
@@ -1097,14 +1094,13 @@ namespace Aldavo.StdUI
 
         private void refreshContentToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            CommandItem um = new CommandItem(ECommandNumber.ECmdUpdateManager);
+            CommandItem updateManager = new CommandItem(ECommandNumber.ECmdUpdateManager);
             // Both commands are queued and their tickets registered with the controller so their
             // results are handled. The manager update is queued before the device refresh.
-            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(um));
+            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(updateManager));
 
             CommandItem refreshDevices = new CommandItem(ECommandNumber.ECmdGetDevices);
-            ulong refreshDevicesTicket = Singletons.EngineObj.EnqueueCommand(refreshDevices);
-            Singletons.ControllerObj.MakeTicketKnown(refreshDevicesTicket);
+            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(refreshDevices));
         }
 
         void OnClickIncompatibleDeviceLink(object sender, LinkLabelLinkClickedEventArgs e)
@@ -1137,8 +1133,7 @@ namespace Aldavo.StdUI
             {
                 dlg.AddPhone(phoneName);
             }
-            DialogResult res = dlg.ShowDialog();
-            if (res == DialogResult.OK)
+            if (dlg.ShowDialog() == DialogResult.OK)
             {
                 Singletons.ControllerObj.PhoneHandler.DeleteDevice(dlg.GetSelectedIndex());
             }
@@ -1155,9 +1150,7 @@ namespace Aldavo.StdUI
         {
             DeleteFavorites dlg = new DeleteFavorites();
             dlg.AddFavorites(FavouritesWindow.GetFavoriteNames(), FavouritesWindow.GetFavoriteIcons(), FavouritesWindow.GetFavoriteTags());
-            DialogResult res = dlg.ShowDialog();
-
-            if (res == DialogResult.OK)
+            if (dlg.ShowDialog() == DialogResult.OK)
             {
                 List<object> selectedFavorites = dlg.GetSelectedTags();
                 // The event fires only when at least one favourite is selected, the deletion is
@@ -1179,8 +1172,8 @@ namespace Aldavo.StdUI
         {
             // The help file name is built from the current language setting. For "en" this gives
             // Download_For_PC_en.chm in the help folder.
-            string app = Folders.GetHelpFolder() + "\\Download_For_PC_" + Singletons.SettingsObj.Language + ".chm";
-            Help.ShowHelp(this, app);
+            string helpFilePath = Folders.GetHelpFolder() + "\\Download_For_PC_" + Singletons.SettingsObj.Language + ".chm";
+            Help.ShowHelp(this, helpFilePath);
         }
 
         private void settingsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1217,8 +1210,7 @@ namespace Aldavo.StdUI
         public int countNotificationItems()
         {
             int items = 0;
-            Control.ControlCollection controls = myNotificationsWindow.myBgPanel.Controls;
-            foreach (Control control in controls)
+            foreach (Control control in myNotificationsWindow.myBgPanel.Controls)
             {
                 if (control is NotificationItem)
                 {
@@ -1237,8 +1229,7 @@ namespace Aldavo.StdUI
         public int countDownloadStatusItems()
         {
             int items = 0;
-            Control.ControlCollection controls = myDownloadsPanel.myBackPanel.Controls;
-            foreach (Control control in controls)
+            foreach (Control control in myDownloadsPanel.myBackPanel.Controls)
             {
                 if (control is DownloadsItem)
                 {
@@ -2388,16 +2379,15 @@ namespace Aldavo.StdUI
             {
                 for (int y = yStart; y < yEnd; y++)
                 {
-                    Color overlapColor = smaller.GetPixel(x - xStart, y - yStart);
-                    Color associateColor = larger.GetPixel(x, y);
+                    Color overlayColor = smaller.GetPixel(x - xStart, y - yStart);
+                    Color baseColor = larger.GetPixel(x, y);
                     // Colour channels of the two pixels are summed, and alpha comes from the
                     // overlay pixel alone, so the base pixel's alpha is replaced.
-                    int r = overlapColor.R + associateColor.R;
-                    int g = overlapColor.G + associateColor.G;
-                    int b = overlapColor.B + associateColor.B;
-                    int a = overlapColor.A;
-                    Color newColor = Color.FromArgb(a, r, g, b);
-                    blendedPicture.SetPixel(x, y, newColor);
+                    int r = overlayColor.R + baseColor.R;
+                    int g = overlayColor.G + baseColor.G;
+                    int b = overlayColor.B + baseColor.B;
+                    int a = overlayColor.A;
+                    blendedPicture.SetPixel(x, y, Color.FromArgb(a, r, g, b));
                 }
             }
 
