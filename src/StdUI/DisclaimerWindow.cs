@@ -11,7 +11,7 @@ namespace Aldavo.StdUI
 {
     public partial class DisclaimerWindow : SubWindow
     {
-        public new MainForm.ClickEvent ClickCancel;
+        public MainForm.ClickEvent ClickCancel;
 
         public DisclaimerWindow()
         {

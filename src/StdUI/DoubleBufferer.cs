@@ -44,13 +44,12 @@ namespace Aldavo.StdUI
             }
             // SetStyle is protected on Control, so it is reached through reflection to set styles
             // on controls this code does not derive from.
-            Type dgvType = typeof(Control);
-            MethodInfo pi = dgvType.GetMethod("SetStyle", BindingFlags.Instance | BindingFlags.NonPublic);
+            MethodInfo setStyleMethod = typeof(Control).GetMethod("SetStyle", BindingFlags.Instance | BindingFlags.NonPublic);
             // UserPaint together with AllPaintingInWmPaint and DoubleBuffer makes the control
             // paint off-screen, and ResizeRedraw repaints it on every resize. Tab controls and
             // browsers are drawn by the system, which UserPaint would stop, so they do without it.
             ControlStyles userPaint = (control is TabControl || control is WebBrowser) ? 0 : ControlStyles.UserPaint;
-            pi.Invoke(control, new object[] {userPaint |
+            setStyleMethod.Invoke(control, new object[] {userPaint |
                                               ControlStyles.ResizeRedraw |
                                               ControlStyles.AllPaintingInWmPaint |
                                               ControlStyles.DoubleBuffer, true

@@ -50,7 +50,7 @@ namespace Aldavo.StdUI
         {
             // This runs on every skin change and also re-reads the header text. Unlike the
             // constructor, it does not check LangObj for null.
-            this.BackgroundImage = (Image)SkinGetter.GetColorSlide("COLOR11000", "COLOR11001", true);
+            this.BackgroundImage = SkinGetter.GetColorSlide("COLOR11000", "COLOR11001", true);
             this.BackgroundImageLayout = ImageLayout.Stretch;
             this.myDownloadWindowHeaderLabel.Font = new Font("Nokia Sans", 10f, System.Drawing.FontStyle.Bold);
             this.myDownloadWindowHeaderLabel.Text = Singletons.LangObj.GetString("DownloadsPanel.Header");
@@ -114,8 +114,7 @@ namespace Aldavo.StdUI
                 // ResumeLayout below.
                 this.myBackPanel.SuspendLayout();
 
-                DownloadsItem item;
-                item = new DownloadsItem(monitorable);
+                DownloadsItem item = new DownloadsItem(monitorable);
                 item.Dock = DockStyle.Top;
                 item.AutoSize = true;
                 item.BringToFront();

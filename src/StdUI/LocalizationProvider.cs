@@ -43,13 +43,13 @@ namespace Aldavo.StdUI
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="languageNamespace">Namespace of the resource</param>
-        public LocalizationProvider(string languageNamespace)
+        /// <param name="language">Language name, e.g. "de-DE"</param>
+        public LocalizationProvider(string language)
         {
             // The resource base name is the fixed prefix plus the language, e.g. "de-DE" gives
             // "Aldavo.StdUI.Language.Download.de-DE".
-            m_namespace = "Aldavo.StdUI.Language.Download." + languageNamespace;
-            m_language = languageNamespace;
+            m_namespace = "Aldavo.StdUI.Language.Download." + language;
+            m_language = language;
         }
 
 

@@ -41,36 +41,36 @@ namespace Aldavo.StdUI.SkinLoading
         /// </summary>
         public static Bitmap GetColorSlide(Color fromRGB, Color toRGB, bool vertical)
         {
-            int min = 64;
-            Bitmap result = new Bitmap(min, min);
+            int size = 64;
+            Bitmap result = new Bitmap(size, size);
 
             // Width and height must stay equal, because the horizontal branch uses the row counter
             // as the x coordinate.
-            for (int br1 = 0; br1 < result.Size.Height; br1++)
+            for (int line = 0; line < result.Size.Height; line++)
             {
                 // The step is divided by 64, not 63, so the last row reaches 63/64 of the way to
                 // toRGB. For example, 0 to 64 gives 0, 1, …, 63. The cast truncates, and the
                 // values stay between the two endpoints, within 0..255.
-                int r = (int)(fromRGB.R + br1 * ((double)(toRGB.R - fromRGB.R) / min));
-                int g = (int)(fromRGB.G + br1 * ((double)(toRGB.G - fromRGB.G) / min));
-                int b = (int)(fromRGB.B + br1 * ((double)(toRGB.B - fromRGB.B) / min));
+                int r = (int)(fromRGB.R + line * ((double)(toRGB.R - fromRGB.R) / size));
+                int g = (int)(fromRGB.G + line * ((double)(toRGB.G - fromRGB.G) / size));
+                int b = (int)(fromRGB.B + line * ((double)(toRGB.B - fromRGB.B) / size));
 
-                // Vertical fills row br1, so the colour changes from top to bottom. Otherwise it
-                // fills column br1, so the colour changes from left to right.
+                // Vertical fills the row at line, so the colour changes from top to bottom. Otherwise
+                // it fills the column at line, so the colour changes from left to right.
                 if (vertical)
                 {
-                    for (int br2 = 0; br2 < result.Size.Width; br2++)
+                    for (int pos = 0; pos < result.Size.Width; pos++)
                     {
                        // FromArgb with three arguments is fully opaque, so any alpha in the source
                        // colours is dropped.
-                       result.SetPixel(br2, br1, Color.FromArgb(r, g, b));
+                       result.SetPixel(pos, line, Color.FromArgb(r, g, b));
                     }
                 }
                 else
                 { 
-                    for (int br2 = 0; br2 < result.Size.Width; br2++)
+                    for (int pos = 0; pos < result.Size.Width; pos++)
                     {
-                        result.SetPixel(br1, br2, Color.FromArgb(r, g, b));
+                        result.SetPixel(line, pos, Color.FromArgb(r, g, b));
                     }
                 }
             }
@@ -87,11 +87,11 @@ namespace Aldavo.StdUI.SkinLoading
 
             Bitmap res = new Bitmap(64, 64);
 
-            for (int br1 = 0; br1 < 64; br1++)
+            for (int x = 0; x < 64; x++)
             {
-                for (int br2 = 0; br2 < 64; br2++)
+                for (int y = 0; y < 64; y++)
                 {
-                    res.SetPixel(br1,br2,src_color);
+                    res.SetPixel(x,y,src_color);
                 }
             }
 

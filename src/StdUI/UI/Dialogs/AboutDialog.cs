@@ -40,7 +40,7 @@ namespace Aldavo.StdUI.UI.Dialogs
                 this.Text = Singletons.MainFormObj.Text;
                 // The skin background is applied only when the main form exists. Otherwise the
                 // designer look remains.
-                this.BackgroundImage = (Image)Aldavo.StdUI.SkinLoading.SkinGetter.GetColorSlide("COLOR4002", "COLOR4003", true);
+                this.BackgroundImage = Aldavo.StdUI.SkinLoading.SkinGetter.GetColorSlide("COLOR4002", "COLOR4003", true);
                 this.BackgroundImageLayout = ImageLayout.Stretch;
             }
 
