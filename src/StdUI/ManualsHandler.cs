@@ -158,7 +158,7 @@ namespace Aldavo.StdUI
         /// </summary>
         private void OnListDownloaded(ManualHistory history, string listUri, uint status, string fileName)
         {
-            if (status != 0 || history != m_history)
+            if (status != (uint)EDownloadStatus.Downloaded || history != m_history)
             {
                 return;
             }
@@ -206,7 +206,7 @@ namespace Aldavo.StdUI
         /// </summary>
         private void OnDocumentDownloaded(VersionData version, ManualItem row, bool view, uint status, string fileName)
         {
-            if (status != 0 || version.Document.History != m_history)
+            if (status != (uint)EDownloadStatus.Downloaded || version.Document.History != m_history)
             {
                 return;
             }

@@ -1642,13 +1642,13 @@ namespace Aldavo.StdUI
 					ListItem.DataTag = history;
 					ListItem.Tag = history.Name;
 
-					bool hasIcon = history.ContentInPC;
+					bool contentInPC = history.ContentInPC;
 					bool downloadAgain = history.DownloadAgainButton;
 					bool isProtected = history.IsProtected;
             
 					string contentType = Singletons.LangObj.GetString(history.ContentType);
 
-					m_MyDownloadsWindow.AddRowHistoryFileList(history.Name, contentType, price, transferedWith, downloadTime, GetExtraText(history), ListItem, hasIcon, downloadAgain, isProtected, false);
+					m_MyDownloadsWindow.AddRowHistoryFileList(history.Name, contentType, price, transferedWith, downloadTime, GetExtraText(history), ListItem, contentInPC, downloadAgain, isProtected, false);
 
 					if (history.NotificationFlag)
 					{

@@ -46,7 +46,7 @@ namespace Aldavo.StdUI
         public MainForm.ClickEvent EventClickLaunchPC;
 
         /// <summary>The pages; the strip is hidden.</summary>
-        public TabControl downlodsTabControl;
+        public TabControl downloadsTabControl;
         /// <summary>PC files for the phone (page 0).</summary>
         public ListControl PCFileList;
         /// <summary>PC purchases (page 1).</summary>
@@ -109,7 +109,7 @@ namespace Aldavo.StdUI
         #region Component Designer generated code
         private void InitializeComponent()
         {
-            this.downlodsTabControl = new System.Windows.Forms.TabControl();
+            this.downloadsTabControl = new System.Windows.Forms.TabControl();
             this.m_mobilePage = new System.Windows.Forms.TabPage();
             this.m_pcPage = new System.Windows.Forms.TabPage();
             this.m_historyPage = new System.Windows.Forms.TabPage();
@@ -131,7 +131,7 @@ namespace Aldavo.StdUI
             this.m_setAsButton = new Aldavo.StdUI.AldavoButton();
             this.m_deleteMobileButton = new Aldavo.StdUI.AldavoButton();
             this.m_refreshMobileButton = new Aldavo.StdUI.AldavoButton();
-            this.downlodsTabControl.SuspendLayout();
+            this.downloadsTabControl.SuspendLayout();
             this.m_mobilePage.SuspendLayout();
             this.m_pcPage.SuspendLayout();
             this.m_historyPage.SuspendLayout();
@@ -141,17 +141,17 @@ namespace Aldavo.StdUI
             this.m_phoneButtons.SuspendLayout();
             this.SuspendLayout();
             // 
-            // downlodsTabControl: pages switched by index, strip turned off
+            // downloadsTabControl: pages switched by index, strip turned off
             // 
-            this.downlodsTabControl.Controls.Add(this.m_mobilePage);
-            this.downlodsTabControl.Controls.Add(this.m_pcPage);
-            this.downlodsTabControl.Controls.Add(this.m_historyPage);
-            this.downlodsTabControl.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.downlodsTabControl.ItemSize = new System.Drawing.Size(0, 1);
-            this.downlodsTabControl.Name = "downlodsTabControl";
-            this.downlodsTabControl.SelectedIndex = 0;
-            this.downlodsTabControl.SizeMode = System.Windows.Forms.TabSizeMode.Fixed;
-            this.downlodsTabControl.TabStop = false;
+            this.downloadsTabControl.Controls.Add(this.m_mobilePage);
+            this.downloadsTabControl.Controls.Add(this.m_pcPage);
+            this.downloadsTabControl.Controls.Add(this.m_historyPage);
+            this.downloadsTabControl.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.downloadsTabControl.ItemSize = new System.Drawing.Size(0, 1);
+            this.downloadsTabControl.Name = "downloadsTabControl";
+            this.downloadsTabControl.SelectedIndex = 0;
+            this.downloadsTabControl.SizeMode = System.Windows.Forms.TabSizeMode.Fixed;
+            this.downloadsTabControl.TabStop = false;
             // 
             // m_mobilePage
             // 
@@ -263,10 +263,10 @@ namespace Aldavo.StdUI
             // 
             // MyDownloadsTabs
             // 
-            this.Controls.Add(this.downlodsTabControl);
+            this.Controls.Add(this.downloadsTabControl);
             this.Name = "MyDownloadsTabs";
             this.Size = new System.Drawing.Size(681, 511);
-            this.downlodsTabControl.ResumeLayout(false);
+            this.downloadsTabControl.ResumeLayout(false);
             this.m_mobilePage.ResumeLayout(false);
             this.m_pcPage.ResumeLayout(false);
             this.m_historyPage.ResumeLayout(false);
@@ -351,10 +351,10 @@ namespace Aldavo.StdUI
         /// A purchase in the history (page 2): PC badge when the content is on the PC, Download
         /// again when offered; a new-item row offers Manage and Dismiss.
         /// </summary>
-        public void AddRowHistoryFileList(string name, string contentType, string price, string transferredWith, string downloadTime, string extraText, ListControlItem tag, bool hasIcon, bool downloadAgain, bool isProtected, bool notification)
+        public void AddRowHistoryFileList(string name, string contentType, string price, string transferredWith, string downloadTime, string extraText, ListControlItem tag, bool contentInPC, bool downloadAgain, bool isProtected, bool notification)
         {
             ArrayList cells = MakeCells(name, contentType, price, transferredWith, downloadTime);
-            if (hasIcon)
+            if (contentInPC)
             {
                 AddBadge(cells, "PNG9006");
             }

@@ -170,7 +170,7 @@ namespace Aldavo.StdUI
 			btnHistory.ForeColor = SkinGetter.GetColor("COLOR7001");
 			// Tab button images were just reloaded from the skin, so the selected-tab highlight is
 			// reapplied. A SelectedIndex of -1 leaves all buttons unselected.
-			SelectTab(DownloadTabs.downlodsTabControl.SelectedIndex);
+			SelectTab(DownloadTabs.downloadsTabControl.SelectedIndex);
        		windowText.ForeColor = SkinGetter.GetColor("COLOR7000");
 		}
 
@@ -182,7 +182,7 @@ namespace Aldavo.StdUI
 		}
 
 		/// <summary>
-		/// Index 0, 1 and 2 must match the page order in downlodsTabControl.
+		/// Index 0, 1 and 2 must match the page order in downloadsTabControl.
 		/// </summary>
 		private void TabButtonClick(object sender, System.EventArgs e)
 		{
@@ -220,7 +220,7 @@ namespace Aldavo.StdUI
 				default:
 					return;
 			}
-			DownloadTabs.downlodsTabControl.SelectTab(id);
+			DownloadTabs.downloadsTabControl.SelectTab(id);
 		}
 	}
 }
