@@ -332,10 +332,10 @@ namespace Aldavo.StdUI
 		
 		public void clearPrices()
 		{
-			int numof = m_pricePanel.Controls.Count;
+			int priceCount = m_pricePanel.Controls.Count;
 			// Disposes from the last index down, because disposing a child removes it from the
 			// collection and would shift the indices when walking forward.
-			for (int i=numof; i>0; i--)
+			for (int i=priceCount; i>0; i--)
 			{
 				m_pricePanel.Controls[i-1].Dispose();
 			}

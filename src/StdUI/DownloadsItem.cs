@@ -31,7 +31,6 @@ namespace Aldavo.StdUI
                 myMonitorable = monitorable;
                 myDownloadsItemNameLabel.Text = monitorable.Name;
                 myDownloadsItemNameLabel.Font = new System.Drawing.Font("Nokia Sans", 8.25f, FontStyle.Regular);
-                myDownloadsItemNameLabel.Font = new System.Drawing.Font("Nokia Sans", 8.25f, FontStyle.Regular);
                 ToolTip tooltip = new ToolTip();
                 tooltip.SetToolTip(myDownloadsItemNameLabel, monitorable.Name);
                 myDownloadStatusLabel.Text = Singletons.LangObj.GetString(monitorable.ActionDescription);
@@ -267,7 +266,7 @@ namespace Aldavo.StdUI
                                                                                 this.OnDownloadProgressChanged,
                                                                                 sender, progressPercentage, additionalData))
             {
-                return uint.MinValue;
+                return 0;
             }
             // The progress bar keeps its default 0 to 100 range, so the percentage must stay
             // inside it.
@@ -351,8 +350,7 @@ namespace Aldavo.StdUI
         /// </summary>
         private void OnMouseEnterTitle(object sender, EventArgs e)
         {
-            Label thisName = (Label)sender;
-            thisName.Parent.Focus();
+            ((Label)sender).Parent.Focus();
         }
 
         #endregion

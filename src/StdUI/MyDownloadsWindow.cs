@@ -200,11 +200,11 @@ namespace Aldavo.StdUI
 			}
 		}
 
-		public void SelectTab(int id)
+		public void SelectTab(int tabIndex)
 		{
 			// Every button is reset first, so at most one shows the selected image.
 			ResetTabButtons();
-			switch (id)
+			switch (tabIndex)
 			{				
 				case 0:
 					btnContent.BackgroundImage = SkinGetter.GetBitmap("PNG7004");
@@ -216,11 +216,11 @@ namespace Aldavo.StdUI
 				case 2:
 					btnHistory.BackgroundImage = SkinGetter.GetBitmap("PNG7004");
 					break;
-				// Any other id leaves all buttons reset and does not change the tab control.
+				// Any other index leaves all buttons reset and does not change the tab control.
 				default:
 					return;
 			}
-			DownloadTabs.downloadsTabControl.SelectTab(id);
+			DownloadTabs.downloadsTabControl.SelectTab(tabIndex);
 		}
 	}
 }

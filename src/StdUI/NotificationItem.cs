@@ -11,7 +11,7 @@ namespace Aldavo.StdUI
 {
     public class NotificationItem : UserControl 
     {
-        private NotificationsWindow.OnNotificationTransfer myCommandItem;
+        private NotificationsWindow.OnNotificationTransfer myNotificationAction;
         /// <summary>
         /// Stays empty until HistoryDataKey is set. Both the action button and the delete request
         /// send this key.
@@ -21,8 +21,8 @@ namespace Aldavo.StdUI
         public NotificationItem()
         {
             InitializeComponent();
-            // A row starts without a command, so without the action button.
-            NotificationCommandItem = null;
+            // A row starts without an action, so without the action button.
+            NotificationAction = null;
             // Button images are loaded only when a language object exists.
             if (Singletons.LangObj != null)
             {
@@ -42,15 +42,15 @@ namespace Aldavo.StdUI
                 myToolTip.SetToolTip(myNotificationMessageLabel, value);
             }
         }
-        public NotificationsWindow.OnNotificationTransfer NotificationCommandItem
+        public NotificationsWindow.OnNotificationTransfer NotificationAction
         {
-            get { return myCommandItem; }
+            get { return myNotificationAction; }
             set
             {
-                myCommandItem = value;
-                // A null command takes the action button out of the row, so its click handler
-                // never runs without a command.
-                if (myCommandItem == null)
+                myNotificationAction = value;
+                // A null action takes the action button out of the row, so its click handler
+                // never runs without an action.
+                if (myNotificationAction == null)
                     this.Controls.Remove(myNotificationButton);
                 else
                     this.Controls.Add(myNotificationButton);
@@ -60,28 +60,28 @@ namespace Aldavo.StdUI
 
         private void myNotificationButton_Click(object sender, EventArgs e)
         {
-            myCommandItem(myHistoryDataKey);
+            myNotificationAction(myHistoryDataKey);
         }
 
         private void myRemoveNotificationButton_Click(object sender, EventArgs e)
         {
             // The collection is taken first because Parent is null once this control is removed
             // below.
-            Control.ControlCollection col = this.Parent.Controls;
+            Control.ControlCollection parentControls = this.Parent.Controls;
             
             // Deletion is only queued here, keyed by the history key. The row leaves the view
             // immediately, without waiting for it.
-            CommandItem ci = new CommandItem(ECommandNumber.CMD_NOTIFICATION_KEY_DELETE_BY_BUTTON);
-            ci.Object2 = myHistoryDataKey;
-            Singletons.EngineObj.EnqueueCommand(ci);
+            CommandItem deleteCommand = new CommandItem(ECommandNumber.CMD_NOTIFICATION_KEY_DELETE_BY_BUTTON);
+            deleteCommand.Object2 = myHistoryDataKey;
+            Singletons.EngineObj.EnqueueCommand(deleteCommand);
             Singletons.MainFormObj.myNotificationsWindow.myItemsInNotificationsList.Remove(myHistoryDataKey);
 
             this.Parent.Controls.Remove(this);
             // Brings the first remaining row to the front. Nothing happens when this was the last
             // one.
-            if (col.Count > 0)
+            if (parentControls.Count > 0)
             {
-                col[0].BringToFront();
+                parentControls[0].BringToFront();
             }
         }
 
@@ -90,8 +90,7 @@ namespace Aldavo.StdUI
         /// </summary>
         private void OnMouseEnterTitle(object sender, EventArgs e)
         {
-            Label l = (Label)sender;
-            l.Parent.Focus();
+            ((Label)sender).Parent.Focus();
         }
 
         public string HistoryDataKey

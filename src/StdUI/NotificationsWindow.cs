@@ -393,7 +393,7 @@ namespace Aldavo.StdUI
 				//
 				this.SuspendLayout();
 				NotificationItem item1 = new NotificationItem();
-				item1.NotificationCommandItem = null;
+				item1.NotificationAction = null;
 				string notificationMessage = string.Empty;
             
 				// The handler picks the follow-up action. Mobile content is copied to the phone
@@ -407,7 +407,7 @@ namespace Aldavo.StdUI
 						notificationMessage = Singletons.LangObj.GetString("Notification.NewItemMobile");
 						notificationMessage = string.Format(notificationMessage,
 							((HistoryData)notification.CommandItem.Object).Name);
-						item1.NotificationCommandItem = 
+						item1.NotificationAction = 
 							new OnNotificationTransfer(StartTransfer);
 					}
 					else
@@ -415,7 +415,7 @@ namespace Aldavo.StdUI
 						notificationMessage = Singletons.LangObj.GetString("Notification.NewItemPC");
 						notificationMessage = string.Format(notificationMessage,
 							((HistoryData)notification.CommandItem.Object).Name);
-						item1.NotificationCommandItem = 
+						item1.NotificationAction = 
 							new OnNotificationTransfer(StartExecute);
 					}
 					
@@ -435,7 +435,7 @@ namespace Aldavo.StdUI
 					// HistoryDataKey carries the download identifier here. The StartDownload
 					// delegate looks it up in the download map, not the history map.
 					item1.HistoryDataKey = ((global::Common.FileDownload)notification.CommandItem.Object).Identifier;
-					item1.NotificationCommandItem = 
+					item1.NotificationAction = 
 						new OnNotificationTransfer(StartDownload);
 					// An older item already on screen keeps the same key, so clicking either item
 					// starts the newest FileDownload.

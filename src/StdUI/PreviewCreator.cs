@@ -61,8 +61,8 @@ namespace Aldavo.StdUI
 
             if (entity.Preview != null && entity.Preview.Count > 0)
             {
-                string urlencoded = HttpUtility.UrlEncode(((Common.DataTypes.Preminet20.Uri)entity.Preview["0"]).UriAddress);
-                FileDownload download = new FileDownload(((Common.DataTypes.Preminet20.Uri)entity.Preview["0"]).UriAddress, urlencoded, Singletons.EngineObj, Singletons.SettingsObj, Folders.GetTempFolder(Singletons.SettingsObj) + "\\");
+                string urlencoded = HttpUtility.UrlEncode(entity.Preview["0"].UriAddress);
+                FileDownload download = new FileDownload(entity.Preview["0"].UriAddress, urlencoded, Singletons.EngineObj, Singletons.SettingsObj, Folders.GetTempFolder(Singletons.SettingsObj) + "\\");
                 download.DontResolveFileName = true;
                 download.ExtensionRequired = true;
                 download.AddProgressCompletedListener(new ProgressCompletedHandler(download_DownloadCompletedEvent));
@@ -94,7 +94,7 @@ namespace Aldavo.StdUI
 
                     if (mime.Equals(String.Empty))
                     {
-                        mime = ((Common.DataTypes.Preminet20.Uri)entity.Preview["0"]).Mime;
+                        mime = entity.Preview["0"].Mime;
                     }
                     
                     if (mime.Equals(String.Empty))
@@ -109,7 +109,6 @@ namespace Aldavo.StdUI
 
         private void DownloadFailed(UInt32 status)
         {
-            LocalizationProvider lang = Singletons.LangObj;
 
             if ((UInt32)DLSTATUS.DLSTATUS_ERROR_SOCKET == status)
             {
@@ -131,7 +130,7 @@ namespace Aldavo.StdUI
 
         public void ShowPreview(object stateInfo)
         {
-            object[] pair = (object[])(stateInfo as object[]);
+            object[] pair = stateInfo as object[];
             string fileName = pair[0] as string;
             string mimeType = pair[1] as string;
 
@@ -156,7 +155,7 @@ namespace Aldavo.StdUI
                 try
                 {
                     DataEntity entity = m_catalogNode.GetEntity();
-                    string address = ((Common.DataTypes.Preminet20.Uri)entity.Preview["0"]).UriAddress;
+                    string address = entity.Preview["0"].UriAddress;
                     if (!IsWebAddress(address))
                     {
                         throw new InvalidOperationException("Preview address is not a web address.");
@@ -166,7 +165,6 @@ namespace Aldavo.StdUI
                 catch (Exception e)
                 {
                     devtools.TRACE.LINE(e.ToString());
-                    LocalizationProvider lang = Singletons.LangObj;
                     BaseDialog.ShowErrorDialog(m_parent, "", "ErrorMsg.Preview");
                 }
             }
@@ -198,7 +196,7 @@ namespace Aldavo.StdUI
             {
                 Aldavo.Ui.SkinLoading.ZipDeviceReader skinReader = new Aldavo.Ui.SkinLoading.ZipDeviceReader();
                 string archivePath = Folders.GetDevicesFolder() + "\\" + Singletons.ControllerObj.ActiveDevice.DeviceModel + "_device.zip";
-                bool ok = (0 == skinReader.OpenArchive(archivePath, null));
+                bool ok = ((uint)AldavoError.OK == skinReader.OpenArchive(archivePath, null));
                 
                 if (ok)
                 {
@@ -241,7 +239,6 @@ namespace Aldavo.StdUI
                 dialog.ContentPreviewPanel.Location = loc;
                 dialog.ContentPreviewPanel.BackgroundImage = contents;
                 dialog.ContentPreviewPanel.BackgroundImageLayout = ImageLayout.Stretch;
-                dialog.ContentPreviewPanel.Location = loc;
 
                 dialog.DevicePreviewPanel.Size = new Size(preview.Width, preview.Height);
                 dialog.DevicePreviewPanel.BackgroundImage = preview;
@@ -273,9 +270,8 @@ namespace Aldavo.StdUI
                 dialog.ContentPreviewPanel.BackgroundImage = null;
                 contents.Dispose();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                LocalizationProvider lang = Singletons.LangObj;
                 BaseDialog.ShowErrorDialog(m_parent, "", "ErrorMsg.Failed.General");
             }
 

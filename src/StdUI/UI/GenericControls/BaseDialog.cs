@@ -281,8 +281,7 @@ namespace Aldavo.StdUI.UI.GenericControls
         {
             BaseDialog disclaimerDialog = new BaseDialog( mainForm, title, header, message );
 
-            // entity must be a LocalEntity, otherwise the cast throws InvalidCastException.
-            string iconName = ((Aldavo.Common.DataTypes.Preminet20.LocalEntity)entity).Name;
+            string iconName = entity.Name;
             // The icon is either returned now or delivered later through the SetIcon callback.
             // Both paths end in SetIcon.
             Bitmap icon = Singletons.ControllerObj.IconManager.ResolveIcon(entity, catalog, ref iconName, new IconManager.IconSetter(disclaimerDialog.SetIcon));
@@ -360,7 +359,7 @@ namespace Aldavo.StdUI.UI.GenericControls
         /// </summary>
         public virtual void SkinnifyMe()
         {
-            this.BackgroundImage = (Image)SkinGetter.GetColorSlide("COLOR4002", "COLOR4003", true);
+            this.BackgroundImage = SkinGetter.GetColorSlide("COLOR4002", "COLOR4003", true);
             this.BackgroundImageLayout = ImageLayout.Stretch;
         }
 
