@@ -51,9 +51,9 @@ namespace Aldavo.StdUI
         public override void SkinnifyMe()
         {
             base.SkinnifyMe();
-            m_progressStart.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9044");
-            m_progressBarBack.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9045");
-            m_progressEnd.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9046");
+            m_progressStart.BackgroundImage = SkinGetter.GetBitmap("PNG9044");
+            m_progressBarBack.BackgroundImage = SkinGetter.GetBitmap("PNG9045");
+            m_progressEnd.BackgroundImage = SkinGetter.GetBitmap("PNG9046");
             // Assigning the property to itself reruns SetAskNotToDisconnect, so the notice icon
             // and text are fetched from the newly loaded skin while the current mode is kept.
             AskNotToDisconnect = AskNotToDisconnect; // this adjusts images and text
@@ -92,23 +92,23 @@ namespace Aldavo.StdUI
 
             // The filled bar and the start cap images are set on every visible step rather than in
             // SkinnifyMe. SkinnifyMe puts the empty start cap back until the next step is set.
-            m_progressBar.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9048");
-            m_progressStart.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9047");
+            m_progressBar.BackgroundImage = SkinGetter.GetBitmap("PNG9048");
+            m_progressStart.BackgroundImage = SkinGetter.GetBitmap("PNG9047");
             // Width scales linearly with step/total against the backing track. With the 83-pixel
             // track, step 2 of 3 gives 2/3 × 83 = 55.33, truncated to 55. A total of zero is not
             // guarded: the double division yields infinity or NaN before the int cast.
-            double progressLength = (((double)step) / (double)total) * m_progressBarBack.Size.Width;
+            double progressLength = ((double)step / total) * m_progressBarBack.Size.Width;
             m_progressBar.Size = new Size((int)progressLength, m_progressBar.Size.Height);
             // The end cap gets the filled image only when the bar exactly matches the track, which
             // happens only when step equals total. The height is never changed, so only the width
             // decides. A smaller step puts the empty end cap back.
             if (m_progressBar.Size == m_progressBarBack.Size)
             {
-                m_progressEnd.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9049");
+                m_progressEnd.BackgroundImage = SkinGetter.GetBitmap("PNG9049");
             }
             else
             {
-                m_progressEnd.BackgroundImage = (System.Drawing.Image)SkinGetter.GetBitmap("PNG9046");
+                m_progressEnd.BackgroundImage = SkinGetter.GetBitmap("PNG9046");
             }
         }
 
@@ -121,7 +121,7 @@ namespace Aldavo.StdUI
             if (warn)
             {
                 m_AssureText.Text = Singletons.LangObj.GetString("ErrorMsg.Failed.DeviceNotConnected");
-                m_AssureIcon.Image = (System.Drawing.Image)SkinGetter.GetBitmap("PNG10012");
+                m_AssureIcon.Image = SkinGetter.GetBitmap("PNG10012");
             }
             else
             {
@@ -150,12 +150,12 @@ namespace Aldavo.StdUI
             if (ask)
             {
                 m_AssureText.Text = Singletons.LangObj.GetString("Purchase.DoNotDisconnect");
-                m_AssureIcon.Image = (System.Drawing.Image)SkinGetter.GetBitmap("PNG10003");
+                m_AssureIcon.Image = SkinGetter.GetBitmap("PNG10003");
             }
             else
             {
                 m_AssureText.Text = Singletons.LangObj.GetString("Purchase.SSLConnection");
-                m_AssureIcon.Image = (System.Drawing.Image)SkinGetter.GetBitmap("PNG10002");
+                m_AssureIcon.Image = SkinGetter.GetBitmap("PNG10002");
             }
         }
 

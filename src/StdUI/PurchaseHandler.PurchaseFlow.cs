@@ -42,12 +42,12 @@ namespace Aldavo.StdUI
             switch (item.CommandNumber)
             {
                 case ECommandNumber.MainPanel_ActiveDevice :
-                    IDevice d = item.Object as IDevice;
+                    IDevice activeDevice = item.Object as IDevice;
                     // Shows the warning and dims the action button when the purchase needs the
                     // phone and the active device is another one or not connected.
                     // m_PurchaseComplete keeps the action button in its finished state.
-                    if (d != null && m_bConnectionRequired && (m_PhoneSerial != d.SerialNumber || 
-                                      !d.IsConnected))
+                    if (activeDevice != null && m_bConnectionRequired && (m_PhoneSerial != activeDevice.SerialNumber || 
+                                      !activeDevice.IsConnected))
                     {
                         m_PurchaseForm.SetActionButtonState(!m_PurchaseComplete, true);
                         EnableWarning();
@@ -93,7 +93,7 @@ namespace Aldavo.StdUI
         public AldavoError ClickEventPreview(object target, object sender)
         {
             // The PreviewCreator instance is not kept here; the call always reports success.
-            PreviewCreator p = new PreviewCreator((CatalogNode)target, Singletons.MainFormObj, this, (IPriceContainer)sender);
+            PreviewCreator previewCreator = new PreviewCreator((CatalogNode)target, Singletons.MainFormObj, this, (IPriceContainer)sender);
 
             return AldavoError.ALDAVO_ERROR_OK;
         }
@@ -168,8 +168,8 @@ namespace Aldavo.StdUI
                     Singletons.MainFormObj.disclaimerWindow.DisclaimerCatalogNode = (CatalogNode)rootNode.FirstChild;
                     Singletons.MainFormObj.disclaimerWindow.Target = target;
                     Singletons.MainFormObj.disclaimerWindow.Sender = sender;
-                    Singletons.MainFormObj.disclaimerWindow.WindowTitle = ((rootNode.GetEntity()).Name == null ? "" : ((rootNode.GetEntity()).Name));
-                    Singletons.MainFormObj.disclaimerWindow.DisclaimerMessage = (((rootNode.GetEntity()).Disclaimer.BodyText) == null ? "" : ((rootNode.GetEntity()).Disclaimer.BodyText.Value));
+                    Singletons.MainFormObj.disclaimerWindow.WindowTitle = rootNode.GetEntity().Name == null ? "" : rootNode.GetEntity().Name;
+                    Singletons.MainFormObj.disclaimerWindow.DisclaimerMessage = rootNode.GetEntity().Disclaimer.BodyText == null ? "" : rootNode.GetEntity().Disclaimer.BodyText.Value;
                     Singletons.MainFormObj.disclaimerWindow.ShowOnTop();
 
                     return AldavoError.ALDAVO_ERROR_OK;
@@ -179,11 +179,11 @@ namespace Aldavo.StdUI
                 m_PurchaseForm.ClearPanel();
                 m_PurchaseForm.AskNotToDisconnect = false;
 
-                DataEntity e = itemNode.GetEntity();
+                DataEntity entity = itemNode.GetEntity();
 
-                string name = e.Name;
+                string name = entity.Name;
 
-                Bitmap logo = Singletons.ControllerObj.IconManager.ResolveIcon(e,
+                Bitmap logo = Singletons.ControllerObj.IconManager.ResolveIcon(entity,
                     itemNode.Catalog,
                     ref name,
                     new IconManager.IconSetter(m_PurchaseForm.SetIcon));
@@ -198,10 +198,10 @@ namespace Aldavo.StdUI
                         // Without a selected price, the purchase option with key "0" is used. A
                         // missing key throws and ends in the general error dialog.
                         string key = (m_SenderItem.GetSelectedPrice() != null) ? m_SenderItem.GetSelectedPrice() as string : "0";
-                        m_purchaseOption = e.PurchaseOptions[key];
+                        m_purchaseOption = entity.PurchaseOptions[key];
 
                         CommandItem getPaymentMethodsCmd = new CommandItem(ECommandNumber.EngineThread_PaymentMethods);
-                        Dictionary<string, PurchaseEntity> purchaseEntity = GetPurchaseEntity(e, m_purchaseOption);
+                        Dictionary<string, PurchaseEntity> purchaseEntity = GetPurchaseEntity(entity, m_purchaseOption);
                         getPaymentMethodsCmd.Object = itemNode;
                         getPaymentMethodsCmd.Object2 = purchaseEntity;
 
@@ -217,20 +217,20 @@ namespace Aldavo.StdUI
                     m_PurchaseForm.ShowOnTop();
                 
                 m_PurchaseForm.SetIcon(logo);
-                m_PurchaseForm.Name = e.Name;
+                m_PurchaseForm.Name = entity.Name;
                 String contentType = "";
                 try
                 {
                     // An entity without a type falls back to its first content purpose. Any
                     // missing piece on that path leaves the content type empty and does not abort
                     // the purchase.
-                    if (e.Type.Equals(string.Empty))
+                    if (entity.Type.Equals(string.Empty))
                     {
-                        contentType = e.DownloadableContent.ContentPurposes["0"].Value;
+                        contentType = entity.DownloadableContent.ContentPurposes["0"].Value;
                     }
                     else
                     {
-                        contentType = e.Type;
+                        contentType = entity.Type;
                     }
                 }
                 catch (Exception)
@@ -238,7 +238,7 @@ namespace Aldavo.StdUI
                     contentType = "";
                 }
                 m_PurchaseForm.ContentType = contentType;
-                m_PurchaseForm.Version = ((DownloadableContent)e.SubscribableContent).Version;
+                m_PurchaseForm.Version = entity.SubscribableContent.Version;
 
                 m_PurchaseForm.SetBackButtonState(true, true);
                 m_PurchaseForm.SetActionButtonState(true, true);
@@ -319,7 +319,7 @@ namespace Aldavo.StdUI
                 else
                 {
                     m_PurchaseForm.ClearPanel();
-                    m_PurchaseForm.SetStep((int)2, m_NumberOfSteps);
+                    m_PurchaseForm.SetStep(2, m_NumberOfSteps);
                     m_PurchaseForm.WindowTitle = Singletons.LangObj.GetString("Disclaimer.Header");
                     m_PurchaseForm.ActionButtonText = Singletons.LangObj.GetString("Disclaimer.Button.Accept");
 
@@ -652,8 +652,7 @@ namespace Aldavo.StdUI
             {
                 IPaymentMethods paymentInterface = pair.Value;
 
-                AldavoRadioButton radioBtn;
-                radioBtn = new AldavoRadioButton();
+                AldavoRadioButton radioBtn = new AldavoRadioButton();
                 radioBtn.Dock = DockStyle.Top;
                 // The handler must be attached before AddToPanel and before any Checked change, or
                 // an automatic check would go unnoticed.
@@ -754,12 +753,10 @@ namespace Aldavo.StdUI
         /// <param name="args"></param>
         private void PurchaseOptionRadioBtn_CheckStateChangedEvent(object sender, EventArgs args)
         {
-            bool radioChecked = ((AldavoRadioButton)sender).Checked;
-
-            if (radioChecked)
+            if (((AldavoRadioButton)sender).Checked)
             {
                 AldavoRadioButton button = (AldavoRadioButton)sender;
-                m_paymentInterface = (IPaymentMethods)((AldavoRadioButton)sender).Tag;
+                m_paymentInterface = (IPaymentMethods)button.Tag;
                 m_purchaseOptionKey = button.Key;
                 m_selectedPaymentMethod = button.Key;
 
@@ -772,7 +769,7 @@ namespace Aldavo.StdUI
                 {
                     m_NumberOfSteps = 4;
                 }
-                m_PurchaseForm.SetStep((int)1, m_NumberOfSteps);
+                m_PurchaseForm.SetStep(1, m_NumberOfSteps);
 
                 switch (button.m_buttonId)
                 {
@@ -958,7 +955,7 @@ namespace Aldavo.StdUI
             QueryTextBoxProperties props;
             QueryComboBoxProperties comboboxProps;
 
-            List<Control> list = new List<Control>();
+            List<Control> queryPanels = new List<Control>();
 
             foreach (KeyValuePair<string, QueryElement> queryElemWithId in query.QueryElement)
             {
@@ -1104,29 +1101,29 @@ namespace Aldavo.StdUI
                 {
                     queryCount++;
                     panel.Tag = queryElemWithId.Value;
-                    list.Add(panel);
+                    queryPanels.Add(panel);
                 }
             }
 
             // Stop displaying hidden queryItems
-            for (int index1 = 0; index1 < list.Count - 1; index1++ )
+            for (int index1 = 0; index1 < queryPanels.Count - 1; index1++ )
             {
-                if (!list[index1].Visible)
+                if (!queryPanels[index1].Visible)
                 {
-                    for (int index2 = index1; index2 < list.Count - 1; index2++)
+                    for (int index2 = index1; index2 < queryPanels.Count - 1; index2++)
                     {
-                        Panel tmp = list[index2] as Panel;
-                        list[index2] = list[index2 + 1];
-                        list[index2 + 1] = tmp;
+                        Panel tmp = queryPanels[index2] as Panel;
+                        queryPanels[index2] = queryPanels[index2 + 1];
+                        queryPanels[index2 + 1] = tmp;
                     }
                 }
             }
 
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < queryPanels.Count; i++)
             {
-                m_RadioBtnControls[radioBtn].Add(list[i]);
+                m_RadioBtnControls[radioBtn].Add(queryPanels[i]);
                 // The panel list and the form must receive the panels in the same order.
-                m_PurchaseForm.AddToPanel(list[i], list[i].Tag);
+                m_PurchaseForm.AddToPanel(queryPanels[i], queryPanels[i].Tag);
             }
         }
 
@@ -1260,7 +1257,7 @@ namespace Aldavo.StdUI
         private void textBox_KeyPress(object sender, KeyPressEventArgs e)
         {
             // Suppresses the character when the preceding KeyDown flagged a non-digit key.
-            e.Handled = m_nonNumberic;
+            e.Handled = m_nonNumeric;
         }
 
         /// <summary>
@@ -1270,7 +1267,7 @@ namespace Aldavo.StdUI
         private void textBox_KeyDown(object sender, KeyEventArgs e)
         {
             // Initialize the flag to false.
-            m_nonNumberic = false;
+            m_nonNumeric = false;
 
             // Determine whether the keystroke is a number from the top of the keyboard.
             if (e.KeyCode < Keys.D0 || e.KeyCode > Keys.D9)
@@ -1287,7 +1284,7 @@ namespace Aldavo.StdUI
                     {
                         // A non-numerical keystroke was pressed.
                         // Set the flag to true and evaluate in KeyPress event.
-                        m_nonNumberic = true;
+                        m_nonNumeric = true;
                     }
                 }
             }
@@ -1383,7 +1380,7 @@ namespace Aldavo.StdUI
             }
 
             // A summary with no fields at all is treated like a method with no queries.
-            if ((0 == m_PurchaseForm.PanelControls.Count))
+            if (0 == m_PurchaseForm.PanelControls.Count)
             {
                 HandleNoQueriesSituation(radioBtn);
             }

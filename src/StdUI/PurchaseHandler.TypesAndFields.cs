@@ -128,7 +128,7 @@ namespace Aldavo.StdUI
         /// Set in textBox_KeyDown and read by the KeyPress that follows, because KeyPress only sees
         /// the character and not the key code.
         /// </summary>
-        private bool m_nonNumberic = false;
+        private bool m_nonNumeric = false;
         private bool m_PurchaseComplete;
         private bool m_bConnectionRequired;
         private bool m_bPurchaseSuccesfull;
