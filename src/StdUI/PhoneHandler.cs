@@ -46,7 +46,7 @@ namespace Aldavo.StdUI
         /// </summary>
         private Dictionary<String, long> m_freeSpaceOnDisk;
 
-        private Timer m_EventTimer;
+        private Timer m_memoryStatusTimer;
 
         #endregion
 
@@ -64,12 +64,12 @@ namespace Aldavo.StdUI
 
             AddMeToControllerListener();
 
-            m_EventTimer = new Timer();
-            m_EventTimer.Interval = 15000;
-            m_EventTimer.Tick += new EventHandler(EventTickerTick);
+            m_memoryStatusTimer = new Timer();
+            m_memoryStatusTimer.Interval = 15000;
+            m_memoryStatusTimer.Tick += new EventHandler(MemoryStatusTimerTick);
         }
 
-        private void EventTickerTick(object sender, EventArgs args)
+        private void MemoryStatusTimerTick(object sender, EventArgs args)
         {
             Singletons.EngineObj.EnqueueCommand(new CommandItem(ECommandNumber.GetMemoryStatuses));
         }
@@ -108,8 +108,7 @@ namespace Aldavo.StdUI
                 case ECommandNumber.DeviceNameChanged:
                     {
                         Singletons.MainFormObj.phoneCombo.Items.Clear();
-                        CommandItem item1 = new CommandItem(ECommandNumber.GetDevices);
-                        ulong phoneListTicket = Singletons.EngineObj.EnqueueCommand(item1);
+                        ulong phoneListTicket = Singletons.EngineObj.EnqueueCommand(new CommandItem(ECommandNumber.GetDevices));
                         Singletons.ControllerObj.MakeTicketKnown(ETicketTarget.PhoneHandler, "RenameDevice", phoneListTicket);
                     }
                     break;
@@ -198,13 +197,13 @@ namespace Aldavo.StdUI
                         else if (deviceToActivate != null)
                         {
                             Singletons.MainFormObj.ShowBusyHomeAndCatalogs(Singletons.LangObj.GetString("HomePanel.Offline.ActivatingDevice"), true);
-                            CommandItem item3 = new CommandItem(ECommandNumber.GetPathsByDeviceSerialAsPath);
-                            CommandItem item2 = new CommandItem(ECommandNumber.SetActiveDevice);
-                            item3.Object = deviceToActivate;
-                            Singletons.EngineObj.EnqueueCommand(item3);
-                            item2.Object = deviceToActivate;
+                            CommandItem getPathsItem = new CommandItem(ECommandNumber.GetPathsByDeviceSerialAsPath);
+                            CommandItem setActiveDeviceItem = new CommandItem(ECommandNumber.SetActiveDevice);
+                            getPathsItem.Object = deviceToActivate;
+                            Singletons.EngineObj.EnqueueCommand(getPathsItem);
+                            setActiveDeviceItem.Object = deviceToActivate;
                             m_activeDevice = deviceToActivate;
-                            ulong ticket = Singletons.EngineObj.EnqueueCommand(item2);
+                            ulong ticket = Singletons.EngineObj.EnqueueCommand(setActiveDeviceItem);
 
                             Singletons.ControllerObj.MakeTicketKnown(ticket);
                         }
@@ -237,22 +236,22 @@ namespace Aldavo.StdUI
                             }
 
                             // Start server connect
-                            CommandItem item1 = new CommandItem(ECommandNumber.NetServerConnect);
-                            item1.Object = m_activeDevice;
+                            CommandItem connectItem = new CommandItem(ECommandNumber.NetServerConnect);
+                            connectItem.Object = m_activeDevice;
 
                             if (m_activeDevice.DeviceValidity ==
                                     EDeviceValidity.OnlyPcClientIsSupported)
                             {
-                                item1.Object2 = true;
+                                connectItem.Object2 = true;
                             }
 
-                            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(item1));
+                            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(connectItem));
 
 
-                            CommandItem item2 = new CommandItem(ECommandNumber.GetAllowedEvents);
-                            item2.Object = m_activeDevice;
+                            CommandItem allowedEventsItem = new CommandItem(ECommandNumber.GetAllowedEvents);
+                            allowedEventsItem.Object = m_activeDevice;
 
-                            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(item2));
+                            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(allowedEventsItem));
 
                             // If client is not compatible we will have to stop
                             // at this point
@@ -313,8 +312,7 @@ namespace Aldavo.StdUI
                         SetConnectionTypeImage(receivedDevice);
 
                         // Get active device
-                        CommandItem item1 = new CommandItem(ECommandNumber.GetActiveDevice);
-                        ulong ticket = Singletons.EngineObj.EnqueueCommand(item1);
+                        ulong ticket = Singletons.EngineObj.EnqueueCommand(new CommandItem(ECommandNumber.GetActiveDevice));
                         Singletons.ControllerObj.MakeTicketKnown(ticket);
 
                         // We need to do this for sure now because active compatible phone is chosen and ui refreshed
@@ -348,7 +346,7 @@ namespace Aldavo.StdUI
                         if (m_activeDevice != null &&
                              device != null && m_activeDevice.SerialNumber == device.SerialNumber)
                         {
-                            m_EventTimer.Stop();
+                            m_memoryStatusTimer.Stop();
 
                             // Turn off connection status
                             Singletons.MainFormObj.SetDeviceConnectionStatus(false);
@@ -363,7 +361,7 @@ namespace Aldavo.StdUI
 
                 // Paths are ready.
                 case ECommandNumber.GetPathsByDeviceSerialAsPathReceived:
-                    m_EventTimer.Start();
+                    m_memoryStatusTimer.Start();
                     m_DevicePaths = (Dictionary<string, string>)item.Object;
                     break;
 
@@ -416,9 +414,9 @@ namespace Aldavo.StdUI
                         {
                             bool forceUpdateExist = false;
                             Aldavo.Common.DataTypes.Configuration10.Action action = null;
-                            foreach (var an in conf.ActionRequest)
+                            foreach (var entry in conf.ActionRequest)
                             {
-                                action = an.Value;
+                                action = entry.Value;
                                 if (!String.IsNullOrEmpty(action.Target) &&
                                     !String.IsNullOrEmpty(action.Type) &&
                                     action.Target.Equals("client") &&
@@ -437,13 +435,13 @@ namespace Aldavo.StdUI
                                     "",
                                     Singletons.LangObj.GetString("MessageBox.DownloadMobileClient"),
                                     "", "");
-                                if (System.Windows.Forms.DialogResult.OK == result)
+                                if (DialogResult.OK == result)
                                 {
                                     //if answer is OK will download and install without other checks
 
                                     CommandItem downloadCommandItem = new CommandItem(ECommandNumber.DownloadClientUpdate);
                                     downloadCommandItem.Object = action;
-                                    downloadCommandItem.Object2 = (Object)String.Format(Singletons.LangObj.GetString("ClientName.Mobile.WithVersion"),action.UpdateDetails.Version);
+                                    downloadCommandItem.Object2 = String.Format(Singletons.LangObj.GetString("ClientName.Mobile.WithVersion"),action.UpdateDetails.Version);
                                     ulong downloadTicket = Singletons.EngineObj.EnqueueCommand(downloadCommandItem);
                                     Singletons.ControllerObj.MakeTicketKnown(downloadTicket);
                                 }
@@ -476,8 +474,7 @@ namespace Aldavo.StdUI
                     {
                         if (!ActiveDevice.IsCatalogsCompatible)
                         {
-                            CommandItem item1 = new CommandItem(ECommandNumber.GetDevices);
-                            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(item1));
+                            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(new CommandItem(ECommandNumber.GetDevices)));
                         }
                     }
                     break;
@@ -583,26 +580,26 @@ namespace Aldavo.StdUI
                 phone = ActiveDevice;
             }
 
-            foreach (IDevice c in m_DeviceList) 
+            foreach (IDevice device in m_DeviceList) 
             {
                 if (ActiveDevice != null
-                     && ActiveDevice.SerialNumber != c.SerialNumber
+                     && ActiveDevice.SerialNumber != device.SerialNumber
                      && m_exceptionCount < 10
-                     && c.IsConnected && phone == null)
+                     && device.IsConnected && phone == null)
                 {
-                    phone = c;
+                    phone = device;
                     break;
                 }
             }
 
-            foreach (IDevice c in m_DeviceList) 
+            foreach (IDevice device in m_DeviceList) 
             {
                 if (ActiveDevice != null &&
-                    ActiveDevice.SerialNumber != c.SerialNumber &&
+                    ActiveDevice.SerialNumber != device.SerialNumber &&
                     m_exceptionCount < 10
                     && phone == null)
                 {
-                    phone = c;
+                    phone = device;
                     break;
                 }
             }
@@ -619,9 +616,7 @@ namespace Aldavo.StdUI
             }
 
             // Refresh phones, list is empty
-            CommandItem item2 = new CommandItem(ECommandNumber.GetDevices);
-            ulong ticket2 = Singletons.EngineObj.EnqueueCommand(item2);
-            Singletons.ControllerObj.MakeTicketKnown(ticket2);
+            Singletons.ControllerObj.MakeTicketKnown(Singletons.EngineObj.EnqueueCommand(new CommandItem(ECommandNumber.GetDevices)));
 
             // Continue error handling
             return false;
@@ -637,7 +632,7 @@ namespace Aldavo.StdUI
                     index >= 0)
             {
                 // Get phone at index
-                IDevice phone = (IDevice)m_DeviceList[index];
+                IDevice phone = m_DeviceList[index];
 
                 // Refresh devices with the phone as the activation target
                 CommandItem item = new CommandItem(ECommandNumber.GetDevices);
@@ -655,7 +650,7 @@ namespace Aldavo.StdUI
         {
             if (m_DeviceList.Count > index && index >= 0)
             {
-                IDevice device = (IDevice)m_DeviceList[index];
+                IDevice device = m_DeviceList[index];
 
                 if (device.IsConnected)
                 {
@@ -696,9 +691,9 @@ namespace Aldavo.StdUI
                     if (dialogResult == DialogResult.OK)
                     {
                         // Remove device from list
-                        CommandItem item1 = new CommandItem(ECommandNumber.RemoveDevice);
-                        item1.Object = device;
-                        Singletons.EngineObj.EnqueueCommand(item1);
+                        CommandItem item = new CommandItem(ECommandNumber.RemoveDevice);
+                        item.Object = device;
+                        Singletons.EngineObj.EnqueueCommand(item);
     
                     }
                 }
@@ -846,7 +841,7 @@ namespace Aldavo.StdUI
             double rawValue = 0;
             if (totalMem > 0)
             {
-                rawValue = ((double)usedMem / (double)totalMem) * 100.0f;
+                rawValue = (usedMem / totalMem) * 100.0f;
             }
 
             // Round
@@ -938,9 +933,8 @@ namespace Aldavo.StdUI
         {
             Bitmap retImage = null;
 
-            String archiveName = String.Empty;
-            archiveName = Folders.GetDevicesFolder() +
-                System.IO.Path.DirectorySeparatorChar +
+            String archiveName = Folders.GetDevicesFolder() +
+                Path.DirectorySeparatorChar +
                 deviceModelName + "_device.zip";
 
             // Read from device folder
@@ -1017,12 +1011,12 @@ namespace Aldavo.StdUI
         {
             // Stop downloading if the device image already exists. Always re-download the device if it is the offered default device image or if user does not have the default device image (the exact name of device image is unknown at this point if device model is different). 
             String downloadPath = Folders.GetDevicesFolder() + "\\";
-            String realDeviceImageUri = Path.GetFileName(deviceImageUri);
-            String fileName = downloadPath + realDeviceImageUri;
+            String imageFileName = Path.GetFileName(deviceImageUri);
+            String fileName = downloadPath + imageFileName;
 
             // If a device image already exists
             OnDeviceImageRename(null, ref fileName);
-            if (System.IO.File.Exists(fileName))
+            if (File.Exists(fileName))
             {
                 OnDownloadCompleted(null, (uint)AldavoError.Success, fileName);
                 return;
@@ -1052,9 +1046,8 @@ namespace Aldavo.StdUI
         {
             bool nameChanged = false;
 
-            String newFileName = String.Empty;
-            String path2 = Path.GetDirectoryName(fileName);
-            newFileName = path2 + "\\" + ActiveDevice.DeviceModel + "_device.zip";
+            String directory = Path.GetDirectoryName(fileName);
+            String newFileName = directory + "\\" + ActiveDevice.DeviceModel + "_device.zip";
 
             if (nameChanged = !String.Equals(newFileName, fileName))
             {
@@ -1212,8 +1205,7 @@ namespace Aldavo.StdUI
             customAction.Object = info;
 
             // Quit PC Client
-            CommandItem commandItem = new CommandItem(ECommandNumber.ForceKill);
-            customAction.Object2 = commandItem;
+            customAction.Object2 = new CommandItem(ECommandNumber.ForceKill);
         }
 
         private void OnPCClientUpdateDownloadCompletedMessage(NotificationMessage msg, Object sender, uint status, String fileName)
