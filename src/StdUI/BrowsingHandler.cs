@@ -67,13 +67,13 @@ namespace Aldavo.StdUI
 				Favorite favorite = new Favorite();
 				CatalogNode node = (CatalogNode)target;
 				DataEntity entity = node.GetEntity();
-				favorite.UserTitle = ((LocalEntity)entity).Name;
-				favorite.CatalogNamespace = ((BaseCatalog)node.Catalog).Namespace;
+				favorite.UserTitle = entity.Name;
+				favorite.CatalogNamespace = node.Catalog.Namespace;
 				favorite.FolderID = node.Key;
-				favorite.CatalogName = ((LocalEntity)entity).Name;
+				favorite.CatalogName = entity.Name;
 				favorite.Tag = node;
-				favorite.CatalogURI = ((BaseCatalog)node.Catalog).UriAddress;
-				favorite.NameSpace = ((BaseCatalog)node.Catalog).Namespace;
+				favorite.CatalogURI = node.Catalog.UriAddress;
+				favorite.NameSpace = node.Catalog.Namespace;
                 string iconDataBase64 = string.Empty;
 				InputDialog inputDialog = new InputDialog(Singletons.MainFormObj, Singletons.LangObj.GetString("MessageBox.FavoriteName"), favorite.UserTitle);
 				DialogResult dialogResult = DialogResult.Cancel;
@@ -194,7 +194,7 @@ namespace Aldavo.StdUI
 					this.ClickEventFromBundleItem(target, null);
 					return AldavoError.OK;
 				}
-				if (node.Value.Type == "FolderRef")
+				if (node.Value.Type == EntityTypes.FolderRef)
 				{
 					if (node.HasChildren)
 					{
@@ -203,8 +203,7 @@ namespace Aldavo.StdUI
 						this.PopulateBrowsingWindow(node, true);
 						// When the catalog window cannot select the node, the browse window is
 						// hidden again.
-						bool selected = this.m_catalogWindow.SelectItem(node, false);
-						if (!selected)
+						if (!this.m_catalogWindow.SelectItem(node, false))
 						{
 							this.m_browseWindow.HideWindow();
 						}
@@ -235,7 +234,7 @@ namespace Aldavo.StdUI
 			{
 				CatalogNode node = (CatalogNode)target;
 				Singletons.ControllerObj.ClearPendingRequests();
-				if (node.Value.Type == "FolderRef")
+				if (node.Value.Type == EntityTypes.FolderRef)
 				{
 					if (node.HasChildren)
 					{
@@ -284,9 +283,8 @@ namespace Aldavo.StdUI
 				// started.
 				if (entity.DownloadableContent.Mime.Equals("text/html"))
 				{
-					DataEntity dataEntity = node.GetEntity();
 					string downloadAddress = "";
-					foreach (KeyValuePair<string, PurchaseOption> option in dataEntity.PurchaseOptions)
+					foreach (KeyValuePair<string, PurchaseOption> option in entity.PurchaseOptions)
 					{
 						downloadAddress = option.Value.DownloadDetails.UriAddress;
 					}
@@ -358,7 +356,7 @@ namespace Aldavo.StdUI
 
 		private void OnDownloadCompleted(object sender, uint status, string fileName)
 		{
-			if (status == 0u)
+			if (status == (uint)AldavoError.Success)
 			{
 				Bitmap image = (Bitmap)Image.FromFile(fileName);
 				this.m_detailsWindow.SetScreenShot(image);
@@ -399,7 +397,6 @@ namespace Aldavo.StdUI
 							{
 								Custom10 detail = detailPair.Value;
 								Content content = detail.ContentDict["id"];
-								string key = content.Key;
 								string id = content.Value;
 								if (detailPair.Key == "icon")
 								{
@@ -429,8 +426,8 @@ namespace Aldavo.StdUI
 								iconDataUri = "";
 							}
 							// Top-level groups are tracked for new content under the fixed parent
-							// key "_#r00t#_". SetBrowseWindowTitle skips a node with that key.
-							KeyValuePair<string, string> newContentKey = new KeyValuePair<string, string>("_#r00t#_", group.ContentDict["id"].Value);
+							// key CatalogNode.RootKey. SetBrowseWindowTitle skips a node with that key.
+							KeyValuePair<string, string> newContentKey = new KeyValuePair<string, string>(CatalogNode.RootKey, group.ContentDict["id"].Value);
 							CatalogItem catalogItem = this.m_catalogWindow.addLine(group.ContentDict["name"].Value, group);
 							// The icon may arrive later through the setter callback. The bitmap
 							// returned now is set at once either way.
@@ -459,39 +456,34 @@ namespace Aldavo.StdUI
 					// Each favourite is matched against the loaded trees. When a match has an
 					// icon, it is stored on the favourite and sent to the device. The
 					// SCSetFavoriteIcon that follows then reloads the favourites.
-					using (IEnumerator<KeyValuePair<string, IFavorite>> enumerator = favorites.GetFavorites().GetEnumerator())
+					foreach (KeyValuePair<string, IFavorite> pair in favorites.GetFavorites())
 					{
-						while (enumerator.MoveNext())
+						IFavorite favorite = pair.Value;
+						foreach (CatalogNode rootNode in this.m_catalognodes)
 						{
-							IFavorite favorite = enumerator.Current.Value;
-							foreach (CatalogNode rootNode in this.m_catalognodes)
+							CatalogNode foundNode = this.FindNodeFromTree(rootNode, favorite.FolderID, rootNode);
+							if (foundNode != null)
 							{
-								CatalogNode foundNode = this.FindNodeFromTree(rootNode, favorite.FolderID, rootNode);
-								if (foundNode != null)
+								string iconDataBase64 = this.ResolveIconFromEntity(foundNode);
+								if (!iconDataBase64.Equals(string.Empty))
 								{
-									string iconDataBase64 = this.ResolveIconFromEntity(foundNode);
-									if (!iconDataBase64.Equals(string.Empty))
-									{
-										favorite.SetIconData(iconDataBase64);
-										{
-											CommandItem commandItem = new CommandItem(ECommandNumber.SCSetFavoriteIcon);
-											commandItem.Object = favorite;
-											commandItem.Object2 = Singletons.ControllerObj.ActiveDevice;
-											Singletons.EngineObj.EnqueueCommand(commandItem);
-										}
-									}
+									favorite.SetIconData(iconDataBase64);
+									CommandItem commandItem = new CommandItem(ECommandNumber.SCSetFavoriteIcon);
+									commandItem.Object = favorite;
+									commandItem.Object2 = Singletons.ControllerObj.ActiveDevice;
+									Singletons.EngineObj.EnqueueCommand(commandItem);
 								}
 							}
-							Bitmap bitmap = favorite.Icon;
-							if (bitmap == null)
-							{
-								bitmap = SkinLoader.GetBitmap("CatalogsNotSupportedFileFormatIcon");
-							}
-							// Titles are kept so ClickEventAddFavorite can refuse a duplicate
-							// name.
-							this.m_favorites.Add(favorite.UserTitle);
-							Singletons.MainFormObj.FavouritesWindow.AddFavourite(favorite.UserTitle, bitmap, favorite);
 						}
+						Bitmap bitmap = favorite.Icon;
+						if (bitmap == null)
+						{
+							bitmap = SkinLoader.GetBitmap("CatalogsNotSupportedFileFormatIcon");
+						}
+						// Titles are kept so ClickEventAddFavorite can refuse a duplicate
+						// name.
+						this.m_favorites.Add(favorite.UserTitle);
+						Singletons.MainFormObj.FavouritesWindow.AddFavourite(favorite.UserTitle, bitmap, favorite);
 					}
 					return;
 				}
@@ -508,7 +500,7 @@ namespace Aldavo.StdUI
 				Catalog20 catalog = item.Object as Catalog20;
 				// An error keyed "416" makes the same request again with IgnoreSession set, sent
 				// to the ticket's original target.
-				if (catalog != null && ((BaseCatalog)catalog).Error != null && ((BaseCatalog)catalog).Error.ContainsKey("416"))
+				if (catalog != null && catalog.Error != null && catalog.Error.ContainsKey("416"))
 				{
 					CatalogNode requestNode = (CatalogNode)item.Object2;
 					requestNode.Catalog.IgnoreSession = true;
@@ -519,9 +511,9 @@ namespace Aldavo.StdUI
 				if (item.ErrorCode != AldavoError.OK)
 				{
 					TRACE.LINE("cmditem failed (SCBrowseCatalogChildNodes)");
-					if (catalog != null && ((BaseCatalog)catalog).Error != null)
+					if (catalog != null && catalog.Error != null)
 					{
-						foreach (KeyValuePair<string, Error> error in ((BaseCatalog)catalog).Error)
+						foreach (KeyValuePair<string, Error> error in catalog.Error)
 						{
 							BaseDialog.ShowMessageDialog(Singletons.MainFormObj, "Content Catalog!", error.Value.Message.BodyText.Value);
 							break;
@@ -602,7 +594,6 @@ namespace Aldavo.StdUI
 			{
 				TRACE.LINE(ex.ToString());
 			}
-			return;
 		}
 		private void IntroduceItemDelayed(string keyParent, string keyItem)
 		{
@@ -641,7 +632,7 @@ namespace Aldavo.StdUI
 				DataEntity entity = node.GetEntity();
 				if (entity != null)
 				{
-					result = result + indent + ((LocalEntity)entity).Name + "\n";
+					result = result + indent + entity.Name + "\n";
 				}
 				else
 				{
@@ -651,8 +642,7 @@ namespace Aldavo.StdUI
 				{
 					result += this.PrintTree(node.FirstChild as CatalogNode, ++depth);
 				}
-				CatalogNode nextSibling = node.NextSibling as CatalogNode;
-				node = nextSibling;
+				node = node.NextSibling as CatalogNode;
 			}
 			while (node != null);
 			return result;
@@ -665,8 +655,7 @@ namespace Aldavo.StdUI
 		{
 			try
 			{
-				ECommandNumber commandNumber = item.CommandNumber;
-				switch (commandNumber)
+				switch (item.CommandNumber)
 				{
 				case ECommandNumber.SCStartDownload:
 					Singletons.EngineObj.EnqueueCommand(new CommandItem(ECommandNumber.SCCommitDownload));
@@ -719,7 +708,6 @@ namespace Aldavo.StdUI
 			{
 				TRACE.LINE(ex.ToString());
 			}
-			return;
 		}
 		public void SetPurchaseHandler(PurchaseHandler handler)
 		{
@@ -754,8 +742,7 @@ namespace Aldavo.StdUI
 				{
 					this.m_catalognodes.Add(node);
 				}
-				CatalogNode nextSibling = node.NextSibling as CatalogNode;
-				node = nextSibling;
+				node = node.NextSibling as CatalogNode;
 			}
 			while (node != null);
 			return result;
@@ -781,11 +768,10 @@ namespace Aldavo.StdUI
 			{
 				details = "";
 			}
-			this.m_detailsWindow.WindowTitle = ((LocalEntity)entity).Name;
-			this.m_detailsWindow.AddDetails(((LocalEntity)entity).Name, details, entity.SubscribableContent.Version, ((LocalEntity)entity).Description);
+			this.m_detailsWindow.WindowTitle = entity.Name;
+			this.m_detailsWindow.AddDetails(entity.Name, details, entity.SubscribableContent.Version, entity.Description);
 			this.m_detailsWindow.clearPrices();
-			Dictionary<string, PurchaseOption> purchaseOptions = entity.PurchaseOptions;
-			foreach (KeyValuePair<string, PurchaseOption> option in purchaseOptions)
+			foreach (KeyValuePair<string, PurchaseOption> option in entity.PurchaseOptions)
 			{
 				if (!option.Value.Free) {
 					this.m_detailsWindow.AddPrice(option.Value.PriceText, option.Key);
@@ -811,13 +797,13 @@ namespace Aldavo.StdUI
 			{
 				this.m_detailsWindow.SetPreviewable(false);
 			}
-			this.m_detailsWindow.AddHandleToBack(((LocalEntity)parentEntity).Name, node.ParentNode);
+			this.m_detailsWindow.AddHandleToBack(parentEntity.Name, node.ParentNode);
 			this.m_detailsWindow.SetHandle(node);
 			this.m_detailsWindow.EventClickTitleNavi = new MainForm.ClickEvent(this.ClickEventFromBrowseNaviButton);
 
 			this.m_detailsWindow.EventClickPreview = new MainForm.ClickEvent(this.m_PurchaseHandler.ClickEventPreview);
 
-			string name = ((LocalEntity)entity).Name;
+			string name = entity.Name;
 			Bitmap bitmap = Singletons.ControllerObj.IconManager.ResolveIcon(entity, node.Catalog, ref name, new IconManager.IconSetter(this.m_detailsWindow.SetIcon));
 			this.m_detailsWindow.SetIcon(bitmap);
 			if (entity.ScreenShot.ContainsKey("0"))
@@ -827,13 +813,13 @@ namespace Aldavo.StdUI
 				string screenShotFile = Singletons.ControllerObj.DownloadItem(entity.ScreenShot["0"].UriAddress, entity.Id, new ProgressCompletedHandler(this.OnDownloadScreenshotCompleted), null);
 				if (!screenShotFile.Equals(string.Empty))
 				{
-					this.OnDownloadScreenshotCompleted(null, 0u, screenShotFile);
+					this.OnDownloadScreenshotCompleted(null, (uint)AldavoError.Success, screenShotFile);
 				}
 			}
 		}
 		private void OnDownloadScreenshotCompleted(object sender, uint status, string fileName)
 		{
-			if (status == 0u)
+			if (status == (uint)AldavoError.Success)
 			{
 				Bitmap image = (Bitmap)Image.FromFile(fileName);
 				this.m_detailsWindow.SetScreenShot(image);
@@ -851,7 +837,7 @@ namespace Aldavo.StdUI
 			ArrayList path = new ArrayList();
 			do
 			{
-				if (node.Key != "_#r00t#_")
+				if (node.Key != CatalogNode.RootKey)
 				{
 					path.Insert(0, node);
 				}
@@ -859,8 +845,7 @@ namespace Aldavo.StdUI
 				{
 					path.Insert(0, this.m_Bundles[node.Key]);
 				}
-				CatalogNode parentNode = node.ParentNode as CatalogNode;
-				node = parentNode;
+				node = node.ParentNode as CatalogNode;
 			}
 			while (node != null);
 			this.m_browseWindow.ResetTitle();
@@ -878,7 +863,7 @@ namespace Aldavo.StdUI
 				Custom10 bundle = path[i] as Custom10;
 				if (pathNode != null)
 				{
-					this.m_browseWindow.AddToTitle(((LocalEntity)pathNode.GetEntity()).Name, pathNode);
+					this.m_browseWindow.AddToTitle(pathNode.GetEntity().Name, pathNode);
 				}
 				else if (bundle != null)
 				{
@@ -888,8 +873,8 @@ namespace Aldavo.StdUI
 		}
 		private void CreateBrowsingWindowNodeLine(CatalogNode node)
 		{
-			string name = ((LocalEntity)node.GetEntity()).Name;
-			BrowseItem browseItem = this.m_browseWindow.addLine(((LocalEntity)node.GetEntity()).Name, node);
+			string name = node.GetEntity().Name;
+			BrowseItem browseItem = this.m_browseWindow.addLine(node.GetEntity().Name, node);
 			DataEntity entity = node.GetEntity();
 			if (node.Value.Type.Equals(EntityTypes.ItemRef))
 			{
@@ -933,8 +918,7 @@ namespace Aldavo.StdUI
 				browseItem.SetNewIndicator(isNew);
 				this.IntroduceItemDelayed(keyParent, node.Key);
 			}
-			Dictionary<string, PurchaseOption> purchaseOptions = entity.PurchaseOptions;
-			foreach (KeyValuePair<string, PurchaseOption> option in purchaseOptions)
+			foreach (KeyValuePair<string, PurchaseOption> option in entity.PurchaseOptions)
 			{
 				if (!option.Value.Free) {
 					browseItem.AddPrice(option.Value.PriceText, option.Key);
@@ -1030,19 +1014,19 @@ namespace Aldavo.StdUI
 						Custom10 bundle = this.m_Bundles[rootNode.Catalog.Id];
 						// The root of a bundle's catalog hangs directly under the bundle. Deeper
 						// folders hang under their parent node.
-						if (rootNode == node && node.Value.Type == "FolderRef")
+						if (rootNode == node && node.Value.Type == EntityTypes.FolderRef)
 						{
-							this.m_catalogWindow.addSubItem(((LocalEntity)node.GetEntity()).Name, bundle, bundle, node);
+							this.m_catalogWindow.addSubItem(node.GetEntity().Name, bundle, bundle, node);
 						}
-						else if (node.Value.Type == "FolderRef")
+						else if (node.Value.Type == EntityTypes.FolderRef)
 						{
-							this.m_catalogWindow.addSubItem(((LocalEntity)node.GetEntity()).Name, bundle, node.ParentNode, node);
+							this.m_catalogWindow.addSubItem(node.GetEntity().Name, bundle, node.ParentNode, node);
 						}
 					}
 					else if (isRootNode && !isDrawn)
 					{
-						string name = ((LocalEntity)node.GetEntity()).Name;
-						CatalogItem catalogItem = this.m_catalogWindow.addLine(((LocalEntity)node.GetEntity()).Name, node);
+						string name = node.GetEntity().Name;
+						CatalogItem catalogItem = this.m_catalogWindow.addLine(node.GetEntity().Name, node);
 						catalogItem.EventClickCatalogItem += new MainForm.ClickEvent(this.ClickEventFromCatalogItem);
 						catalogItem.EventClickDownloadDirect += new MainForm.ClickEvent(this.ClickEventDownloadItem);
 						this.m_drawnCatalogs.Add(node);
@@ -1072,9 +1056,9 @@ namespace Aldavo.StdUI
 						catalogItem.SetNewIndicator(isNew);
 						this.IntroduceItemDelayed(parentNode.Key, node.Key);
 					}
-					else if (node.Value.Type == "FolderRef" && !isDrawn)
+					else if (node.Value.Type == EntityTypes.FolderRef && !isDrawn)
 					{
-						this.m_catalogWindow.addSubItem(((LocalEntity)node.GetEntity()).Name, rootNode, node.ParentNode, node);
+						this.m_catalogWindow.addSubItem(node.GetEntity().Name, rootNode, node.ParentNode, node);
 						this.m_drawnCatalogs.Add(node);
 					}
 					// Children are visited even for nodes already drawn, so new children merged
@@ -1084,8 +1068,7 @@ namespace Aldavo.StdUI
 						this.PopulateCatalogWindow((CatalogNode)node.FirstChild, catalog, createRequests);
 					}
 				}
-				CatalogNode nextSibling = (CatalogNode)node.NextSibling;
-				node = nextSibling;
+				node = (CatalogNode)node.NextSibling;
 			}
 			while (node != null);
 		}
@@ -1179,13 +1162,13 @@ namespace Aldavo.StdUI
         {
             DataEntity entity = node.GetEntity();
             string iconDataBase64 = string.Empty;
-            if (entity != null && ((LocalEntity)entity).Icon != null)
+            if (entity != null && entity.Icon != null)
             {
-                if (!((LocalEntity)entity).Icon.Uri.Equals(string.Empty))
+                if (!entity.Icon.Uri.Equals(string.Empty))
                 {
                     string directory = Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.PhoneHandler.ActiveDevice) + "\\";
-                    string downloadDestination = HttpUtility.UrlEncode(((LocalEntity)entity).Icon.Uri + "_" + ((LocalEntity)entity).Icon.Id);
-                    string extension = Path.GetExtension(((LocalEntity)entity).Icon.Uri);
+                    string downloadDestination = HttpUtility.UrlEncode(entity.Icon.Uri + "_" + entity.Icon.Id);
+                    string extension = Path.GetExtension(entity.Icon.Uri);
                     if (File.Exists(directory + downloadDestination + extension))
                     {
                         byte[] iconStream = File.ReadAllBytes(directory + downloadDestination + extension);
@@ -1193,7 +1176,7 @@ namespace Aldavo.StdUI
                     }
                     else
                     {
-                        downloadDestination = Path.GetFileName(((LocalEntity)entity).Icon.Uri);
+                        downloadDestination = Path.GetFileName(entity.Icon.Uri);
                         if (File.Exists(directory + downloadDestination))
                         {
                             byte[] iconStream = File.ReadAllBytes(directory + downloadDestination);
@@ -1201,13 +1184,13 @@ namespace Aldavo.StdUI
                         }
                     }
                 }
-                else if (((LocalEntity)entity).Icon.IsInline)
+                else if (entity.Icon.IsInline)
                 {
-                    iconDataBase64 = ((LocalEntity)entity).Icon.InlineIcon;
+                    iconDataBase64 = entity.Icon.InlineIcon;
                 }
-                else if (!((LocalEntity)entity).Icon.DataBlock.Equals(string.Empty))
+                else if (!entity.Icon.DataBlock.Equals(string.Empty))
                 {
-                    iconDataBase64 = ((BasePreminetResponse20)node.Catalog).DataBlocks[((LocalEntity)entity).Icon.DataBlock].Data;
+                    iconDataBase64 = node.Catalog.DataBlocks[entity.Icon.DataBlock].Data;
                 }
                 if (!iconDataBase64.Equals(string.Empty))
                 {

@@ -43,7 +43,7 @@ namespace Aldavo.StdUI
 
         public static LocalizationProvider LangObj
         {
-            get { return Singletons.m_locprovider; }
+            get { return m_locprovider; }
         }
 
         public static Controller ControllerObj
