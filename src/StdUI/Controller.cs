@@ -254,7 +254,7 @@ namespace Aldavo.StdUI
                         {
                             return;
                         }
-                        if (item.ErrorCode == 0)
+                        if (item.ErrorCode == Aldavo.Common.AldavoError.SUCCESS)
                         {
                             Singletons.MainFormObj.SetOnlineStatus(true);
                             Singletons.MainFormObj.ShowBusyHomeAndCatalogs(Singletons.LangObj.GetString("HomePanel.Offline.FetchingContent"), true);
@@ -331,7 +331,7 @@ namespace Aldavo.StdUI
 
                         break;
                     case ECommandNumber.CMD_DOWNLOAD:
-                        if (item.ErrorCode == 0 && !item.Processed)
+                        if (item.ErrorCode == Aldavo.Common.AldavoError.SUCCESS && !item.Processed)
                         {
                             if (item.Object is List<Aldavo.Common.DataTypes.BaseFileTransferInfo>)
                             {
@@ -382,9 +382,9 @@ namespace Aldavo.StdUI
             // Send the event forward to all registered UI listeners
             try
             {
-                foreach (IControllerHandler e in m_UIThreadListeners)
+                foreach (IControllerHandler listener in m_UIThreadListeners)
                 {
-                    e.HandleControllerEventUIThread(item, engine, settings);
+                    listener.HandleControllerEventUIThread(item, engine, settings);
                 }
             }
             catch (System.Exception ex)
@@ -396,9 +396,9 @@ namespace Aldavo.StdUI
         private void OnEngineEvent(CommandItem item, IEngine engine, ISettings settings)
         {
             // Send the events forward to the rest of program...
-            foreach (IControllerHandler e in m_EngineThreadListeners)
+            foreach (IControllerHandler listener in m_EngineThreadListeners)
             {
-                e.HandleControllerEventEngineThread(item, engine, settings);
+                listener.HandleControllerEventEngineThread(item, engine, settings);
             }
         }
 
@@ -718,8 +718,7 @@ namespace Aldavo.StdUI
         private DialogResult CheckFirstTimeDisclaimer()
         {
             UI.Dialogs.DisclaimerDialog dlgDisc = new UI.Dialogs.DisclaimerDialog();
-            DialogResult result = dlgDisc.ShowDialog();
-            return result;
+            return dlgDisc.ShowDialog();
         }
 
         public void TriggerThemeDownloading(string themeUri)
@@ -826,7 +825,7 @@ namespace Aldavo.StdUI
             try
             {
                 uint result = Aldavo.Ui.SkinLoading.ZipLib.ZipLib.OpenArchive(ref zipHandle, zipFile);
-                if (result== 0 /*SUCCESS*/)
+                if (result == (uint)Aldavo.Common.AldavoError.OK)
                 {
                     result = Aldavo.Ui.SkinLoading.ZipLib.ZipLib.ExtractAll(zipHandle, unZippedPath);
                 }

@@ -43,21 +43,21 @@ namespace Aldavo.StdUI
 
 			// A null result with a non-null rasterizer means the bytes were not a bitmap and a
 			// background SVG conversion has started.
-			if ((bitmap = ResolveEmbeddedIcon(((LocalEntity)dataEntity).Icon, catalog, out rasterizer)) != null)
+			if ((bitmap = ResolveEmbeddedIcon(dataEntity.Icon, catalog, out rasterizer)) != null)
 			{
-				iconId = ((LocalEntity)dataEntity).Icon.Id;
+				iconId = dataEntity.Icon.Id;
 			}
 			else if (rasterizer != null)
 			{
 				bitmap = SkinLoader.GetBitmap("CatalogsNotSupportedFileFormatIcon");
-				iconId = ((LocalEntity)dataEntity).Icon.Id;
+				iconId = dataEntity.Icon.Id;
 				rasterizer.Identifier = iconId;
 				
-				Bitmap map = null;
+				Bitmap rasterizedBitmap = null;
 				// A non-null return is used directly instead of the placeholder.
-				if ((map = rasterizer.AddWorkerCompletedListener(OnSvgConversionCompleted)) != null)
+				if ((rasterizedBitmap = rasterizer.AddWorkerCompletedListener(OnSvgConversionCompleted)) != null)
 				{
-					bitmap = map;
+					bitmap = rasterizedBitmap;
 				}
 			}
 			else
@@ -67,12 +67,12 @@ namespace Aldavo.StdUI
 				// key and one setter.
 				iconId = "CatalogsNotSupportedFileFormatIcon";
 
-				if (((LocalEntity)dataEntity).Icon != null && !((LocalEntity)dataEntity).Icon.Uri.Equals(string.Empty)) 
+				if (dataEntity.Icon != null && !dataEntity.Icon.Uri.Equals(string.Empty)) 
 				{
-					string fileExtension = Path.GetExtension(((LocalEntity)dataEntity).Icon.Uri);
+					string fileExtension = Path.GetExtension(dataEntity.Icon.Uri);
 					// The URI and id are combined and URL-encoded so the cache file name is unique
 					// per icon and valid on disk; the download is saved under this same name.
-					string uniqueFileName = HttpUtility.UrlEncode(((LocalEntity)dataEntity).Icon.Uri + "_" + ((LocalEntity)dataEntity).Icon.Id);
+					string uniqueFileName = HttpUtility.UrlEncode(dataEntity.Icon.Uri + "_" + dataEntity.Icon.Id);
 
 					string path = Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + Path.DirectorySeparatorChar;
 
@@ -89,7 +89,7 @@ namespace Aldavo.StdUI
 					}
 					else
 					{
-						FileDownload fileDownload = new FileDownload(((LocalEntity)dataEntity).Icon.Uri, uniqueFileName, Singletons.EngineObj, Singletons.SettingsObj, Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + "\\");
+						FileDownload fileDownload = new FileDownload(dataEntity.Icon.Uri, uniqueFileName, Singletons.EngineObj, Singletons.SettingsObj, Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + "\\");
 						iconId = uniqueFileName;
 						fileDownload.AllowConversion = true;
 						fileDownload.Silent = true;
@@ -127,8 +127,7 @@ namespace Aldavo.StdUI
 			try 
 			{
 				FileDownload fd = sender as FileDownload;
-				Bitmap bitmap = null;
-				bitmap = (Bitmap)Image.FromFile(fileName);
+				Bitmap bitmap = (Bitmap)Image.FromFile(fileName);
 				m_icons[fd.Identifier] = bitmap;
 				// The setter is invoked before removal; if no setter exists for the id, the
 				// exception is swallowed and the icon is still cached.
@@ -151,7 +150,6 @@ namespace Aldavo.StdUI
 			Bitmap bitmap = null;
 			Rasterizer rasterizer;
 
-			string uniqueFileName = identifier;
 			if ((bitmap = ResolveEmbeddedIcon(icon, null, out rasterizer)) == null)
 			{
 				if (rasterizer != null)
@@ -159,10 +157,10 @@ namespace Aldavo.StdUI
 					bitmap = SkinLoader.GetBitmap("CatalogsNotSupportedFileFormatIcon");
 					rasterizer.Identifier = identifier;
 
-					Bitmap map = null;
-					if ((map = rasterizer.AddWorkerCompletedListener(OnSvgConversionCompleted)) != null)
+					Bitmap rasterizedBitmap = null;
+					if ((rasterizedBitmap = rasterizer.AddWorkerCompletedListener(OnSvgConversionCompleted)) != null)
 					{
-						bitmap = map;
+						bitmap = rasterizedBitmap;
 					}
 				}
 				else
@@ -171,23 +169,23 @@ namespace Aldavo.StdUI
 					if (!uri.Equals(string.Empty))
 					{
 						string fileExtension = Path.GetExtension(uri);
-						string uniqueFilePath = HttpUtility.UrlEncode(uri + "_" + uniqueFileName);
+						string uniqueFileName = HttpUtility.UrlEncode(uri + "_" + identifier);
 
 						string path = Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + Path.DirectorySeparatorChar;
 
-						if (File.Exists(path + uniqueFilePath + fileExtension))
+						if (File.Exists(path + uniqueFileName + fileExtension))
 						{
 							try
 							{
-								bitmap = (Bitmap)Image.FromFile(path + uniqueFilePath + fileExtension);
-								identifier = uniqueFilePath;
+								bitmap = (Bitmap)Image.FromFile(path + uniqueFileName + fileExtension);
+								identifier = uniqueFileName;
 							}
 							catch (Exception) { }
 						}
 						else
 						{
-							FileDownload fileDownload = new FileDownload(uri, uniqueFilePath, Singletons.EngineObj, Singletons.SettingsObj, Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + "\\");
-							identifier = uniqueFilePath;
+							FileDownload fileDownload = new FileDownload(uri, uniqueFileName, Singletons.EngineObj, Singletons.SettingsObj, Folders.GetIconDownloadsFolder(Singletons.SettingsObj, Singletons.ControllerObj.ActiveDevice) + "\\");
+							identifier = uniqueFileName;
 							fileDownload.AllowConversion = true;
 							fileDownload.Silent = true;
 							fileDownload.AddProgressCompletedListener(new ProgressCompletedHandler(OnDownloadCompleted));

@@ -158,8 +158,7 @@ namespace Aldavo.StdUI {
                 m_RowSelection.Add(checkBox);
                 // The checkbox goes into the first cell after SetEventHandling has run, so it gets
                 // no hover, drag or double-click handlers of its own.
-                Panel tmpControl = (Panel)rowItemsArray[0];
-                tmpControl.Controls.Add(checkBox);
+                ((Panel)rowItemsArray[0]).Controls.Add(checkBox);
             }
             if (notification) {
                 notificationArea.Controls.Add(parent);
@@ -240,8 +239,8 @@ namespace Aldavo.StdUI {
                 return p1Text.CompareTo(p2Text);
             });
             ESortingMode sortingMode = this.m_ColumnSortings[this.m_SortIndex];
-            Color dark = Color.FromArgb(255, 255, 255);
-            Color light = Color.FromArgb(235, 235, 235);
+            Color evenRowColor = Color.FromArgb(255, 255, 255);
+            Color oddRowColor = Color.FromArgb(235, 235, 235);
             listArea.SuspendLayout();
             UpdateSortPicture(this.m_SortIndex);
             for (int index = 0; index < this.m_ListContents.Count; ++index) {
@@ -256,9 +255,9 @@ namespace Aldavo.StdUI {
                 // Stripes are recomputed from the new child index so that the alternating colours
                 // follow the displayed order, not the order the rows were added.
                 if (childIndex % 2 == 0) {
-                    actPanel.BackColor = dark;
+                    actPanel.BackColor = evenRowColor;
                 } else {
-                    actPanel.BackColor = light;
+                    actPanel.BackColor = oddRowColor;
                 }
             }
             listArea.ResumeLayout(true);
@@ -315,8 +314,8 @@ namespace Aldavo.StdUI {
             }
             listArea.Controls.Clear();
 
-            int count2 = notificationArea.Controls.Count;
-            for (int i = count2; i > 0; i--) {
+            int notificationCount = notificationArea.Controls.Count;
+            for (int i = notificationCount; i > 0; i--) {
                 notificationArea.Controls[i - 1].Dispose();
             }
             notificationArea.Controls.Clear();
@@ -390,8 +389,8 @@ namespace Aldavo.StdUI {
                 string[] droppedFiles = (string[])e.Data.GetData(DataFormats.FileDrop, false);
                 Singletons.MainFormObj.myDownloadsWindow.DownloadTabs.EventClickImport(droppedFiles, this);
             } else if (e.Data.GetDataPresent("Aldavo.PhoneComm.Device.DeviceFileInfo")) {
-                object dropedInfos = e.Data.GetData("Aldavo.PhoneComm.Device.DeviceFileInfo");
-                Singletons.MainFormObj.myDownloadsWindow.DownloadTabs.EventClickToPC(dropedInfos, this);
+                object droppedInfos = e.Data.GetData("Aldavo.PhoneComm.Device.DeviceFileInfo");
+                Singletons.MainFormObj.myDownloadsWindow.DownloadTabs.EventClickToPC(droppedInfos, this);
             }
             m_BeginDrag = false;
         }
@@ -419,20 +418,20 @@ namespace Aldavo.StdUI {
                 return;
             }
             try {
-                Control sendingControl = (Control)sender;
+                Control rowControl = (Control)sender;
                 //Search row panel
                 do {
                     // Climbs to the first ancestor that has both a Tag and a parent, normally the
                     // row panel from addRow when the row has a non-null tag. If none is found, the
                     // null dereference below ends in the catch and no drag starts.
-                    sendingControl = sendingControl.Parent;
-                } while (sendingControl != null && (sendingControl.Tag == null || sendingControl.Parent == null));
+                    rowControl = rowControl.Parent;
+                } while (rowControl != null && (rowControl.Tag == null || rowControl.Parent == null));
 
                 DataObject dataObject = new DataObject();
                 // The path comes from the handler for the row's tag. SetData(object) on the next
                 // line stores the tag under its own type name.
-                dataObject.SetData(DataFormats.FileDrop, new string[] { Singletons.MainFormObj.myDownloadsWindow.DownloadTabs.GetHandler().GetListControlItemsPath(sendingControl.Tag) });
-                dataObject.SetData(sendingControl.Tag);
+                dataObject.SetData(DataFormats.FileDrop, new string[] { Singletons.MainFormObj.myDownloadsWindow.DownloadTabs.GetHandler().GetListControlItemsPath(rowControl.Tag) });
+                dataObject.SetData(rowControl.Tag);
                 // A plain string also fills the Text format. OnDragEnter refuses FileDrop data
                 // that comes with Text, so a row dragged out of this list is not imported back
                 // into it.
@@ -481,20 +480,20 @@ namespace Aldavo.StdUI {
         private void updateLocations() {
             foreach (ArrayList rowPanels in this.m_ListContents) {
                 for (int i = 0; i < rowPanels.Count; i++) {
-                    Panel rowPanel = (Panel)rowPanels[i];
-                    int widthRowPanel = ((Panel)m_ColumnHeaders[i]).Width;
-                    if (rowPanel.Size.Width != widthRowPanel) {
-                        rowPanel.Size = new Size(widthRowPanel, rowPanel.Size.Height);
+                    Panel cellPanel = (Panel)rowPanels[i];
+                    int columnWidth = ((Panel)m_ColumnHeaders[i]).Width;
+                    if (cellPanel.Size.Width != columnWidth) {
+                        cellPanel.Size = new Size(columnWidth, cellPanel.Size.Height);
                     }
                 }
             }
 
             foreach (ArrayList rowPanels in this.m_NotificationContents) {
                 for (int i = 0; i < rowPanels.Count; i++) {
-                    Panel rowPanel = (Panel)rowPanels[i];
-                    int widthRowPanel = ((Panel)m_ColumnHeaders[i]).Width;
-                    if (rowPanel.Size.Width != widthRowPanel) {
-                        rowPanel.Size = new Size(widthRowPanel, rowPanel.Size.Height);
+                    Panel cellPanel = (Panel)rowPanels[i];
+                    int columnWidth = ((Panel)m_ColumnHeaders[i]).Width;
+                    if (cellPanel.Size.Width != columnWidth) {
+                        cellPanel.Size = new Size(columnWidth, cellPanel.Size.Height);
                     }
                 }
             }

@@ -392,8 +392,8 @@ namespace Aldavo.StdUI
 				// Create notification item
 				//
 				this.SuspendLayout();
-				NotificationItem item1 = new NotificationItem();
-				item1.NotificationAction = null;
+				NotificationItem newItem = new NotificationItem();
+				newItem.NotificationAction = null;
 				string notificationMessage = string.Empty;
             
 				// The handler picks the follow-up action. Mobile content is copied to the phone
@@ -401,13 +401,13 @@ namespace Aldavo.StdUI
 				if (notification.CommandItem != null
 					&& notification.CommandItem.Object is HistoryData)
 				{
-					item1.HistoryDataKey = ((HistoryData)notification.CommandItem.Object).Key;
+					newItem.HistoryDataKey = ((HistoryData)notification.CommandItem.Object).Key;
 					if (((HistoryData)notification.CommandItem.Object).ContentFilter == EContentFilter.MOBILE)
 					{
 						notificationMessage = Singletons.LangObj.GetString("Notification.NewItemMobile");
 						notificationMessage = string.Format(notificationMessage,
 							((HistoryData)notification.CommandItem.Object).Name);
-						item1.NotificationAction = 
+						newItem.NotificationAction = 
 							new OnNotificationTransfer(StartTransfer);
 					}
 					else
@@ -415,7 +415,7 @@ namespace Aldavo.StdUI
 						notificationMessage = Singletons.LangObj.GetString("Notification.NewItemPC");
 						notificationMessage = string.Format(notificationMessage,
 							((HistoryData)notification.CommandItem.Object).Name);
-						item1.NotificationAction = 
+						newItem.NotificationAction = 
 							new OnNotificationTransfer(StartExecute);
 					}
 					
@@ -434,21 +434,21 @@ namespace Aldavo.StdUI
 					}
 					// HistoryDataKey carries the download identifier here. The StartDownload
 					// delegate looks it up in the download map, not the history map.
-					item1.HistoryDataKey = ((global::Common.FileDownload)notification.CommandItem.Object).Identifier;
-					item1.NotificationAction = 
+					newItem.HistoryDataKey = ((global::Common.FileDownload)notification.CommandItem.Object).Identifier;
+					newItem.NotificationAction = 
 						new OnNotificationTransfer(StartDownload);
 					// An older item already on screen keeps the same key, so clicking either item
 					// starts the newest FileDownload.
-					if (!myDownloadItemsInNotificationList.ContainsKey(item1.HistoryDataKey))
+					if (!myDownloadItemsInNotificationList.ContainsKey(newItem.HistoryDataKey))
 					{
-						myDownloadItemsInNotificationList.Add(item1.HistoryDataKey, (global::Common.FileDownload) notification.CommandItem.Object);
+						myDownloadItemsInNotificationList.Add(newItem.HistoryDataKey, (global::Common.FileDownload) notification.CommandItem.Object);
 					}
 					else
 					{
 						//
 						// New item can be proposed without forgetting about the old one...
 						//
-						myDownloadItemsInNotificationList[item1.HistoryDataKey] = (global::Common.FileDownload) notification.CommandItem.Object;
+						myDownloadItemsInNotificationList[newItem.HistoryDataKey] = (global::Common.FileDownload) notification.CommandItem.Object;
 					}
 				}
 
@@ -475,15 +475,15 @@ namespace Aldavo.StdUI
 				{
 					notificationMessage = notification.Description;
 				}
-				item1.NotificationMessage = notificationMessage;
+				newItem.NotificationMessage = notificationMessage;
 
                 
-				item1.Dock = DockStyle.Top;
-				item1.AutoSize = true;
-				item1.BringToFront();
-				item1.myNotificationButton.Cursor = Cursors.Hand;
-				item1.myRemoveNotificationButton.Cursor = Cursors.Hand;
-				myBgPanel.Controls.Add(item1);
+				newItem.Dock = DockStyle.Top;
+				newItem.AutoSize = true;
+				newItem.BringToFront();
+				newItem.myNotificationButton.Cursor = Cursors.Hand;
+				newItem.myRemoveNotificationButton.Cursor = Cursors.Hand;
+				myBgPanel.Controls.Add(newItem);
 
 				Singletons.MainFormObj.expandMainSplitContainer();
 				this.ResumeLayout(true);
@@ -545,7 +545,7 @@ namespace Aldavo.StdUI
 				// Execute command defined in Notification message
 				//
 				if (historyData.AbsolutePCPaths != null)
-					Singletons.ControllerObj.HandlePCContent(null, 0, (string)historyData.AbsolutePCPaths[0]);
+					Singletons.ControllerObj.HandlePCContent(null, 0, historyData.AbsolutePCPaths[0]);
 			}
 		}
 
