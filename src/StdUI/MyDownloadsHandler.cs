@@ -37,7 +37,7 @@ namespace Aldavo.StdUI
 		/// </summary>
 		bool m_isHardDiskUsed;
 
-		MyDownloadsTabs m_MyDownloadsWindow;
+		MyDownloadsTabs m_MyDownloadsTabs;
 		PhoneHandler m_PhoneHandler;
 		/// <summary>
 		/// Logical folder key to device path, replaced whole on each RefreshApplicationList result.
@@ -56,7 +56,7 @@ namespace Aldavo.StdUI
 		/// Paths shown in the PC list. UpdateList rebuilds it from the imported and transferred
 		/// folders on every call.
 		/// </summary>
-		List<string> m_fileNames;
+		List<string> m_filePaths;
 
 		List<HistoryData> m_HistoryDataUndef;
 		List<HistoryData> m_HistoryDataMobile;
@@ -68,45 +68,45 @@ namespace Aldavo.StdUI
 
 		public MyDownloadsHandler(MyDownloadsTabs downloadtabs, PhoneHandler phoneHandler)
 		{
-            m_MyDownloadsWindow = downloadtabs;
+            m_MyDownloadsTabs = downloadtabs;
 			m_PhoneHandler = phoneHandler;
-			m_fileNames = new List<string>();
+			m_filePaths = new List<string>();
 
 			m_HistoryDataUndef = new List<HistoryData>();
 			m_HistoryDataMobile = new List<HistoryData>();
 			m_HistoryDataPC = new List<HistoryData>();
 			m_HistoryDataService = new List<HistoryData>();
-			List<List<IDeviceFileInfo>> deviceFileInfo = new List<List<IDeviceFileInfo>>();
+
 
 			//register for engine events
 			AddMeToControllerListener();
 
 			// The window needs the handler before the click delegates below are assigned.
-			m_MyDownloadsWindow.SetHandler(this);
+			m_MyDownloadsTabs.SetHandler(this);
 
 			//event for the import file button click
-			m_MyDownloadsWindow.EventClickImport = new MainForm.ClickEvent(ClickEventPCImport);
-            m_MyDownloadsWindow.EventClickInstall = new MainForm.ClickEvent(ClickEventPCInstall);
+			m_MyDownloadsTabs.EventClickImport = new MainForm.ClickEvent(ClickEventPCImport);
+            m_MyDownloadsTabs.EventClickInstall = new MainForm.ClickEvent(ClickEventPCInstall);
 			// EventClickDelete is combined with += here and again below, so one click runs both
 			// the PC delete and the mobile delete. All the other events are replaced with =.
-			m_MyDownloadsWindow.EventClickDelete += new MainForm.ClickEvent(ClickEventPCDelete);
-			m_MyDownloadsWindow.EventClickRefresh = new MainForm.ClickEvent(ClickEventPCRefresh);
-			m_MyDownloadsWindow.EventClickToPC = new MainForm.ClickEvent(ClickEventToPC);
+			m_MyDownloadsTabs.EventClickDelete += new MainForm.ClickEvent(ClickEventPCDelete);
+			m_MyDownloadsTabs.EventClickRefresh = new MainForm.ClickEvent(ClickEventPCRefresh);
+			m_MyDownloadsTabs.EventClickToPC = new MainForm.ClickEvent(ClickEventToPC);
 
-			m_MyDownloadsWindow.EventClickRefreshMobile = new MainForm.ClickEvent(ClickEventMobileRefresh);
-			m_MyDownloadsWindow.EventClickDeleteMobile = new MainForm.ClickEvent(ClickEventMobileDelete);
-			m_MyDownloadsWindow.EventClickLaunchMobile = new MainForm.ClickEvent(ClickEventMobileLaunch);
+			m_MyDownloadsTabs.EventClickRefreshMobile = new MainForm.ClickEvent(ClickEventMobileRefresh);
+			m_MyDownloadsTabs.EventClickDeleteMobile = new MainForm.ClickEvent(ClickEventMobileDelete);
+			m_MyDownloadsTabs.EventClickLaunchMobile = new MainForm.ClickEvent(ClickEventMobileLaunch);
 			// Second subscriber on the same delete event; both handlers run in order of
 			// subscription.
-			m_MyDownloadsWindow.EventClickDelete += new MainForm.ClickEvent(ClickEventMobileDelete);
+			m_MyDownloadsTabs.EventClickDelete += new MainForm.ClickEvent(ClickEventMobileDelete);
 
-			m_MyDownloadsWindow.EventClickManage = new MainForm.ClickEvent(ClickEventManage);
-			m_MyDownloadsWindow.EventClickDownloadAgain = new MainForm.ClickEvent(ClickEventDownloadAgain);
-			m_MyDownloadsWindow.EventClickRemoveNotification = new MainForm.ClickEvent(ClickEventRemoveNotification);
+			m_MyDownloadsTabs.EventClickManage = new MainForm.ClickEvent(ClickEventManage);
+			m_MyDownloadsTabs.EventClickDownloadAgain = new MainForm.ClickEvent(ClickEventDownloadAgain);
+			m_MyDownloadsTabs.EventClickRemoveNotification = new MainForm.ClickEvent(ClickEventRemoveNotification);
 
-			m_MyDownloadsWindow.EventClickInstallPC = new MainForm.ClickEvent(ClickEventInstallPC);
-			m_MyDownloadsWindow.EventClickDeletePC = new MainForm.ClickEvent(ClickEventDeletePC);
-			m_MyDownloadsWindow.EventClickLaunchPC = new MainForm.ClickEvent(ClickEventLaunchPC);
+			m_MyDownloadsTabs.EventClickInstallPC = new MainForm.ClickEvent(ClickEventInstallPC);
+			m_MyDownloadsTabs.EventClickDeletePC = new MainForm.ClickEvent(ClickEventDeletePC);
+			m_MyDownloadsTabs.EventClickLaunchPC = new MainForm.ClickEvent(ClickEventLaunchPC);
 		}
 
 		#endregion
@@ -176,7 +176,7 @@ namespace Aldavo.StdUI
 			try
 			{
 				// Build file list
-				List<object> selTags = GetSelectedFilesMobile(m_MyDownloadsWindow.PhoneTree, false);
+				List<object> selTags = GetSelectedFilesMobile(m_MyDownloadsTabs.PhoneTree, false);
 				// Stays empty when the first item is not usable; the command is still built from its
 				// content type.
 				string launchFileName = "";
@@ -265,12 +265,12 @@ namespace Aldavo.StdUI
 			}
 			else
 			{
-				OpenFileDialog openFileDialog1 = new OpenFileDialog();
-				openFileDialog1.Title = Singletons.LangObj.GetString("ContextMenu.ImportFile");
-				openFileDialog1.Multiselect = true;
-				openFileDialog1.ShowDialog();
-				ImportFile(openFileDialog1.FileNames, true);
-				openFileDialog1.Dispose();
+				OpenFileDialog openFileDialog = new OpenFileDialog();
+				openFileDialog.Title = Singletons.LangObj.GetString("ContextMenu.ImportFile");
+				openFileDialog.Multiselect = true;
+				openFileDialog.ShowDialog();
+				ImportFile(openFileDialog.FileNames, true);
+				openFileDialog.Dispose();
 			}
 			return AldavoError.NO_ERROR;
 		}
@@ -319,7 +319,7 @@ namespace Aldavo.StdUI
 		}
   
 		/// <summary>
-		/// Only items that pass IsExtensionRunableHistoryData are started. The purchase key goes
+		/// Only items that pass IsExtensionRunnableHistoryData are started. The purchase key goes
 		/// along in Object2 so the engine can tie the launch to the purchase.
 		/// </summary>
 		public AldavoError ClickEventInstallPC(object target, object sender)
@@ -328,16 +328,16 @@ namespace Aldavo.StdUI
 			{
 				ListControlItem ListItem = (ListControlItem)target;
 				HistoryData history = (HistoryData)ListItem.DataTag;
-				List<string> absolutePath = history.AbsolutePCPaths;
+				List<string> absolutePaths = history.AbsolutePCPaths;
 
-				if (IsExtensionRunableHistoryData(history))
+				if (IsExtensionRunnableHistoryData(history))
 				{					
 					ProcessStartInfo ProcessToStart = new ProcessStartInfo();
 					ProcessToStart.CreateNoWindow = false;
-					ProcessToStart.FileName = absolutePath[0];
+					ProcessToStart.FileName = absolutePaths[0];
 					ProcessToStart.UseShellExecute = true;
 					ProcessToStart.Verb = "open";
-					ProcessToStart.WorkingDirectory = Path.GetDirectoryName(Path.GetFullPath(absolutePath[0]));
+					ProcessToStart.WorkingDirectory = Path.GetDirectoryName(Path.GetFullPath(absolutePaths[0]));
 
 					CommandItem cmdItem = new CommandItem(ECommandNumber.LaunchPCFile);
 					cmdItem.Object = ProcessToStart;
@@ -364,8 +364,7 @@ namespace Aldavo.StdUI
 				ListControlItem ListItem = (ListControlItem)target;
 				HistoryData history = (HistoryData)ListItem.DataTag;
 
-				string file = string.Empty;
-				file = history.Name;
+				string file = history.Name;
 
 				string msgFormat = Singletons.LangObj.GetString("MessageBox.DeletePC.One");
 				string message = string.Format( msgFormat, file );
@@ -492,39 +491,39 @@ namespace Aldavo.StdUI
 						// missing from the dictionary keeps its previous contents.
 						case ECommandNumber.HandlePurchaseHistory:
 						{
-							Dictionary<EContentFilter, List<HistoryData>> history = (Dictionary<EContentFilter, List<HistoryData>> )item.Object;
+							Dictionary<EContentFilter, List<HistoryData>> historyByFilter = (Dictionary<EContentFilter, List<HistoryData>> )item.Object;
 							
-							if (history.ContainsKey(EContentFilter.Mobile))
+							if (historyByFilter.ContainsKey(EContentFilter.Mobile))
 							{
 								m_HistoryDataMobile.Clear();
-								foreach (HistoryData historyItem in history[EContentFilter.Mobile])
+								foreach (HistoryData historyItem in historyByFilter[EContentFilter.Mobile])
 								{
 									m_HistoryDataMobile.Add(historyItem);
 								}
 							}
 
-							if (history.ContainsKey(EContentFilter.None))
+							if (historyByFilter.ContainsKey(EContentFilter.None))
 							{
 								m_HistoryDataUndef.Clear();
-								foreach (HistoryData historyItem in history[EContentFilter.None])
+								foreach (HistoryData historyItem in historyByFilter[EContentFilter.None])
 								{
 									m_HistoryDataUndef.Add(historyItem);
 								}
 							}
 
-							if (history.ContainsKey(EContentFilter.PC))
+							if (historyByFilter.ContainsKey(EContentFilter.PC))
 							{
 								m_HistoryDataPC.Clear();
-								foreach (HistoryData historyItem in history[EContentFilter.PC])
+								foreach (HistoryData historyItem in historyByFilter[EContentFilter.PC])
 								{
 									m_HistoryDataPC.Add(historyItem);
 								}
 							}
 
-							if (history.ContainsKey(EContentFilter.Service))
+							if (historyByFilter.ContainsKey(EContentFilter.Service))
 							{
 								m_HistoryDataService.Clear();
-								foreach (HistoryData historyItem in history[EContentFilter.Service])
+								foreach (HistoryData historyItem in historyByFilter[EContentFilter.Service])
 								{
 									m_HistoryDataService.Add(historyItem);
 								}
@@ -536,8 +535,7 @@ namespace Aldavo.StdUI
 						}
 						case ECommandNumber.HandlePruchaseHistoryUpdate:
 						{
-							HistoryData history = (HistoryData)item.Object;
-							HandlePurchaseItemUpdate(history);
+							HandlePurchaseItemUpdate((HistoryData)item.Object);
 							break;
 						}
 						// Redraw only after the engine marks the transfer as processed.
@@ -661,8 +659,8 @@ namespace Aldavo.StdUI
 
 							AssignFolderNames();
 
-							CommandItem item2 = new CommandItem(ECommandNumber.GetFileList);
-							Singletons.EngineObj.EnqueueCommand(item2);
+							CommandItem getFileListItem = new CommandItem(ECommandNumber.GetFileList);
+							Singletons.EngineObj.EnqueueCommand(getFileListItem);
 							
 							GetDeviceFileList();
 							break;
@@ -677,9 +675,7 @@ namespace Aldavo.StdUI
 						case ECommandNumber.GetSingleFileList:
 						{
 							ClearAndShowTree();
-							List<IDeviceFileInfo>[] infoList1 = (List<IDeviceFileInfo>[])item.Object;
-							string[] folders1 = (string[])item.Object2;
-							UpdateFolderFiles(infoList1, folders1);
+							UpdateFolderFiles((List<IDeviceFileInfo>[])item.Object, (string[])item.Object2);
 							UpdateDeviceFileList();
 							break;
 						}
@@ -695,8 +691,8 @@ namespace Aldavo.StdUI
                             }
                             else
                             {
-                                CommandItem refreshapplicationlist = new CommandItem(ECommandNumber.GetFileList);
-                                Singletons.EngineObj.EnqueueCommand(refreshapplicationlist);
+                                CommandItem getFileListItem = new CommandItem(ECommandNumber.GetFileList);
+                                Singletons.EngineObj.EnqueueCommand(getFileListItem);
                             }
 							break;
 						}
@@ -768,7 +764,7 @@ namespace Aldavo.StdUI
 			{
 				case EContentFilter.Mobile:
 				{
-					if (!FindHistoryWithKey(m_HistoryDataMobile, history.Key) && isNewOrServiceUpdated != false)
+					if (!FindHistoryWithKey(m_HistoryDataMobile, history.Key) && isNewOrServiceUpdated)
 					{
 						m_HistoryDataMobile.Add(history);
 					}
@@ -784,7 +780,7 @@ namespace Aldavo.StdUI
 				}
 				case EContentFilter.PC:
 				{
-					if (!FindHistoryWithKey(m_HistoryDataPC, history.Key) && isNewOrServiceUpdated != false)
+					if (!FindHistoryWithKey(m_HistoryDataPC, history.Key) && isNewOrServiceUpdated)
 					{
 						m_HistoryDataPC.Add(history);
 					}
@@ -796,7 +792,7 @@ namespace Aldavo.StdUI
 				}
 				case EContentFilter.Service:
 				{
-					if (!FindHistoryWithKey(m_HistoryDataService, history.Key) && isNewOrServiceUpdated != false)
+					if (!FindHistoryWithKey(m_HistoryDataService, history.Key) && isNewOrServiceUpdated)
 					{
 						m_HistoryDataService.Add(history);
 					}
@@ -956,12 +952,12 @@ namespace Aldavo.StdUI
 
 			if (ph.DownloadedDependencies != null)
 			{
-				foreach (string Path in ph.DownloadedDependencies)
+				foreach (string dependencyPath in ph.DownloadedDependencies)
 				{
 					FileTransferInfo fileInfo = new FileTransferInfo();
 
 					fileInfo.Direction = EFileTransferDirection.FromPC;
-					fileInfo.SourceFile = Path;
+					fileInfo.SourceFile = dependencyPath;
 
 					fileInfo.UserData = ph.Key;
 					fileInfo.Dependency = true;
@@ -976,11 +972,11 @@ namespace Aldavo.StdUI
             
             if (ph.DownloadedPCFiles != null)
 			{
-				foreach (string Path in ph.DownloadedPCFiles)
+				foreach (string filePath in ph.DownloadedPCFiles)
 				{
 					FileTransferInfo fileInfo = new FileTransferInfo();
 	                fileInfo.Direction = EFileTransferDirection.FromPC;
-					fileInfo.SourceFile = Path;
+					fileInfo.SourceFile = filePath;
 					fileInfo.UserData = ph.Key;
 					fileInfo.Dependency = false;
 					fileInfo.MIMEType = ph.MimeType;
@@ -1000,7 +996,7 @@ namespace Aldavo.StdUI
 		public AldavoError FileTransferred(List<BaseFileTransferInfo> transferList)
 		{
 			AldavoError error = AldavoError.NO_ERROR;
-			bool isDependency = false;
+			bool hasMobileClientUpdate = false;
 			List<string> refreshTargetList = new List<string>();
 
 			foreach (BaseFileTransferInfo transferInfo in transferList)
@@ -1009,7 +1005,7 @@ namespace Aldavo.StdUI
 				{
                     if( EFileTransferAction.MobileClientUpdate == transferInfo.Action )
                     {
-				        isDependency = true;
+				        hasMobileClientUpdate = true;
                     }
                     else
                     {
@@ -1024,7 +1020,7 @@ namespace Aldavo.StdUI
 				}
 			}
 
-			if (isDependency)
+			if (hasMobileClientUpdate)
 			{
 				CommandItem cmdItem = new CommandItem(ECommandNumber.GetFileList);
 				Singletons.EngineObj.EnqueueCommand(cmdItem);
@@ -1116,7 +1112,7 @@ namespace Aldavo.StdUI
 			{
 				try
 				{
-					m_MyDownloadsWindow.StartUpdate();
+					m_MyDownloadsTabs.StartUpdate();
 
 					foreach (string path in paths)
 					{
@@ -1143,30 +1139,30 @@ namespace Aldavo.StdUI
 							}
 						}
 					}
-					m_MyDownloadsWindow.EndUpdate();
+					m_MyDownloadsTabs.EndUpdate();
 				}
 				catch (System.Exception x)
 				{
 					// An exception ends the whole batch: files already copied stay, the rest are
 					// skipped, and the error is returned.
 					TRACE.LINE(x.ToString());
-					m_MyDownloadsWindow.EndUpdate();
+					m_MyDownloadsTabs.EndUpdate();
 					error = AldavoError.GENERAL_ERROR;
 				}
 			}
 			else
 			{
-				m_MyDownloadsWindow.StartUpdate();
+				m_MyDownloadsTabs.StartUpdate();
 
 				foreach (string path in paths)
 				{
-					if (!m_fileNames.Contains(path))
+					if (!m_filePaths.Contains(path))
 					{
-						m_fileNames.Add(path );
+						m_filePaths.Add(path );
 						AddFileToList(path);
 					}
 				}
-				m_MyDownloadsWindow.EndUpdate();
+				m_MyDownloadsTabs.EndUpdate();
 			}
 			// Rebuilds from the folders on disk, so the rows added above are replaced.
 			UpdateList();
@@ -1187,7 +1183,7 @@ namespace Aldavo.StdUI
 
             if (selectedItem == null)
             {
-                selectedItems = GetSelectedFilesMobile(m_MyDownloadsWindow.PhoneTree, true);
+                selectedItems = GetSelectedFilesMobile(m_MyDownloadsTabs.PhoneTree, true);
             }
             else
             {
@@ -1238,7 +1234,7 @@ namespace Aldavo.StdUI
 			List<object> selectedItems = new List<object>();
 			if(singleItem == null)
 			{
-				selectedItems = m_MyDownloadsWindow.PCFileList.GetSelectedTags();
+				selectedItems = m_MyDownloadsTabs.PCFileList.GetSelectedTags();
 			}
 			else
 			{
@@ -1295,9 +1291,9 @@ namespace Aldavo.StdUI
                         fileInfo.DirectMobileClientUpdate = true;
                     }
 
-					CommandItem removeasdownloaded = new CommandItem(ECommandNumber.ResetSinglePurchaseNotification);
-					removeasdownloaded.Object2 = history.Key;
-					Singletons.EngineObj.EnqueueCommand(removeasdownloaded);
+					CommandItem resetNotificationItem = new CommandItem(ECommandNumber.ResetSinglePurchaseNotification);
+					resetNotificationItem.Object2 = history.Key;
+					Singletons.EngineObj.EnqueueCommand(resetNotificationItem);
 				}
 				fileInfo.Direction = EFileTransferDirection.FromPC;
 
@@ -1378,9 +1374,9 @@ namespace Aldavo.StdUI
                     fileInfo.DirectMobileClientUpdate = true;
                 }
 
-				CommandItem removeasdownloaded = new CommandItem(ECommandNumber.ResetSinglePurchaseNotification);
-				removeasdownloaded.Object2 = history.Key;
-				Singletons.EngineObj.EnqueueCommand(removeasdownloaded);
+				CommandItem resetNotificationItem = new CommandItem(ECommandNumber.ResetSinglePurchaseNotification);
+				resetNotificationItem.Object2 = history.Key;
+				Singletons.EngineObj.EnqueueCommand(resetNotificationItem);
 
 				fileInfo.Direction = EFileTransferDirection.FromPC;
 				if (history.AbsolutePCPaths != null)
@@ -1426,7 +1422,7 @@ namespace Aldavo.StdUI
 		{
 			AldavoError error = AldavoError.NO_ERROR;
 			LocalizationProvider lp = Singletons.LangObj;
-			List<object> selectedItems = m_MyDownloadsWindow.PCFileList.GetSelectedTags();
+			List<object> selectedItems = m_MyDownloadsTabs.PCFileList.GetSelectedTags();
 			List<ListControlItem> items = new List<ListControlItem>();
 
 			foreach ( object item in selectedItems)
@@ -1527,33 +1523,33 @@ namespace Aldavo.StdUI
 		/// </summary>
 		private void UpdateList()
 		{
-			m_fileNames.Clear();
+			m_filePaths.Clear();
 
 			if (m_PhoneHandler.ActiveDevice != null)
 			{
 				// Both folders depend on the active device; with no device, only history rows are
 				// shown.
-				m_fileNames.AddRange(Directory.GetFiles(global::Common.Folders.GetImportedFolder(Singletons.SettingsObj, m_PhoneHandler.ActiveDevice)));
-				m_fileNames.AddRange(Directory.GetFiles(global::Common.Folders.GetTransferredFolder(Singletons.SettingsObj, m_PhoneHandler.ActiveDevice)));
+				m_filePaths.AddRange(Directory.GetFiles(global::Common.Folders.GetImportedFolder(Singletons.SettingsObj, m_PhoneHandler.ActiveDevice)));
+				m_filePaths.AddRange(Directory.GetFiles(global::Common.Folders.GetTransferredFolder(Singletons.SettingsObj, m_PhoneHandler.ActiveDevice)));
 			}
 
-			m_MyDownloadsWindow.PCFileList.ClearList();
-			m_MyDownloadsWindow.PCTabFileList.ClearList();
-			m_MyDownloadsWindow.HistoryTabFileList.ClearList();
+			m_MyDownloadsTabs.PCFileList.ClearList();
+			m_MyDownloadsTabs.PCTabFileList.ClearList();
+			m_MyDownloadsTabs.HistoryTabFileList.ClearList();
 			
-			m_MyDownloadsWindow.StartUpdate();
-			foreach (string path1 in m_fileNames)
+			m_MyDownloadsTabs.StartUpdate();
+			foreach (string path in m_filePaths)
 			{
-				AddFileToList(path1);
+				AddFileToList(path);
 			}
-			m_MyDownloadsWindow.EndUpdate();
+			m_MyDownloadsTabs.EndUpdate();
 
 			
 			{ //Adding history data items
 				int mobileCounter = 0;
 				int pcCounter = 0;
 				int historyCounter = 0;
-				m_MyDownloadsWindow.StartUpdate();
+				m_MyDownloadsTabs.StartUpdate();
 
 				foreach (HistoryData history in m_HistoryDataMobile)
 				{
@@ -1566,18 +1562,13 @@ namespace Aldavo.StdUI
 
                     bool isProtected = history.IsProtected;
 
-					m_MyDownloadsWindow.AddRowPCFileList(history.Name, contentType, GetExtraText(history), ListItem, isProtected, false);
+					m_MyDownloadsTabs.AddRowPCFileList(history.Name, contentType, GetExtraText(history), ListItem, isProtected, false);
 
 					if (history.NotificationFlag)
 					{
                         mobileCounter++;
                         
-						m_MyDownloadsWindow.AddRowPCFileList(history.Name, contentType, GetExtraText(history), ListItem, isProtected, true);
-
-                        List<CommandItem> remove = new List<CommandItem>();
-                        CommandItem removeitem = new CommandItem(ECommandNumber.ResetSinglePurchaseNotification);
-                        removeitem.Object2 = history.Key;
-                        remove.Add(removeitem);
+						m_MyDownloadsTabs.AddRowPCFileList(history.Name, contentType, GetExtraText(history), ListItem, isProtected, true);
 
 						CommandItem addnotification = new CommandItem(ECommandNumber.AddDownloadNotification);
 
@@ -1603,18 +1594,13 @@ namespace Aldavo.StdUI
 					ListItem.Tag = history.Name;
 
 					string contentType = Singletons.LangObj.GetString(history.ContentType);
-					m_MyDownloadsWindow.AddRowPCTabFileList(history.Name, contentType, ListItem, false);
+					m_MyDownloadsTabs.AddRowPCTabFileList(history.Name, contentType, ListItem, false);
 
 					if (history.NotificationFlag)
 					{
                         pcCounter++;
 
-						m_MyDownloadsWindow.AddRowPCTabFileList(history.Name, contentType, ListItem, true);
-
-                        List<CommandItem> remove = new List<CommandItem>();
-                        CommandItem removeitem = new CommandItem(ECommandNumber.ResetSinglePurchaseNotification);
-                        removeitem.Object2 = history.Key;
-                        remove.Add(removeitem);
+						m_MyDownloadsTabs.AddRowPCTabFileList(history.Name, contentType, ListItem, true);
 
 						CommandItem addnotification = new CommandItem(ECommandNumber.AddDownloadNotification);
 
@@ -1648,21 +1634,21 @@ namespace Aldavo.StdUI
             
 					string contentType = Singletons.LangObj.GetString(history.ContentType);
 
-					m_MyDownloadsWindow.AddRowHistoryFileList(history.Name, contentType, price, transferedWith, downloadTime, GetExtraText(history), ListItem, contentInPC, downloadAgain, isProtected, false);
+					m_MyDownloadsTabs.AddRowHistoryFileList(history.Name, contentType, price, transferedWith, downloadTime, GetExtraText(history), ListItem, contentInPC, downloadAgain, isProtected, false);
 
 					if (history.NotificationFlag)
 					{
                         historyCounter++;
 
-						m_MyDownloadsWindow.AddRowHistoryFileList(history.Name, contentType, price, transferedWith, downloadTime, GetExtraText(history), ListItem, false, false, isProtected, true);
+						m_MyDownloadsTabs.AddRowHistoryFileList(history.Name, contentType, price, transferedWith, downloadTime, GetExtraText(history), ListItem, false, false, isProtected, true);
 					}
 				}
-				m_MyDownloadsWindow.EndUpdate();
-                SetNotificationTitle(mobileCounter, m_MyDownloadsWindow.PCFileList, Singletons.LangObj.GetString("Notification.NewItemMobile"), Singletons.LangObj.GetString("Notification.NewItemsMobile"));
+				m_MyDownloadsTabs.EndUpdate();
+                SetNotificationTitle(mobileCounter, m_MyDownloadsTabs.PCFileList, Singletons.LangObj.GetString("Notification.NewItemMobile"), Singletons.LangObj.GetString("Notification.NewItemsMobile"));
 
-                SetNotificationTitle(pcCounter, m_MyDownloadsWindow.PCTabFileList, Singletons.LangObj.GetString("Notification.NewItemPC"), Singletons.LangObj.GetString("Notification.NewItemsPC"));
+                SetNotificationTitle(pcCounter, m_MyDownloadsTabs.PCTabFileList, Singletons.LangObj.GetString("Notification.NewItemPC"), Singletons.LangObj.GetString("Notification.NewItemsPC"));
 
-                SetNotificationTitle(historyCounter, m_MyDownloadsWindow.HistoryTabFileList, Singletons.LangObj.GetString("Notification.NewItemPC"), Singletons.LangObj.GetString("Notification.NewItemsPC"));
+                SetNotificationTitle(historyCounter, m_MyDownloadsTabs.HistoryTabFileList, Singletons.LangObj.GetString("Notification.NewItemPC"), Singletons.LangObj.GetString("Notification.NewItemsPC"));
 			}
 		}
 
@@ -1712,7 +1698,7 @@ namespace Aldavo.StdUI
 		{
 			List<ApplicationInfo> applicationList = new List<ApplicationInfo>();
 
-			List<object> items = GetSelectedFilesMobile(m_MyDownloadsWindow.PhoneTree, false);
+			List<object> items = GetSelectedFilesMobile(m_MyDownloadsTabs.PhoneTree, false);
 			foreach (object item in items)
 			{
 				if (item is ApplicationInfo)
@@ -1804,7 +1790,7 @@ namespace Aldavo.StdUI
 			AldavoError error = AldavoError.NO_ERROR;
 			List<DeleteFileInfo> deleteList = new List<DeleteFileInfo>();
 
-			List<object> items = GetSelectedFilesMobile(m_MyDownloadsWindow.PhoneTree, false);
+			List<object> items = GetSelectedFilesMobile(m_MyDownloadsTabs.PhoneTree, false);
 			List<IDeviceFileInfo> transferList = new List<IDeviceFileInfo>();
 			foreach (object item in items)
 			{
@@ -1899,10 +1885,6 @@ namespace Aldavo.StdUI
 			}
 
 			data[1] = contentType;
-			List<CommandItem> cmds = new List<CommandItem>();
-			CommandItem cmd = new CommandItem();
-			cmds.Add(cmd);
-
 			ListControlItem ListItem = new ListControlItem();
 			ListItem.AbsolutePath = new List<string>();
 			ListItem.AbsolutePath.Add(path);
@@ -1910,9 +1892,7 @@ namespace Aldavo.StdUI
 
 			string extraText = Singletons.LangObj.GetString("MyDownloadsPanel.ItemDetail.InformationNotFound");
 
-			List<string> filelist = new List<string>();
-			filelist.Add(path);
-			m_MyDownloadsWindow.AddRowPCFileList(data[0], data[1], extraText, ListItem, false, false);	
+			m_MyDownloadsTabs.AddRowPCFileList(data[0], data[1], extraText, ListItem, false, false);	
 		}
 
 		/// <summary>
@@ -1951,32 +1931,32 @@ namespace Aldavo.StdUI
 				return;
 			}
 
-			foreach (KeyValuePair<string, string> device in m_DevicePaths)
+			foreach (KeyValuePair<string, string> devicePath in m_DevicePaths)
 			{
-				if (device.Value.Contains(":\\"))
+				if (devicePath.Value.Contains(":\\"))
 				{
-					string currentRootName = device.Value.Substring(0, 2);
+					string currentRootName = devicePath.Value.Substring(0, 2);
 
-					if (device.Key == Aldavo.Common.LocContentStr.MemoryCardRoot && !m_isMemoryCardUsed)
+					if (devicePath.Key == Aldavo.Common.LocContentStr.MemoryCardRoot && !m_isMemoryCardUsed)
 					{
 						continue;
 					}
-					if (device.Key == Aldavo.Common.LocContentStr.HardDriveRoot && !m_isHardDiskUsed)
+					if (devicePath.Key == Aldavo.Common.LocContentStr.HardDriveRoot && !m_isHardDiskUsed)
 					{
 						continue;
 					}
 
 					TreeNode tree = null;
-					if (!ChildExistsWithTag(m_MyDownloadsWindow.PhoneTree, currentRootName, false))
+					if (!ChildExistsWithTag(m_MyDownloadsTabs.PhoneTree, currentRootName, false))
 					{
-						tree = new DefaultTreeNode(GetDriveName(currentRootName), m_MyDownloadsWindow.PhoneTree);
+						tree = new DefaultTreeNode(GetDriveName(currentRootName), m_MyDownloadsTabs.PhoneTree);
 						tree.Tag = currentRootName;
 						tree.CanSelect = false;
 						tree.CanExpand = true;
-						m_MyDownloadsWindow.PhoneTree.addChild(tree);
+						m_MyDownloadsTabs.PhoneTree.addChild(tree);
 					}
 
-					tree = FindChildWithTag(m_MyDownloadsWindow.PhoneTree, currentRootName, false);
+					tree = FindChildWithTag(m_MyDownloadsTabs.PhoneTree, currentRootName, false);
 					AssignFolderNames(tree, currentRootName);
 				}
 			}
@@ -1989,29 +1969,29 @@ namespace Aldavo.StdUI
 		/// </summary>
 		private void AssignFolderNames(TreeNode tree, string rootName)
 		{
-			foreach (KeyValuePair<string, string> device in m_DevicePaths)
+			foreach (KeyValuePair<string, string> devicePath in m_DevicePaths)
 			{
-				if (!device.Value.Contains(":\\"))
+				if (!devicePath.Value.Contains(":\\"))
 				{
-					string[] folderArray = device.Value.Split('\\');
+					string[] folderArray = devicePath.Value.Split('\\');
 					string currentFolderName = folderArray[folderArray.GetLength(0) - 2];
 
 					if (!ChildExistsWithTag(tree, rootName + currentFolderName, true))
 					{
-						TreeNode newTree = tree;
+						TreeNode parentNode = tree;
 
 						int length = folderArray.GetLength(0);
 						if (length >= 3)
 						{
-							string subPath2 = folderArray[length - 3];
+							string parentFolderName = folderArray[length - 3];
 							// The parent folder has to be added first; the order of entries in
 							// m_DevicePaths decides that.
-							newTree = FindChildWithTag(tree, rootName + subPath2, true);
+							parentNode = FindChildWithTag(tree, rootName + parentFolderName, true);
 						}
 
-						TreeNode subTree = new DefaultTreeNode(currentFolderName, newTree);
+						TreeNode subTree = new DefaultTreeNode(currentFolderName, parentNode);
 						subTree.Tag = rootName + currentFolderName;
-						newTree.addChild(subTree);
+						parentNode.addChild(subTree);
 						subTree.CanSelect = false;
 						subTree.CanExpand = true;
 					}
@@ -2021,9 +2001,9 @@ namespace Aldavo.StdUI
 
 
 		#region Treeview handling
-		private bool ChildExistsWithTag(TreeNode tree, string name, bool goRecursive)
+		private bool ChildExistsWithTag(TreeNode tree, string tag, bool goRecursive)
 		{
-			return FindChildWithTag(tree, name, goRecursive) != null;
+			return FindChildWithTag(tree, tag, goRecursive) != null;
 		}
 
 		/// <summary>
@@ -2059,8 +2039,8 @@ namespace Aldavo.StdUI
 		/// </summary>
 		private string RemoveBackSlash(string name)
 		{
-			string[] s1 = name.Split('\\');
-			return s1[s1.Length - 2];
+			string[] parts = name.Split('\\');
+			return parts[parts.Length - 2];
 		}
 
 		/// <summary>
@@ -2081,7 +2061,7 @@ namespace Aldavo.StdUI
 				{
 					string key = itemList.Key;
 					List<IDeviceFileInfo> values = itemList.Value;
-					TreeNode folder = FindChildWithTag(m_MyDownloadsWindow.PhoneTree, key, true);
+					TreeNode folder = FindChildWithTag(m_MyDownloadsTabs.PhoneTree, key, true);
 					if (folder != null)
 					{
 						folder.clearChilds();
@@ -2103,14 +2083,14 @@ namespace Aldavo.StdUI
 				}
 			}
 			
-			TreeNode appfolder = FindChildWithTag(m_MyDownloadsWindow.PhoneTree, "apps", false);
+			TreeNode appfolder = FindChildWithTag(m_MyDownloadsTabs.PhoneTree, "apps", false);
 			if (appfolder == null)
 			{
-				appfolder = new DefaultTreeNode(Singletons.LangObj.GetString("MyDownloadsPanel.MobileContentTab.Applications"), m_MyDownloadsWindow.PhoneTree);
+				appfolder = new DefaultTreeNode(Singletons.LangObj.GetString("MyDownloadsPanel.MobileContentTab.Applications"), m_MyDownloadsTabs.PhoneTree);
 				appfolder.Tag = "apps";
 				appfolder.CanSelect = false;
 				appfolder.CanExpand = true;
-				m_MyDownloadsWindow.PhoneTree.addChild(appfolder);
+				m_MyDownloadsTabs.PhoneTree.addChild(appfolder);
 			}
 			appfolder.clearChilds();
 			// m_appList is null until a GetFileList result arrives; the folders are drawn without it.
@@ -2129,7 +2109,7 @@ namespace Aldavo.StdUI
 					folder.CanExpand = false;
 				}
 			}
-			m_MyDownloadsWindow.PhoneTreeControl.InitializeTree(m_MyDownloadsWindow.PhoneTree);
+			m_MyDownloadsTabs.PhoneTreeControl.InitializeTree(m_MyDownloadsTabs.PhoneTree);
 
 			return error;
 		}
@@ -2154,11 +2134,11 @@ namespace Aldavo.StdUI
 			{
 				if (folderFiles[i] != null && folders[i] != null)
 				{
-					string[] s = folders[i].Split('\\');
-					string sfinal = s[2];
-					string sfinal1 = s[s.Length - 2];
+					string[] pathParts = folders[i].Split('\\');
+					string driveName = pathParts[2];
+					string folderName = pathParts[pathParts.Length - 2];
 
-					m_folderFiles[sfinal + sfinal1] = folderFiles[i];
+					m_folderFiles[driveName + folderName] = folderFiles[i];
 					
 				}
 			}
@@ -2169,7 +2149,7 @@ namespace Aldavo.StdUI
 		{
 			AldavoError error = AldavoError.NO_ERROR;
 
-			m_MyDownloadsWindow.PhoneTreeControl.ClearTree();
+			m_MyDownloadsTabs.PhoneTreeControl.ClearTree();
 			UpdateList();
 			return error;
 		}
@@ -2238,9 +2218,9 @@ namespace Aldavo.StdUI
 				folders[index++] = hardDiskRootFolder + GetDevicePath("Others");
 			}
 
-			CommandItem item3 = new CommandItem(ECommandNumber.GetSingleFileList);
-			item3.Object = folders;
-			Singletons.EngineObj.EnqueueCommand(item3);
+			CommandItem cmdItem = new CommandItem(ECommandNumber.GetSingleFileList);
+			cmdItem.Object = folders;
+			Singletons.EngineObj.EnqueueCommand(cmdItem);
 
 			return error;
 		}
@@ -2276,7 +2256,7 @@ namespace Aldavo.StdUI
         /// True only for .exe, .com, .bat and .msi files whose content type is empty or
         /// "ContentType.Application". The comparison of the extension is case-sensitive.
         /// </summary>
-        public bool IsExtensionRunableHistoryData(HistoryData historyData)
+        public bool IsExtensionRunnableHistoryData(HistoryData historyData)
         {
 			List<string> historyAbsolutePath = historyData.AbsolutePCPaths;
 			if (historyAbsolutePath == null || historyAbsolutePath.Count <= 0)
@@ -2335,7 +2315,7 @@ namespace Aldavo.StdUI
 		/// </summary>
 		private EContentType GetSelectedContentType()
 		{
-			List<object> items = GetSelectedFilesMobile(m_MyDownloadsWindow.PhoneTree, false);
+			List<object> items = GetSelectedFilesMobile(m_MyDownloadsTabs.PhoneTree, false);
 
 			foreach (object item in items)
 			{
@@ -2373,32 +2353,32 @@ namespace Aldavo.StdUI
 		/// </summary>
 		public string GetLocFolderFromDevicePath(string devicePath)
 		{
-			string MyFolderPath = "";
+			string folderKey = "";
 			if (!string.IsNullOrEmpty(devicePath))
 			{
-				string path1 = devicePath.TrimStart('\\');
-				string phoneMemoryPath = string.Empty;
+				string path = devicePath.TrimStart('\\');
+				string matchedPath = string.Empty;
 				foreach (KeyValuePair<string, string> pair in m_DevicePaths)
 				{
-					if (path1.Contains(pair.Value))
+					if (path.Contains(pair.Value))
 					{
-						phoneMemoryPath = pair.Value;
-						MyFolderPath = pair.Key;
+						matchedPath = pair.Value;
+						folderKey = pair.Key;
 						break;
 					}
 				}
-				path1 = path1.Substring(path1.IndexOf(phoneMemoryPath) + phoneMemoryPath.Length);
+				path = path.Substring(path.IndexOf(matchedPath) + matchedPath.Length);
 
-				foreach (KeyValuePair<string, string> pair2 in m_DevicePaths)
+				foreach (KeyValuePair<string, string> pair in m_DevicePaths)
 				{
-					if (path1.Equals(pair2.Value))
+					if (path.Equals(pair.Value))
 					{
-						MyFolderPath = pair2.Key;
+						folderKey = pair.Key;
 						break;
 					}
 				}
 			}
-			return MyFolderPath;
+			return folderKey;
 		}
 
 		#region enums
