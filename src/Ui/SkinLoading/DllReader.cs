@@ -29,18 +29,18 @@ namespace Aldavo.Ui.SkinLoading
 		/// Open the DLL library in order to find and load the 
 		/// requested skin (Classic when none is given)
 		/// </summary>
-		/// <param name="archievePath">Fully quallified file path 
+		/// <param name="archivePath">Fully quallified file path 
 		/// to the dll library</param>
-		public uint OpenArchive(string archievePath, string themeName)
+		public uint OpenArchive(string archivePath, string themeName)
 		{
 			AldavoError error = AldavoError.NONE;
 
 			// Assembly.LoadFile needs an absolute path.
-			m_rscAssy = Assembly.LoadFile(archievePath);
+			m_rscAssy = Assembly.LoadFile(archivePath);
 			m_rscNames = m_rscAssy.GetManifestResourceNames();
 			string theme = themeName;
 			if (themeName == null || themeName.Equals(string.Empty))
-				theme = "Classic"; ;
+				theme = "Classic";
 
 			// The embedded resource name repeats the theme three times, so the default theme is
 			// read from "Classic.Classic.Classic.resources".
@@ -81,10 +81,10 @@ namespace Aldavo.Ui.SkinLoading
 			// opaque red. Any part that is not an integer makes int.Parse throw.
 			if (rgba.Length == 4)
 			{
-				alpha  = int.Parse(rgba[0]);
-				red    = int.Parse(rgba[1]);
-				green  = int.Parse(rgba[2]);
-				blue   = int.Parse(rgba[3]);
+				alpha  = int.Parse(rgba[m_alpha]);
+				red    = int.Parse(rgba[m_red]);
+				green  = int.Parse(rgba[m_green]);
+				blue   = int.Parse(rgba[m_blue]);
 			}
 			else
 			{
