@@ -17,9 +17,9 @@ namespace Aldavo.Ui.SkinLoading
         /// <summary>
         /// <see cref="ISkinReader"/>
         /// </summary>
-        public uint OpenArchive(string ArchievePath, string themeName)
+        public uint OpenArchive(string archivePath, string themeName)
         {
-            m_archivePath = ArchievePath;
+            m_archivePath = archivePath;
             return (uint)AldavoError.OK;
         }
 

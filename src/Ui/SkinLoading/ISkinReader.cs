@@ -14,10 +14,10 @@ namespace Aldavo.Ui.SkinLoading
         /// <summary>
         /// Open Archive for reading
         /// </summary>
-        /// <param name="ArchievePath">Location of the dll</param>
+        /// <param name="archivePath">Location of the dll</param>
         /// <param name="themeName">Theme used in the archive in dll resource storage</param>
         /// <returns>0 if success, -1 if fails</returns>
-        uint OpenArchive(string ArchievePath, string themeName);
+        uint OpenArchive(string archivePath, string themeName);
 
         /// <summary>
         /// To close the file

@@ -1,6 +1,7 @@
 namespace Aldavo.Ui.SkinLoading
 {
     using global::Common;
+    using Aldavo.Common;
     using System;
     using System.IO;
 
@@ -40,7 +41,7 @@ namespace Aldavo.Ui.SkinLoading
                 {
                     theme = settings.DefaultTheme;
                 }
-                if (reader.OpenArchive(fnameToOpen + ".dll", theme) != 0)
+                if (reader.OpenArchive(fnameToOpen + ".dll", theme) != (uint)AldavoError.OK)
                 {
                     throw new Exception("Unable to open dll resource archive.");
                 }
@@ -48,7 +49,7 @@ namespace Aldavo.Ui.SkinLoading
             else if (File.Exists(fnameToOpen + "_theme.zip"))
             {
                 reader = new ZipSkinReader();
-                if (reader.OpenArchive(fnameToOpen + "_theme.zip", themeName) != 0)
+                if (reader.OpenArchive(fnameToOpen + "_theme.zip", themeName) != (uint)AldavoError.OK)
                 {
                     throw new Exception("Unable to open zip resource archive.");
                 }
@@ -58,8 +59,8 @@ namespace Aldavo.Ui.SkinLoading
                 reader = new DllReader();
                 // The default theme is tried only when NSeries.dll is missing or fails to open,
                 // because && short-circuits on the first successful open.
-                if ((!File.Exists(theSkinsFolder + "NSeries.dll") || reader.OpenArchive(theSkinsFolder + "NSeries.dll", "NSeries") != 0) &&
-                    reader.OpenArchive(theSkinsFolder + settings.DefaultTheme + ".dll", settings.DefaultTheme) != 0)
+                if ((!File.Exists(theSkinsFolder + "NSeries.dll") || reader.OpenArchive(theSkinsFolder + "NSeries.dll", "NSeries") != (uint)AldavoError.OK) &&
+                    reader.OpenArchive(theSkinsFolder + settings.DefaultTheme + ".dll", settings.DefaultTheme) != (uint)AldavoError.OK)
                 {
                     throw new Exception("Unable to open dll resource archive.");
                 }
@@ -69,7 +70,7 @@ namespace Aldavo.Ui.SkinLoading
                 reader = new DllReader();
                 // If even the default theme cannot be opened the caller gets an exception, never a
                 // null reader.
-                if (reader.OpenArchive(theSkinsFolder + settings.DefaultTheme + ".dll", settings.DefaultTheme) != 0)
+                if (reader.OpenArchive(theSkinsFolder + settings.DefaultTheme + ".dll", settings.DefaultTheme) != (uint)AldavoError.OK)
                 {
                     throw new Exception("Unable to open dll resource archive.");
                 }

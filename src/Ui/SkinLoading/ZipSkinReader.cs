@@ -18,11 +18,11 @@ namespace Aldavo.Ui.SkinLoading
         /// <summary>
         /// <see cref="ISkinReader"/>; a theme zip holds one theme, so themeName is not used.
         /// </summary>
-        public uint OpenArchive(string ArchievePath, string themeName)
+        public uint OpenArchive(string archivePath, string themeName)
         {
-            m_folder = Path.Combine(Path.GetDirectoryName(ArchievePath), Path.GetFileNameWithoutExtension(ArchievePath));
+            m_folder = Path.Combine(Path.GetDirectoryName(archivePath), Path.GetFileNameWithoutExtension(archivePath));
             IntPtr handle = IntPtr.Zero;
-            ZipLib.ZipLib.OpenArchive(ref handle, ArchievePath);
+            ZipLib.ZipLib.OpenArchive(ref handle, archivePath);
             try
             {
                 ZipLib.ZipLib.ExtractAll(handle, m_folder);
