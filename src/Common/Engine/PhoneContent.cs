@@ -319,14 +319,16 @@ namespace Engine
             {
                 byte[] buffer = new byte[CopyBufferSize];
                 long done = 0;
+                long percent = 0;
                 int read;
                 while (!info.IsCancelled && (read = source.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    long before = done * 100 / source.Length;
                     target.Write(buffer, 0, read);
                     done += read;
-                    info.ReportProgress((int)(done * 100 / source.Length));
-                    if (done * 100 / source.Length != before)
+                    long before = percent;
+                    percent = done * 100 / source.Length;
+                    info.ReportProgress((int)percent);
+                    if (percent != before)
                     {
                         m_engine.Report(new CommandItem(ECommandNumber.RefreshReceived));
                     }
