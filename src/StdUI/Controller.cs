@@ -766,7 +766,7 @@ namespace Aldavo.StdUI
                 return;
             }
             // A failed or cancelled download leaves no theme to load.
-            if (status != 0)
+            if (status != (uint)Aldavo.Common.AldavoError.Success)
             {
                 return;
             }
