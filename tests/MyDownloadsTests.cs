@@ -347,7 +347,7 @@ namespace Tests
         {
             string cx = Path.Combine(m_phones, "CX-900");
             string description = File.ReadAllText(Path.Combine(cx, "phone.xml"));
-            TestFolders.Rewrite(Path.Combine(cx, "phone.xml"), description.Replace("connected=\"no\"", "connected=\"yes\""));
+            TestFolders.Plug(m_phones, "CX-900", true);
             Assert.Contains("A client for the phone is available", Answer(DialogResult.OK));
             // The tree is drawn again as the phone becomes valid: its lines are read from the one that shows the client.
             List<string> tree = null;
