@@ -127,6 +127,9 @@ namespace Tests
             Assert.Contains("Buy", texts);
             Assert.DoesNotContain("Download", texts);
             Assert.False(Find<AldavoButton>(details, "Preview").Bounds.IntersectsWith(Find<AldavoButton>(details, "Buy").Bounds));
+            // With the bottom panel open the pane gets shorter and Buy moves up beside the price panel, clear of it.
+            m_program.OnUI(() => { Form.expandMainSplitContainer(); return 0; });
+            Assert.False(Find<AldavoButton>(details, "Buy").Bounds.IntersectsWith(Find<Control>(details, "EUR 2.00").Parent.Bounds));
 
             Click(Find<Label>(details, "Back"));
             Assert.Equal("Essentials > Games > Puzzle", WaitForListing("games.puzzle.blocks", "games.puzzle.sudoku"));

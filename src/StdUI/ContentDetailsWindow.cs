@@ -189,7 +189,7 @@ namespace Aldavo.StdUI
 			this.m_buyButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 			this.m_buyButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.m_buyButton.ForeColor = System.Drawing.Color.Black;
-			this.m_buyButton.Location = new System.Drawing.Point(235, 235);
+			this.m_buyButton.Location = new System.Drawing.Point(151, 235);
 			this.m_buyButton.Name = "m_buyButton";
 			this.m_buyButton.Size = new System.Drawing.Size(113, 24);
 			this.m_buyButton.TabIndex = 7;
